@@ -1,0 +1,40 @@
+using Extensions;
+using PreferredCommunicationProtocol.PrefComStructuresV2;
+using tsWeeklyConsumptionHistoryV3 = PreferredCommunicationProtocol.PrefComStructuresV3.tsWeeklyConsumptionHistoryEntry;
+
+namespace DravaZa.Controllers.Histories.Consumption
+{
+    /// <summary>
+    /// Weekly consumption entry from the V2 or V3 structure. Value is kept as a float so fractional
+    /// amounts are not rounded.
+    /// </summary>
+    public class WeeklyConsumptionHistory
+    {
+        public int TankID { get; private set; }
+        public string TankName { get; private set; }
+        public DateTime? Date { get; private set; }
+        public float Value { get; private set; }
+        public string Units { get; private set; }
+
+        public WeeklyConsumptionHistory(tsWeeklyConsumptionHistoryEntry dailyConsumptionHistory)
+        {
+            TankID = Convert.ToInt32(dailyConsumptionHistory.TankID);
+            TankName = dailyConsumptionHistory.TankIDString.ToNullTerminatedString();
+            // The date shown for a weekly entry is the start of the week's period.
+            Date = HistoryTimeStamp.BuildDateTime(dailyConsumptionHistory.StartTime);
+            // The V2 value is cast to float, which keeps fractions; daily entries are converted to
+            // int instead.
+            Value = (float)dailyConsumptionHistory.Value;
+            Units = dailyConsumptionHistory.TankUnitsString.ToNullTerminatedString();
+        }
+
+        public WeeklyConsumptionHistory(tsWeeklyConsumptionHistoryV3 dailyConsumptionHistory)
+        {
+            TankID = Convert.ToInt32(dailyConsumptionHistory.TankID);
+            TankName = dailyConsumptionHistory.TankIDString.ToNullTerminatedString();
+            Date = HistoryTimeStamp.BuildDateTime(dailyConsumptionHistory.StartTime);
+            Value = dailyConsumptionHistory.Value;
+            Units = dailyConsumptionHistory.TankUnitsString.ToNullTerminatedString();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using LinqExtensions;
+
+namespace PreferredCommunicationProtocol;
+
+/// <summary>
+/// Contains commonly used extensions and methods to invoke them.
+/// </summary>
+public static class Common {
+	public static void Add(this List<byte> list, byte[] obj) => list.AddRange(obj);
+	/// <summary>
+	/// BitConverter uses the host byte order, so multi-byte values decode correctly only where the
+	/// order matches.
+	/// </summary>
+	public static void Add(this List<byte> list, bool obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, char obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, UInt16 obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, Int16 obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, UInt32 obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, Int32 obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, UInt64 obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, Int64 obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, float obj) => Add(list, BitConverter.GetBytes(obj));
+	public static void Add(this List<byte> list, double obj) => Add(list, BitConverter.GetBytes(obj));
+	/// <summary>
+	/// Each element is written as four BitConverter bytes, with no length prefix; the reader must
+	/// know the count.
+	/// </summary>
+	public static void Add(this List<byte> list, uint[] obj) {
+		foreach(var i in obj) {
+			Add(list, i);
+		}
+	}
+	public static void Add(this List<byte> list, uint[][] obj) {
+		foreach(var i in obj) {
+			Add(list, i);
+		}
+	}
+
+	public static byte[] Grab(this IEnumerable<byte> data, int count, out IEnumerable<byte> result) {
+		// Copies fewer than count bytes when data is short, with no error; check the returned
+		// length.
+		var myData = data.Take(count).ToArray();
+		// TakeAfter comes from LinqExtensions; result is not copied here, so it may read the
+		// source again.
+		result = data.TakeAfter(count);
+		return myData;
+	}
+	public static byte Grab(this IEnumerable<byte> data, out IEnumerable<byte> result) {
+		// Throws when data is empty, since element 0 of an empty array is read; the rest is still
+		// taken after one byte.
+		var myData = data.Take(1).ToArray()[0];
+		result = data.TakeAfter(1);
+		return myData;
+	}
+}
