@@ -1,13 +1,10 @@
 using DravaZa.Common;
 using DravaZa.Common.DynamicElements;
-using DravaZa.Common.Values;
 using DravaZa.Controllers;
 using DravaZa.Controllers.Configurations;
-using DravaZa.Controllers.Configurations.Definitions;
 using DravaZa.Controllers.Configurations.Groups;
 using DravaZa.Controllers.Configurations.Items;
-using DravaZa.Controllers.Configurations.Items.Sections;
-using DravaZa.Extensions;
+using Extensions;
 using Shared;
 using System;
 using System.Collections.Generic;

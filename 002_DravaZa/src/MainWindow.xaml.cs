@@ -178,8 +178,8 @@ namespace DravaZa
 
 			// Read, write and live edit are offered only while a main or backup application binary
 			// is running and the connection is valid.
-			if (_controller.Connection.RunningBinaryType == teBinaryTypes.MAIN_APP ||
-			   _controller.Connection.RunningBinaryType == teBinaryTypes.BACKUP_APP)
+			if (_controller.Connection.RunningBinaryType == teBinaryTypes.eBinaryTypeFirmwareAppCode ||
+			   _controller.Connection.RunningBinaryType == teBinaryTypes.eBinaryTypeDemoFirmwareAppCode)
 			{
 				if (_controller.Connection.IsValid)
 				{
@@ -255,7 +255,7 @@ namespace DravaZa
 					((MenuItem)FindName("muiLiveEdit")).IsEnabled = true;
 				}
 			}
-			else if (_controller.Connection.RunningBinaryType == teBinaryTypes.BOOTLOADER_APP)
+			else if (_controller.Connection.RunningBinaryType == teBinaryTypes.eBinaryTypeBootloader)
 			{
 				((MenuItem)FindName("muiController")).IsEnabled = true;
 				((MenuItem)FindName("muiNewConfiguration")).IsEnabled = true;
@@ -1953,28 +1953,28 @@ namespace DravaZa
 						nestedDataGrid.Columns.Add(new DataGridTextColumn
 						{
 							Header = "ID",
-							Binding = new Binding(nameof(ChannelData.ChannelID)),
+							Binding = new Binding(nameof(HDA2TestHistoryChannel.ChannelID)),
 							Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 							IsReadOnly = true
 						});
 						nestedDataGrid.Columns.Add(new DataGridTextColumn
 						{
 							Header = "Name",
-							Binding = new Binding(nameof(ChannelData.ChannelName)),
+							Binding = new Binding(nameof(HDA2TestHistoryChannel.ChannelName)),
 							Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 							IsReadOnly = true
 						});
 						nestedDataGrid.Columns.Add(new DataGridTextColumn
 						{
 							Header = "Tank Select",
-							Binding = new Binding(nameof(ChannelData.ChannelTankSelect)) { Converter = new EnumToDescriptonConverter() },
+							Binding = new Binding(nameof(HDA2TestHistoryChannel.ChannelTankSelect)) { Converter = new EnumToDescriptonConverter() },
 							Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 							IsReadOnly = true
 						});
 						nestedDataGrid.Columns.Add(new DataGridTextColumn
 						{
 							Header = "Result",
-							Binding = new Binding(nameof(ChannelData.Result)) { Converter = new EnumToDescriptonConverter() },
+							Binding = new Binding(nameof(HDA2TestHistoryChannel.Result)) { Converter = new EnumToDescriptonConverter() },
 							Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 							IsReadOnly = true
 						});

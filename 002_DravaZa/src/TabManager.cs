@@ -1,4 +1,4 @@
-using DravaZa.Extensions;
+using Extensions;
 
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using DravaZa.Controllers;
 using DravaZa.Controllers.Configurations;
 using DravaZa.Controllers.Configurations.Groups;
 using DravaZa.Controllers.Configurations.Items;
-using PreferredCommunicationProtocol.OBTEREN;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Documents;

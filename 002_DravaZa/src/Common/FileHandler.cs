@@ -227,7 +227,7 @@ namespace DravaZa.Common
         {
             // Note: The configurations by item map versions are being treated like a stack.
             // This version will return the default configuration for HD-A.
-            Configuration configuration = ConfigurationsByModelID.Where(modelConfigurationKeyValue => modelConfigurationKeyValue.Key == ModelID.HDA).Select(modelConfigurationKeyValue => modelConfigurationKeyValue.Value.ConfigurationsByItemMapVersion).First().Select(itemMapConfigurationKeyValue => itemMapConfigurationKeyValue.Value).Last().Clone();
+            Configuration configuration = ConfigurationsByModelID.Where(modelConfigurationKeyValue => modelConfigurationKeyValue.Key == ModelID.eAppCodeModelIDJCD4B).Select(modelConfigurationKeyValue => modelConfigurationKeyValue.Value.ConfigurationsByItemMapVersion).First().Select(itemMapConfigurationKeyValue => itemMapConfigurationKeyValue.Value).Last().Clone();
 
             List<KeyValuePair<Group, Item>> itemByGroupKeyValuePairs = configuration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name }).ToList()).ToList();
 

@@ -14,7 +14,7 @@ using DravaZa.Controllers.Histories.HDA2Test;
 using DravaZa.Controllers.Histories.Delivery;
 using LinqExtensions;
 using PreferredCommunicationProtocol;
-using PreferredCommunicationProtocol.PrefComStructuresV3;
+using static PreferredCommunicationProtocol.PrefComStructuresV3;
 using Shared;
 using System;
 using System.Collections.Generic;
@@ -233,7 +233,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readAlarmHistoryHeaderPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadAlarmHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadAlarmHistoryHeader,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -270,7 +270,7 @@ namespace DravaZa.Controllers
 
                     var readAlarmHistoryPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadAlarmHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadAlarmHistory,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -336,7 +336,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readAlarmHistoryHeaderPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadAlarmHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadAlarmHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -364,7 +364,7 @@ namespace DravaZa.Controllers
 
                     var readAlarmHistoryPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadAlarmHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadAlarmHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -431,7 +431,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readCalHistoryHeaderPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadCalHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadCalHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -460,7 +460,7 @@ namespace DravaZa.Controllers
 
                     var readCalHistoryPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadCalHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadCalHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -520,7 +520,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readDeliveryHistoryHeaderRequestPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDeliveryHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDeliveryHistoryHeader,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -550,7 +550,7 @@ namespace DravaZa.Controllers
 
                     var readDeliveryHistoryRequestPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDeliveryHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDeliveryHistory,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -602,7 +602,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readDeliveryHistoryHeaderRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDeliveryHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDeliveryHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -630,7 +630,7 @@ namespace DravaZa.Controllers
 
                     var readDeliveryHistoryRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDeliveryHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDeliveryHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -690,7 +690,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readConsumptionHistoryHeaderRequestPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDailyConsumptionHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDailyConsumptionHistoryHeader,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -718,7 +718,7 @@ namespace DravaZa.Controllers
 
                     var readConsumptionHistoryRequestPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDailyConsumptionHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDailyConsumptionHistory,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -767,7 +767,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readConsumptionHistoryHeaderRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDailyConsumptionHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDailyConsumptionHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -795,7 +795,7 @@ namespace DravaZa.Controllers
 
                     var readConsumptionHistoryRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadDailyConsumptionHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadDailyConsumptionHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -855,7 +855,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readConsumptionHistoryHeaderRequestPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadWeeklyConsumptionHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadWeeklyConsumptionHistoryHeader,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -883,7 +883,7 @@ namespace DravaZa.Controllers
 
                     var readConsumptionHistoryRequestPacket = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadWeeklyConsumptionHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadWeeklyConsumptionHistory,
                         ProtocolVersion = 2,
                         CRC = 0
                     };
@@ -932,7 +932,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readConsumptionHistoryHeaderRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadWeeklyConsumptionHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadWeeklyConsumptionHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -960,7 +960,7 @@ namespace DravaZa.Controllers
 
                     var readConsumptionHistoryRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadWeeklyConsumptionHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadWeeklyConsumptionHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1025,7 +1025,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readHDA2HistoryHeaderRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadHDA2TestHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadHDA2TestHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1053,7 +1053,7 @@ namespace DravaZa.Controllers
 
                     var readHDA2HistoryRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadHDA2TestHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadHDA2TestHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1120,7 +1120,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readBlowdownHistoryHeaderRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadBlowdownHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadBlowdownHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1148,7 +1148,7 @@ namespace DravaZa.Controllers
 
                     var readBlowdownHistoryRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadBlowdownHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadBlowdownHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1214,7 +1214,7 @@ namespace DravaZa.Controllers
                     List<byte> totalBytesRead = new List<byte>();
                     var readCycleHistoryHeaderRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadCycleHistoryHeader,
+                        PacketType = tePrefComPacketTypes.ePrefComReadCycleHistoryHeader,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1242,7 +1242,7 @@ namespace DravaZa.Controllers
 
                     var readCycleHistoryRequestPacket = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadCycleHistory,
+                        PacketType = tePrefComPacketTypes.ePrefComReadCycleHistory,
                         ProtocolVersion = 3,
                         CRC = 0
                     };
@@ -1453,7 +1453,7 @@ namespace DravaZa.Controllers
                 {
                     var packet = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadItem,
+                        PacketType = tePrefComPacketTypes.ePrefComReadItem,
                         ProtocolVersion = 2,
                         Data = null,
                         CRC = 0
@@ -1519,7 +1519,7 @@ namespace DravaZa.Controllers
                 {
                     var packet = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.ReadItem,
+                        PacketType = tePrefComPacketTypes.ePrefComReadItem,
                         ProtocolVersion = 3,
                         Data = null,
                         CRC = 0
@@ -1592,7 +1592,7 @@ namespace DravaZa.Controllers
                 {
                     var packet = new V2.tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.WriteItem,
+                        PacketType = tePrefComPacketTypes.ePrefComWriteItem,
                         ProtocolVersion = 2,
                         Data = null,
                         CRC = 0
@@ -1675,7 +1675,7 @@ namespace DravaZa.Controllers
                 {                    
                     var packet = new tsPrefComPacket
                     {
-                        PacketType = tePrefComPacketTypes.WriteItem,
+                        PacketType = tePrefComPacketTypes.ePrefComWriteItem,
                         ProtocolVersion = 3,
                         Data = null,
                         CRC = 0

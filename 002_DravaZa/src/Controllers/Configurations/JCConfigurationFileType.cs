@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using DravaZa.Controllers.Markups;
 using Shared;
 
 namespace DravaZa.Controllers.Configurations

@@ -1,5 +1,5 @@
 using Extensions;
-using PreferredCommunicationProtocol.PrefComStructuresV2;
+using static PreferredCommunicationProtocol.PrefComStructuresV2;
 using tsAlarmHistoryEntryV3 = PreferredCommunicationProtocol.PrefComStructuresV3.tsAlarmHistoryEntry;
 
 namespace DravaZa.Controllers.Histories.Alarm

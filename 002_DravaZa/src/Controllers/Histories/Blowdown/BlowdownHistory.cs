@@ -1,5 +1,5 @@
 using Extensions;
-using PreferredCommunicationProtocol.PrefComStructuresV3;
+using static PreferredCommunicationProtocol.PrefComStructuresV3;
 
 namespace DravaZa.Controllers.Histories.Blowdown
 {

@@ -1,5 +1,5 @@
 using Extensions;
-using PreferredCommunicationProtocol.PrefComStructuresV2;
+using static PreferredCommunicationProtocol.PrefComStructuresV2;
 using tsWeeklyConsumptionHistoryV3 = PreferredCommunicationProtocol.PrefComStructuresV3.tsWeeklyConsumptionHistoryEntry;
 
 namespace DravaZa.Controllers.Histories.Consumption

@@ -1,5 +1,5 @@
 using Extensions;
-using PreferredCommunicationProtocol.PrefComStructuresV2;
+using static PreferredCommunicationProtocol.PrefComStructuresV2;
 using tsDeliveryHistoryEntryV3 = PreferredCommunicationProtocol.PrefComStructuresV3.tsDeliveryHistoryEntry;
 
 namespace DravaZa.Controllers.Histories.Delivery

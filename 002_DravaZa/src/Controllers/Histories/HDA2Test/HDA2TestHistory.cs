@@ -1,6 +1,6 @@
 using Extensions;
 using PreferredCommunicationProtocol;
-using PreferredCommunicationProtocol.PrefComStructuresV3;
+using static PreferredCommunicationProtocol.PrefComStructuresV3;
 
 namespace DravaZa.Controllers.Histories.HDA2Test
 {

@@ -1,5 +1,5 @@
 using Extensions;
-using PreferredCommunicationProtocol.PrefComStructuresV2;
+using static PreferredCommunicationProtocol.PrefComStructuresV2;
 using tsDailyConsumptionHistoryEntryV3 = PreferredCommunicationProtocol.PrefComStructuresV3.tsDailyConsumptionHistoryEntry;
 
 namespace DravaZa.Controllers.Histories.Consumption.Daily
