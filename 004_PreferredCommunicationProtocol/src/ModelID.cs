@@ -114,5 +114,47 @@ namespace PreferredCommunicationProtocol
 		/// </summary>
 		[Description("ROHAN")]
 		eAppCodeModelIDROHAN = 99,
+
+		/// <summary>
+		/// Norroto D1
+		/// </summary>
+		[Description("Norroto D1")]
+		NorrotoD1 = 100,
+
+		/// <summary>
+		/// Norroto D2
+		/// </summary>
+		[Description("Norroto D2")]
+		NorrotoD2 = 101,
+
+		/// <summary>
+		/// Norroto D2 G2
+		/// </summary>
+		[Description("Norroto D2 G2")]
+		NorrotoD2G2 = 102,
+
+		/// <summary>
+		/// Norroto D3
+		/// </summary>
+		[Description("Norroto D3")]
+		NorrotoD3 = 103,
+
+		/// <summary>
+		/// Norroto DBDO
+		/// </summary>
+		[Description("Norroto DBDO")]
+		NorrotoDBDO = 104,
+
+		/// <summary>
+		/// Norroto B
+		/// </summary>
+		[Description("Norroto B")]
+		NorrotoB = 105,
+
+		/// <summary>
+		/// Norroto C
+		/// </summary>
+		[Description("Norroto C")]
+		NorrotoC = 106,
 	}
 }

@@ -1,8 +1,11 @@
+using System;
 using System.Linq;
+using System.Text;
 using LinqExtensions;
 using PreferredCommunicationProtocol;
 using Xunit;
 using static PreferredCommunicationProtocol.PrefComStructuresV3;
+using V2 = PreferredCommunicationProtocol.PrefComStructuresV2;
 
 namespace DravaZa.Tests
 {
@@ -87,6 +90,48 @@ namespace DravaZa.Tests
             var entryBack = tsAlarmHistoryEntry.CreateFromByteArray(entryBytes);
             Assert.Equal(entryBytes, entryBack.ToByteArray());
             Assert.Equal(12.5f, entryBack.Value);
+        }
+
+        [Fact]
+        public void EveryV2TypeRoundTripsAtItsV3Size()
+        {
+            // Bytes 1, 2, 3, ... so a field read from the wrong place shows in the bytes written back.
+            var cases = new (int Size, Func<byte[], PacketBase> Create)[]
+            {
+                (MAX_HANDLE_MESSAGE_SIZE, V2.tsPrefComPacket.CreateFromByteArray),
+                (17 + V2.MODEL_ID_STRING_LEN, V2.tsPrefComIDPacket.CreateFromByteArray),
+                (8, V2.tsPrefComReadItem.CreateFromByteArray),
+                (14, V2.tsPrefComWriteItem.CreateFromByteArray),
+                (60, V2.tsPrefComWriteItemResponse.CreateFromByteArray),
+                (7, V2.tsAlarmTime.CreateFromByteArray),
+                (7, V2.tsTimestamp.CreateFromByteArray),
+                (16, V2.tsAlarmHistoryHeader.CreateFromByteArray),
+                (16, V2.tsDeliveryHistoryHeader.CreateFromByteArray),
+                (16, V2.tsDailyConsumptionHistoryHeader.CreateFromByteArray),
+                (16, V2.tsWeeklyConsumptionHistoryHeader.CreateFromByteArray),
+                (3 + READ_ALARM_HISTORY_DATA_MAX_SIZE, V2.tsPrefComReadAlarmHistory.CreateFromByteArray),
+                (3 + READ_DELIVERY_HISTORY_DATA_MAX_SIZE, V2.tsPrefComReadDeliveryHistory.CreateFromByteArray),
+                (3 + READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE, V2.tsPrefComReadDailyConsumptionHistory.CreateFromByteArray),
+                (3 + READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE, V2.tsPrefComReadWeeklyConsumptionHistory.CreateFromByteArray),
+                (SIZE_OF_tsAlarmHistoryEntry, V2.tsAlarmHistoryEntry.CreateFromByteArray),
+                (SIZE_OF_tsDeliveryHistoryEntry, V2.tsDeliveryHistoryEntry.CreateFromByteArray),
+                (SIZE_OF_tsDailyConsumptionHistoryEntry, V2.tsDailyConsumptionHistoryEntry.CreateFromByteArray),
+                (SIZE_OF_tsWeeklyConsumptionHistoryEntry, V2.tsWeeklyConsumptionHistoryEntry.CreateFromByteArray),
+            };
+            foreach (var (size, create) in cases)
+            {
+                var bytes = Enumerable.Range(1, size).Select(i => (byte)i).ToArray();
+                Assert.Equal(bytes, create(bytes).ToByteArray());
+            }
+        }
+
+        [Fact]
+        public void PacketCrcIsCrc16Arc()
+        {
+            var data = Encoding.ASCII.GetBytes("123456789");
+            Assert.Equal((ushort)0xBB3D, CRC16.CRCrev16(data));
+            data[4] ^= 1;
+            Assert.NotEqual((ushort)0xBB3D, CRC16.CRCrev16(data));
         }
     }
 }
