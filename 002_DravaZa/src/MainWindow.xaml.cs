@@ -1,4 +1,5 @@
 using DravaZa.Common;
+using static DravaZa.Common.UIHelper;
 using DravaZa.Controllers;
 using DravaZa.Controllers.Configurations;
 using DravaZa.Controllers.Configurations.Groups;

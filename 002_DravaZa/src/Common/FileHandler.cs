@@ -507,10 +507,10 @@ namespace DravaZa.Common
             List<string> hFileLines = BuildHFile(configuration, directory, errorList);
             List<string> cFileLines = BuildCFile(configuration, directory, errorList);
 
-            string newDirectory = $"{directory}\\{configuration.ProductName}\\{configuration.ItemMapVersion}";
+            string newDirectory = Path.Combine(directory, configuration.ProductName, configuration.ItemMapVersion.ToString());
             Directory.CreateDirectory(newDirectory);
-            Write($"{newDirectory}\\jc{configuration.ProductName}Items.h", hFileLines);
-            Write($"{newDirectory}\\jc{configuration.ProductName}Items.c", cFileLines);
+            Write(Path.Combine(newDirectory, $"jc{configuration.ProductName}Items.h"), hFileLines);
+            Write(Path.Combine(newDirectory, $"jc{configuration.ProductName}Items.c"), cFileLines);
         }
 
         /// <summary>
@@ -522,9 +522,9 @@ namespace DravaZa.Common
         /// </summary>
         public static void WriteDataTagsFile(Configuration configuration, string directory, List<string> errorList)
         {
-            string newDirectory = $"{directory}\\{configuration.ProductName}\\{configuration.ItemMapVersion}";
+            string newDirectory = Path.Combine(directory, configuration.ProductName, configuration.ItemMapVersion.ToString());
             Directory.CreateDirectory(newDirectory);
-            string filePath = newDirectory + "\\DataTags.csv";
+            string filePath = Path.Combine(newDirectory, "DataTags.csv");
             List<string> itemsWritten = new List<string>();
             List<string> fileLines = new List<string>();
             List<string> BitItemLines = new List<string>();
@@ -1265,7 +1265,7 @@ namespace DravaZa.Common
             string newDirectory = directory;
 
             List<string> cFileLines = new List<string>();
-            string filePath = directory + "\\jc" + configuration.ProductName + "Items.c";
+            string filePath = Path.Combine(directory, "jc" + configuration.ProductName + "Items.c");
             cFileLines.Add("#include \"build.h\"");
             cFileLines.Add("");
             cFileLines.Add($"#if JC{configuration.ProductName}");
