@@ -58,7 +58,7 @@ namespace BelbeRa
 			// The path is the assembly folder, then ConfigurationFiles, then "d4adef" plus the
 			// version, e.g. "...\ConfigurationFiles\d4adef111". The "A" or "B" suffix is added
 			// when loading.
-			String sFileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly()?.Location ?? String.Empty) + String.Format(@"\{0}\{1}{2}", _sItemDefFolder, _sItemDefPrefix, Version);
+			String sFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly()?.Location ?? String.Empty), _sItemDefFolder, _sItemDefPrefix + Version);
             DefVersion = Version;
 			// Loading must finish before the catalogs are built, because the catalogs read the
 			// groups and items the loader stored.
@@ -248,7 +248,7 @@ namespace BelbeRa
         {
             List<String> defFiles = new List<String>();
             String sDirName = Path.GetDirectoryName(Assembly.GetExecutingAssembly()?.Location ?? String.Empty);
-            foreach (String file in Directory.GetFiles(String.Format(@"{0}\{1}", sDirName, _sItemDefFolder)))
+            foreach (String file in Directory.GetFiles(Path.Combine(sDirName, _sItemDefFolder)))
             {
                 String fileName = Path.GetFileName(file); // GetFileName returns something like "d4adef111A"
                 // The match is case-sensitive. Only files ending in "A" count as a version; a "B"

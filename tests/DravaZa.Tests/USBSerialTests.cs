@@ -4,6 +4,7 @@ using Xunit;
 
 namespace DravaZa.Tests
 {
+    [Collection("Serial.RunIO")]
     public class USBSerialTests
     {
         [Fact]
