@@ -9,7 +9,6 @@ using Xunit;
 
 namespace DravaZa.Tests
 {
-    [Collection("Serial.RunIO")]
     public class BelbeRaTests
     {
         [Fact]

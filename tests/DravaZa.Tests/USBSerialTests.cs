@@ -4,7 +4,6 @@ using Xunit;
 
 namespace DravaZa.Tests
 {
-    [Collection("Serial.RunIO")]
     public class USBSerialTests
     {
         [Fact]
