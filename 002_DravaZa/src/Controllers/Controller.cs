@@ -129,17 +129,17 @@ namespace DravaZa.Controllers
                 Configuration newConfiguration = FileHandler.ConfigurationsByModelID.GetValue(Connection.FirmwareModelID).ConfigurationsByItemMapVersion.GetValue(Connection.ItemMapVersion).Clone();
                 chosenConfiguration = configuration.ConvertVersion(newConfiguration);
             }
-            var itemByGroupList = chosenConfiguration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string> { root.Name })).ToList();
+            var itemByGroupList = chosenConfiguration.GroupsTree.Roots.SelectMany(root => chosenConfiguration.GroupsTree.BuildItemMapRoot(new List<string> { root.Name })).ToList();
 
             // An item that appears under exactly one group is dropped entirely when a selector
             // such as a tank type marks it irrelevant.
             var fullyDisabledItemIDs = itemByGroupList.SelectMany(itemByGroup => GetItemsToDisable(itemByGroup, chosenConfiguration)
-                                                                          .Where(_ => configuration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1).Select(item => item.Value)).ToList(); //NOTE: only make check items at the root level here
+                                                                          .Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1).Select(item => item.Value)).ToList(); //NOTE: only make check items at the root level here
             // An item under several groups is only partly dropped: this builds item ID to the list
             // of group indices whose slot must be skipped. For example, if tank 1 is LINVERT,
             // "apD4B_TANK1Diameter" maps to a list holding tank 1's group index.
             var partiallyDisabledItems = itemByGroupList.SelectMany(itemByGroup => GetItemsToDisable(itemByGroup, chosenConfiguration)
-                                                                         .Where(_ => configuration.GroupsTree.GetGroups(itemByGroup.Value).Count > 1)).GroupBy(kv => kv.Value)
+                                                                         .Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count > 1)).GroupBy(kv => kv.Value)
                                                                          .Select(group => new KeyValuePair<string, List<int>>(group.Key, group.Select(kv => kv.Key).ToList())).ToList();
 
             // itemByGroupList will have items appear multiple times as the item appears multiple times in the configuration tree, this will condense all those items
