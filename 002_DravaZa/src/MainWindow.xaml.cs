@@ -784,7 +784,7 @@ namespace DravaZa
 						// keeping only those whose item belongs to exactly one group. An item
 						// shared by several groups is never treated as fully disabled, because
 						// another group may still use it.
-						var fullyDisabledItemIDs = itemByGroupListTemp.SelectMany(itemByGroup => _controller.GetItemsToDisable(itemByGroup, configuration).Where(_ => configuration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1)).Select(item => item.Value).ToList();
+						var fullyDisabledItemIDs = itemByGroupListTemp.SelectMany(itemByGroup => _controller.GetItemsToDisable(itemByGroup, chosenConfiguration).Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1)).Select(item => item.Value).ToList();
 						// An item that appears under several groups is kept once, using its first
 						// occurrence, so it is written only once.
 						var condensedItems = itemByGroupListTemp.GroupBy(itemByGroup => itemByGroup.Value.ID).Select(itemByGroupGrouped => itemByGroupGrouped.First()).ToList();
