@@ -46,6 +46,39 @@ namespace DravaZa.Tests
         }
 
         [Fact]
+        public async Task ReadCalibrationHistoryReturnsTheEntriesWithTheirMessages()
+        {
+            var configuration = ControllerTests.Load(ModelID.NorrotoD1, 1);
+            using var standIn = new ControllerStandIn();
+            standIn.Histories[tePrefComPacketTypes.ePrefComReadCalHistoryHeader] = [new tsCalHistoryEntry
+            {
+                UnitID = 1, UnitIDString = Text("Stack 1", 32), TimeStamp = At<tsTimestamp>(), AutoRangeResultMessageCode = 1, CalResultMessageCode = 3, OpacityBeforeCal = 12.5f,
+                OpacityAfterCal = 1.25f, NewSourceDetected = 1, NewSourceStep = 4, NewSourceGain = 7, CalClearStackmA = 4.5f, CalOpaqueStackmA = 19.75f, FanStartsSinceLastCal = 42
+            }.ToByteArray()];
+            var controller = await ControllerTests.ConnectAsync(standIn);
+
+            var calibration = Assert.Single(await controller.ReadCalibrationHistory(configuration));
+
+            Assert.Equal(("Stack 1", When, "Auto range signal too low", "Drift limit exceeded", 12.5f, 1.25f), (calibration.UnitName, calibration.Date, calibration.AutoRangeMessage, calibration.CalibrationMessage, calibration.OpacityBefore, calibration.OpacityAfter));
+            Assert.Equal((true, 4, 7, 4.5f, 19.75f, 42), (calibration.NewSourceDetected, calibration.NewSourceStep, calibration.NewSourceGain, calibration.ClearStackMilliamps, calibration.OpaqueStackMilliamps, calibration.FanStartsSinceLastCalibration));
+        }
+
+        [Fact]
+        public async Task ReadCycleHistoryReturnsTheEntriesWithTheirMessages()
+        {
+            var configuration = ControllerTests.Load(ModelID.NorrotoB, 1);
+            using var standIn = new ControllerStandIn();
+            standIn.Histories[tePrefComPacketTypes.ePrefComReadCycleHistoryHeader] = new[] { (1, 0), (3, 2) }
+                .Select(e => new tsCycleHistoryEntry { ZoneNumber = (byte)e.Item1, CycleResultMessageCode = (byte)e.Item2, CycleNumber = 1201, CycleLengthSeconds = 300, TimeStamp = At<tsTimestamp>() }.ToByteArray()).ToList();
+            var controller = await ControllerTests.ConnectAsync(standIn);
+
+            var cycles = await controller.ReadCycleHistory(configuration);
+
+            Assert.Equal(new[] { (1, "Cycle complete", 1201, 300, (DateTime?)When), (3, "Low pressure", 1201, 300, When) },
+                cycles.Select(c => (c.Zone, c.CycleResultMessage, c.CycleNumber, c.CycleSeconds, c.Date)));
+        }
+
+        [Fact]
         public async Task ReadDeliveryAndConsumptionHistoriesReturnTheEntries()
         {
             using var standIn = new ControllerStandIn();
