@@ -2188,7 +2188,9 @@ namespace DravaZa
 				var parentGrid = btnTabClose.Parent as Grid;
 				var parentBorder = parentGrid.Parent as Border;
 				// The close handler returns true to keep the tab. Tabs without a handler, such as
-				// history and diff tabs, close without a prompt.
+				// history and diff tabs, close without a prompt. The clicked tab is selected first,
+				// so its prompt runs and its save writes its own configuration.
+				_tabManager.SelectTab(parentBorder);
 				var cancelClose = _tabManager.SelectedTab.Value.OnConfigurationTabClose?.Invoke() ?? false;
 
 				if (!cancelClose)

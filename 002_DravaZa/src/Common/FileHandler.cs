@@ -321,7 +321,7 @@ namespace DravaZa.Common
             new ("eVsTANK1NumTanksInParallel", new("apD4B_TANK1NumTanksInParallel", 0)),
             new ("eVdTANK1StickInchesDiff", new("apD4B_TANK1StickInchesDiff", 0)),
             new ("eVdTANK2Diameter", new("apD4B_TANK2Diameter", 0)),
-            new ("eVdTANK2Diameter", new("apD4B_TANK1ObroundWidth", 0)),
+            new ("eVdTANK2Diameter", new("apD4B_TANK2ObroundWidth", 0)),
             new ("eVdTANK2OverallLength", new("apD4B_TANK2OverallLength", 0)),
             new ("eVdTANK2StraightLength", new("apD4B_TANK2StraightLength", 0)),
             new ("eVdTANK2FullDepth", new("apD4B_TANK2FullDepth", 0)),
@@ -427,7 +427,7 @@ namespace DravaZa.Common
                                 value = index.ToString();
                                 break;
                             default:
-                                value = file.GetItem(itemIDIndexValue.Key).GetInt16Val(0).ToString();
+                                value = file.GetItem(itemIDIndexValue.Key).GetInt32Val(0).ToString();
                                 break;
                         }
                         // FLOAT targets re-read the raw integer and place a decimal point
@@ -437,7 +437,7 @@ namespace DravaZa.Common
                         if (item.ValueType == "FLOAT")
                         {
                             OBTERENItem dpConvertSource = file.GetItem(itemIDIndexValue.Key);
-                            value = dpConvertSource.GetInt16Val(0).ToString();
+                            value = dpConvertSource.GetInt32Val(0).ToString();
                             int offsetFromRight;
                             switch (dpConvertSource)
                             {
@@ -710,7 +710,7 @@ namespace DravaZa.Common
                                     }
                                     else
                                     {
-                                        AIntegerItemLines.Add($"{item.TagName},[PLC1.{item.ModbusAddress.ToString()}.LONG],{(item.Count > 1 ? item.Count.ToString() : "0")},None,Unsigned Integer,Read and Write,,Do Not Scale,,,No,{item.Description},,,General,{item.Limits.Minimum},{item.Limits.Maximum},Automatic,General,Disabled,Disabled,Disabled,Disabled,Disabled,Default for Object,Default for Object");
+                                        AIntegerItemLines.Add($"{item.TagName},[PLC1.{item.ModbusAddress.ToString()}.LONG],{(item.Count > 1 ? item.Count.ToString() : "0")},None,Unsigned Integer,{(item.SecurityFlags.ReadOnlyModbus ? "Read Only" : "Read and Write")},,Do Not Scale,,,No,{item.Description},,,General,{item.Limits.Minimum},{item.Limits.Maximum},Automatic,General,Disabled,Disabled,Disabled,Disabled,Disabled,Default for Object,Default for Object");
                                     }
                                 }
                                 else

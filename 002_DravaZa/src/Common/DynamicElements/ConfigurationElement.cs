@@ -511,7 +511,7 @@ namespace DravaZa.Common.DynamicElements
                             }
                             else
                             {
-                                dataCell.Text = item.ActualValue[key.Index];
+                                dataCell.Text = item.ActualValue[0];
                                 MessageBox.Show($"Please make sure that the character length does not exceed {item.Count} characters", "Naming Error", MessageBoxButton.OK);
                             }
                         }

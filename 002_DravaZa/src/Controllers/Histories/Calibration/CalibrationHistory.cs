@@ -30,7 +30,7 @@ namespace DravaZa.Controllers.Histories.Calibration
             // The code is an index into the enumeration list, so the list order has to match the
             // code values; an out-of-range code throws.
             AutoRangeMessage = configuration.EnumerationsByID.GetValue("te30AutoRangeMessageCodes").ElementAt((int)calibrationHistory.AutoRangeResultMessageCode).Value;
-            CalibrationMessage = configuration.EnumerationsByID.GetValue("te30CalMessageCodes").ElementAt((int)calibrationHistory.AutoRangeResultMessageCode).Value;
+            CalibrationMessage = configuration.EnumerationsByID.GetValue("te30CalMessageCodes").ElementAt((int)calibrationHistory.CalResultMessageCode).Value;
             OpacityBefore = calibrationHistory.OpacityBeforeCal;
             OpacityAfter = calibrationHistory.OpacityAfterCal;
             // Any nonzero value counts as true.
