@@ -33,16 +33,10 @@ namespace DravaZa.Tests
         static readonly string Date = new DateTime(2024, 3, 4, 5, 0, 0).ToString();
         static string Temp(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
 
-        static Configuration Shipped(ModelID model, int itemMapVersion = 1)
-        {
-            FileHandler.LoadRequiredFiles();
-            return FileHandler.ConfigurationsByModelID[model].ConfigurationsByItemMapVersion[itemMapVersion].Clone();
-        }
-
         // A D4B.2 configuration holding every item's default, as New Configuration fills it.
         static Configuration D4B()
         {
-            var configuration = Shipped(ModelID.eAppCodeModelIDJCD4B, 2);
+            var configuration = ControllerTests.Load(ModelID.eAppCodeModelIDJCD4B, 2);
             foreach (var item in configuration.ItemsByID.Values)
             {
                 item.ActualValue = item.ActualValue.Select(_ => item.Default).ToList();
@@ -107,13 +101,13 @@ namespace DravaZa.Tests
             Assert.Equal(new[] { "TimeStamp", "Channel Data", "Ch0 Result" }, Export(p => FileHandler.SaveAs(tests, p), 1)[..3]);
             Assert.Equal(new[] { Date, "View Data", "In Progress" }, Export(p => FileHandler.SaveAs(tests, p))[..3]);
 
-            var calibrations = new List<CalibrationHistory> { new(Shipped(ModelID.NorrotoD1), new V3.tsCalHistoryEntry { UnitIDString = B("Stack 1"), TimeStamp = T3(),
+            var calibrations = new List<CalibrationHistory> { new(ControllerTests.Load(ModelID.NorrotoD1, 1), new V3.tsCalHistoryEntry { UnitIDString = B("Stack 1"), TimeStamp = T3(),
                 AutoRangeResultMessageCode = 1, CalResultMessageCode = 3, OpacityBeforeCal = 4.5f, FanStartsSinceLastCal = 9 }) };
             var calibration = Export(p => FileHandler.SaveAs(calibrations, p));
             Assert.Equal(new[] { "Stack 1", Date, "Auto range signal too low", "Drift limit exceeded", "4.5" }, calibration[1..6]);
             Assert.Equal("9", calibration[13]);
 
-            var cycles = new List<CycleHistory> { new(Shipped(ModelID.NorrotoB), new V3.tsCycleHistoryEntry { ZoneNumber = 2, CycleResultMessageCode = 1, CycleNumber = 17, CycleLengthSeconds = 90, TimeStamp = T3() }) };
+            var cycles = new List<CycleHistory> { new(ControllerTests.Load(ModelID.NorrotoB, 1), new V3.tsCycleHistoryEntry { ZoneNumber = 2, CycleResultMessageCode = 1, CycleNumber = 17, CycleLengthSeconds = 90, TimeStamp = T3() }) };
             Assert.Equal(new[] { Date, "2", "No flow", "17", "90" }, Export(p => FileHandler.SaveAs(cycles, p))[..5]);
         }
 
@@ -234,7 +228,7 @@ namespace DravaZa.Tests
         [Fact]
         public void GeneratedFilesHoldEachItem()
         {
-            var configuration = Shipped(ModelID.eAppCodeModelIDJCD4B, 2);
+            var configuration = ControllerTests.Load(ModelID.eAppCodeModelIDJCD4B, 2);
             string directory = Temp("");
             var errors = new List<string>();
 
