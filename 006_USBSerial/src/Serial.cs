@@ -449,10 +449,10 @@ public static class Serial
                     {
                         //once the 7 byte header has been read, the expected length of the whole response is known
                         firstRead = false;
-                        // Bytes 5 and 6 are ASCII digits (48 is '0'); their sum times two is the
-                        // body length, plus 7 header and 4 trailing bytes, e.g. '1','2' gives
-                        // 7+6+4=17.
-                        expectedNumBytes = 7 + ((completeBuffer.ElementAt(5) - 48 + (completeBuffer.ElementAt(6) - 48)) * 2) + 4;
+                        // Bytes 5 and 6 are the byte count as two hex digits; the body is two
+                        // characters a byte, plus 7 header and 4 trailing bytes, e.g. '0','2' gives
+                        // 7+4+4=15.
+                        expectedNumBytes = 7 + (Convert.ToInt32($"{(char)completeBuffer.ElementAt(5)}{(char)completeBuffer.ElementAt(6)}", 16) * 2) + 4;
                     }
                 } while (totalBytesRead < expectedNumBytes || firstRead);
             }

@@ -50,6 +50,9 @@ namespace DravaZa.Tests
             Assert.Equal(new ushort[] { 1 }, await modbus.ReadCoils(3, 1));
             Assert.Equal(1, await modbus.SetRegister(40005, 4321));
             Assert.Equal(4321, standIn.Registers[4]);
+
+            for (int i = 0; i < 8; i++) standIn.Registers[(ushort)(19 + i)] = (ushort)(100 + i);
+            Assert.Equal(new ushort[] { 100, 101, 102, 103, 104, 105, 106, 107 }, await modbus.ReadRegisters(40020, 8));
         }
 
         [Fact]
