@@ -241,6 +241,11 @@ namespace DravaZa.Tests
             Directory.Delete(directory, true);
             Assert.Empty(errors);
             Assert.All(configuration.ItemsByID.Values, item => Assert.True(h.Contains($"    {item.ID},") && c.Contains($"{{{{{item.ID},") && tags.Contains($"{item.TagName},"), item.ID));
+
+            // Each Multi-State row has as many fields as that section's header.
+            string[] tagLines = tags.Split('\n');
+            string multiStateHeader = tagLines.Single(line => line.Contains("Format List 1 / Data"));
+            Assert.All(tagLines.Where(line => line.Contains(",Multi-State,")), row => Assert.Equal(multiStateHeader.Count(c => c == ','), row.Count(c => c == ',')));
         }
     }
 }

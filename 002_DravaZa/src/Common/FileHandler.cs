@@ -622,6 +622,8 @@ namespace DravaZa.Common
                             List<string> enumDataValues = new List<string>();
                             // Emits index and text pairs, for example "0,Off,1,On".
                             enumDataValues.AddRange(configuration.EnumerationsByID.GetValue(item.EnumType).Values.Select((enumValue, index) => new List<string>() { index.ToString(), enumValue }).SelectMany(enumerationColumnData => enumerationColumnData));
+                            // Empty pairs fill the row up to the header's enumeration columns.
+                            enumDataValues.AddRange(Enumerable.Repeat(string.Empty, (maxEnumSize * 2) - enumDataValues.Count));
 
                             string enumColumns = string.Join(",", enumDataHeaders);
                             string enumValues = string.Join(",", enumDataValues);
