@@ -1,0 +1,13 @@
+<?xml version="1.0" encoding="utf-8"?>
+<Definitions>
+  <ReleaseName>NorrotoD2G2.1</ReleaseName>
+  <Groups>
+    <Group name="Settings">
+      <Group name="General">
+        <EditInfo item="spD2G2_UnitName"/>
+        <EditInfo item="apD2G2_CalIntervalHours"/>
+        <EditInfo item="apD2G2_OpacityAlarmSP"/>
+      </Group>
+    </Group>
+  </Groups>
+</Definitions>
