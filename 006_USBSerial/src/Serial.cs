@@ -449,10 +449,12 @@ public static class Serial
                     {
                         //once the 7 byte header has been read, the expected length of the whole response is known
                         firstRead = false;
-                        // Bytes 5 and 6 are the byte count as two hex digits; the body is two
-                        // characters a byte, plus 7 header and 4 trailing bytes, e.g. '0','2' gives
-                        // 7+4+4=15.
-                        expectedNumBytes = 7 + (Convert.ToInt32($"{(char)completeBuffer.ElementAt(5)}{(char)completeBuffer.ElementAt(6)}", 16) * 2) + 4;
+                        // Bytes 3 and 4 are the function code: an exception reply (code + 0x80) is 11
+                        // bytes and a 05/06 write echo 17. Otherwise bytes 5 and 6 are the byte count as
+                        // two hex digits; the body is two characters a byte, plus 7 header and 4
+                        // trailing bytes, e.g. '0','2' gives 7+4+4=15.
+                        int function = Convert.ToInt32($"{(char)completeBuffer.ElementAt(3)}{(char)completeBuffer.ElementAt(4)}", 16);
+                        expectedNumBytes = function >= 0x80 ? 11 : function == 0x05 || function == 0x06 ? 17 : 7 + (Convert.ToInt32($"{(char)completeBuffer.ElementAt(5)}{(char)completeBuffer.ElementAt(6)}", 16) * 2) + 4;
                     }
                 } while (totalBytesRead < expectedNumBytes || firstRead);
             }

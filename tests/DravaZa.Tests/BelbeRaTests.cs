@@ -50,6 +50,10 @@ namespace DravaZa.Tests
             Assert.Equal(new ushort[] { 1 }, await modbus.ReadCoils(3, 1));
             Assert.Equal(1, await modbus.SetRegister(40005, 4321));
             Assert.Equal(4321, standIn.Registers[4]);
+            standIn.Registers[1099] = 0;
+            Assert.Equal(1, await modbus.SetRegister(41100, 77));
+            Assert.Equal(77, standIn.Registers[1099]);
+            await Assert.ThrowsAsync<ModBusException>(() => modbus.ReadCoils(20, 1));
 
             for (int i = 0; i < 8; i++) standIn.Registers[(ushort)(19 + i)] = (ushort)(100 + i);
             Assert.Equal(new ushort[] { 100, 101, 102, 103, 104, 105, 106, 107 }, await modbus.ReadRegisters(40020, 8));
