@@ -186,15 +186,15 @@ public static class Serial
 
     private static async Task<T> ExecuteInternalAsync<T>(Func<Task<T>> action)
     {
-        // Only lambdas compiled as async methods carry AsyncStateMachineAttribute; others are run
-        // by blocking on Result, which holds the calling thread until the task completes.
+        // Only lambdas compiled as async methods carry AsyncStateMachineAttribute; others are
+        // awaited the same way, so the calling thread is not blocked and errors arrive unwrapped.
         if (action.Method.GetCustomAttribute<AsyncStateMachineAttribute>() != null)
         {
             return await action();
         }
         else
         {
-            return action().Result;
+            return await action();
         }
     }
 
@@ -232,10 +232,10 @@ public static class Serial
             ReturnImmediately = false,
         };
 
-        ManagementObjectSearcher theSearcher = new ManagementObjectSearcher(theScope, thequery, options);
+        using ManagementObjectSearcher theSearcher = new ManagementObjectSearcher(theScope, thequery, options);
 
         // Get the objects that match the query condition
-        ManagementObjectCollection theReturnCollection = theSearcher.Get();
+        using ManagementObjectCollection theReturnCollection = theSearcher.Get();
 
         foreach (ManagementObject result in theReturnCollection)
         {
@@ -294,10 +294,10 @@ public static class Serial
             ReturnImmediately = false,
         };
 
-        ManagementObjectSearcher theSearcher = new ManagementObjectSearcher(theScope, thequery, options);
+        using ManagementObjectSearcher theSearcher = new ManagementObjectSearcher(theScope, thequery, options);
 
         // Get the objects that match the query condition
-        ManagementObjectCollection theReturnCollection = theSearcher.Get();
+        using ManagementObjectCollection theReturnCollection = theSearcher.Get();
 
         foreach (ManagementObject result in theReturnCollection)
         {
@@ -335,7 +335,7 @@ public static class Serial
     /// <param name="packetData">Data to write to serial port, packaged in a command format</param>
     /// <param name="millisecondsTimeout">How long to wait before timing out</param>
     /// <returns>Response packet from device</returns>
-    public static async Task<byte[]> SendReceive(SerialPort port, byte[] packetData, int millisecondsTimeout = 0)
+    public static async Task<byte[]> SendReceive(SerialPort port, byte[] packetData, int millisecondsTimeout = 1000)
     {
         // The reply is read until at least 64 bytes have arrived in total, so this path assumes a
         // fixed 64-byte reply.
@@ -355,8 +355,8 @@ public static class Serial
                     throw new Exception("Port is invalid");
                 }
 
-                // A timeout of 0 ms is the default, so a reply that is not already buffered can
-                // raise TimeoutException at once.
+                // A reply that has not come within the timeout (1000 ms by default) raises
+                // TimeoutException.
                 port.WriteTimeout = millisecondsTimeout;
                 port.ReadTimeout = millisecondsTimeout;
 
@@ -405,7 +405,7 @@ public static class Serial
     /// <param name="packetData">Data to write to serial port, packaged in a command format</param>
     /// <param name="millisecondsTimeout">How long to wait before timing out</param>
     /// <returns>Response packet from device</returns>
-    public static async Task<byte[]> OBTERENSendReceive(SerialPort port, byte[] packetData, int millisecondsTimeout = 0)
+    public static async Task<byte[]> OBTERENSendReceive(SerialPort port, byte[] packetData, int millisecondsTimeout = 1000)
     {
         // Only the read chunk size is set here; the reply length comes from the header, not from
         // this buffer.
@@ -484,7 +484,7 @@ public static class Serial
     /// <param name="port">Serial port on which to perform the write command</param>
     /// <param name="packetData">Data to write to serial port, packaged in a command format</param>
     /// <param name="millisecondsTimeout">How long to wait before timing out</param>
-    public static async Task Send(SerialPort port, byte[] packetData, int millisecondsTimeout = 0)
+    public static async Task Send(SerialPort port, byte[] packetData, int millisecondsTimeout = 1000)
     {
         await Task.Run(() =>
         {
@@ -529,7 +529,7 @@ public static class Serial
     /// <param name="port"></param>
     /// <param name="packetData"></param>
     /// <param name="millisecondsTimeout"></param>
-    public static async Task<byte[]> SendReceiveUnmanaged(SerialPort port, byte[] packetData, int millisecondsTimeout = 0)
+    public static async Task<byte[]> SendReceiveUnmanaged(SerialPort port, byte[] packetData, int millisecondsTimeout = 1000)
     {
         byte[] readBuffer = new byte[64];
 
@@ -583,7 +583,7 @@ public static class Serial
     /// <param name="port"></param>
     /// <param name="packetData"></param>
     /// <param name="millisecondsTimeout"></param>
-    public static async Task SendUnmanaged(SerialPort port, byte[] packetData, int millisecondsTimeout = 0)
+    public static async Task SendUnmanaged(SerialPort port, byte[] packetData, int millisecondsTimeout = 1000)
     {
         await Task.Run(() =>
         {
@@ -628,51 +628,58 @@ public static class Serial
                 //dont process a second event concurrently; preventing secondary kernel events from running until the first is finished
                 //after writing to COM a lot, it seems like filehandling of COM ports becomes extremely slow.
                 //so slow that the kernel fires a SECOND event on receiveing a USB message
+                // An event that comes while another is processed is such a repeat.
+                bool isRepeat = _eventProcessingSemaphore.CurrentCount == 0;
                 _eventProcessingSemaphore.Wait();
-                await Task.Run(async () =>
+                try
                 {
-                    // EventType 2 and 3 are the values mapped to connect and disconnect in
-                    // SerialEventType; other values are ignored.
-                    int value = Convert.ToInt32(e.NewEvent.Properties["EventType"].Value);
-
-                    if (Enum.IsDefined(typeof(SerialEventType), value))
+                    await Task.Run(async () =>
                     {
-                        var result = Enum.Parse<SerialEventType>(value.ToString());
+                        // EventType 2 and 3 are the values mapped to connect and disconnect in
+                        // SerialEventType; other values are ignored.
+                        int value = Convert.ToInt32(e.NewEvent.Properties["EventType"].Value);
 
-                        if (result == SerialEventType.DeviceDisconnected)
+                        if (Enum.IsDefined(typeof(SerialEventType), value))
                         {
-                            // A repeat of the same event type is dropped, so duplicate kernel
-                            // events do not run the handlers twice.
-                            if (_lastProcessedEvent != SerialEventType.DeviceDisconnected)
-                            {
-                                _lastProcessedEvent = SerialEventType.DeviceDisconnected;
+                            var result = Enum.Parse<SerialEventType>(value.ToString());
 
-                                foreach (var act in _disconnectedActionsByGuid.Values)
+                            if (result == SerialEventType.DeviceDisconnected)
+                            {
+                                // A repeat of the same event type that came during processing is
+                                // dropped, so duplicate kernel events do not run the handlers twice.
+                                if (!isRepeat || _lastProcessedEvent != SerialEventType.DeviceDisconnected)
                                 {
-                                    // Handlers run one after another, not through RunIO, so they
-                                    // do not wait on the IO semaphore unless they call RunIO
-                                    // themselves.
-                                    await ExecuteActionsAsync(act);
+                                    _lastProcessedEvent = SerialEventType.DeviceDisconnected;
+
+                                    foreach (var act in _disconnectedActionsByGuid.Values.ToList())
+                                    {
+                                        // Handlers run one after another, not through RunIO, so they
+                                        // do not wait on the IO semaphore unless they call RunIO
+                                        // themselves.
+                                        await ExecuteActionsAsync(act);
+                                    }
+                                }
+                            }
+                            else if (result == SerialEventType.DeviceConnected)
+                            {
+                                if (!isRepeat || _lastProcessedEvent != SerialEventType.DeviceConnected)
+                                {
+                                    _lastProcessedEvent = SerialEventType.DeviceConnected;
+
+                                    foreach (var act in _connectedActionsByGuid.Values.ToList())
+                                    {
+                                        await ExecuteActionsAsync(act);
+                                    }
                                 }
                             }
                         }
-                        else if (result == SerialEventType.DeviceConnected)
-                        {
-                            if (_lastProcessedEvent != SerialEventType.DeviceConnected)
-                            {
-                                _lastProcessedEvent = SerialEventType.DeviceConnected;
-
-                                foreach (var act in _connectedActionsByGuid.Values)
-                                {
-                                    await ExecuteActionsAsync(act);
-                                }
-                            }
-                        }
-                    }
-                });
-                // Not in a finally, so a handler that throws leaves this semaphore held and blocks
-                // every later event.
-                _eventProcessingSemaphore.Release();
+                    });
+                }
+                finally
+                {
+                    // Released in finally, so a handler that throws does not block every later event.
+                    _eventProcessingSemaphore.Release();
+                }
 
             };
 
@@ -712,11 +719,12 @@ public static class Serial
             _disconnectedActionsByGuid.Remove(guid);
         }
 
-        // When the last action is removed, the watcher stops and is cleared, so the next
+        // When the last action is removed, the watcher stops, is disposed and cleared, so the next
         // registration starts a fresh one.
         if (_connectedActionsByGuid.Count == 0 && _disconnectedActionsByGuid.Count == 0)
         {
-            _usbEventWatcher.Stop();
+            _usbEventWatcher?.Stop();
+            _usbEventWatcher?.Dispose();
             _usbEventWatcher = null;
         }
     }
@@ -752,8 +760,8 @@ public static class Serial
 
 
     private static ManagementEventWatcher? _usbEventWatcher;
-    private static Dictionary<Guid, Func<Task>> _connectedActionsByGuid;
-    private static Dictionary<Guid, Func<Task>> _disconnectedActionsByGuid;
+    private static Dictionary<Guid, Func<Task>> _connectedActionsByGuid = new();
+    private static Dictionary<Guid, Func<Task>> _disconnectedActionsByGuid = new();
 
     private static SerialEventType _lastProcessedEvent;
 

@@ -29,22 +29,27 @@ public class SerialMutex
         // IsAcquired.
         if (_criticalSectionRunning)
         {
-            RequestsPending++;
+            lock (_lock) RequestsPending++;
             // Waiting on the semaphore and releasing it right away only marks when the critical
             // section ended; the lock is not kept.
             await _semaphore.WaitAsync();
-            RequestsPending--;
+            _semaphore.Release();
+            lock (_lock) RequestsPending--;
         }
 
-        if (IsAcquired)
+        // The check and the set are one step, so two callers cannot both acquire.
+        lock (_lock)
         {
-            return false;
-        }
-        else
-        {
-            IsAcquired = true;
+            if (IsAcquired)
+            {
+                return false;
+            }
+            else
+            {
+                IsAcquired = true;
 
-            return true;
+                return true;
+            }
         }
     }
 
@@ -54,6 +59,7 @@ public class SerialMutex
     }
 
     private readonly SemaphoreSlim _semaphore;
+    private readonly object _lock = new();
     private bool _criticalSectionRunning;
 
     public async Task RunCriticalCode(Func<Task> action)
@@ -74,10 +80,9 @@ public class SerialMutex
         }
         finally
         {
-            _semaphore.Release();
-            // Cleared after the release, so waiters woken by the release may still see the flag as
-            // set for a moment.
+            // Cleared before the release, so a critical run that starts right after keeps its flag.
             _criticalSectionRunning = false;
+            _semaphore.Release();
         }
 
     }
