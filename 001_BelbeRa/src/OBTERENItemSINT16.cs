@@ -76,10 +76,6 @@ namespace BelbeRa
                 var fracpart = mult * ValueThunks[idx].RightOfDec * Math.Pow(10, decpt - ValueThunks[idx].DecPos);
                 var result = intpart + fracpart;
 
-                // Marked forced before storing; SetRawValue then replaces the thunk with a fresh
-                // forced one anyway.
-                ValueThunks[idx].Forced = true;
-
                 try
                 {
                     // Convert.ToInt16 rounds to nearest and throws OverflowException outside
@@ -91,6 +87,8 @@ namespace BelbeRa
                 {
                     SetRawValue(idx, Convert.ToInt16(result));
                 }
+                // Marked forced after storing, so a failed conversion stays pending.
+                ValueThunks[idx].Forced = true;
 
             }
         }
@@ -257,12 +255,12 @@ namespace BelbeRa
                 {
                     try
                     {
-                        // An unknown name makes GetEnum fail, and that failure is swallowed,
-                        // leaving the value unchanged.
+                        // An unknown name makes GetEnum throw KeyNotFoundException, which is
+                        // passed on, as non-number text throws in the 32-bit types.
                         SetInt16Val(idx, (Int16)Environment.ItemDef.GetEnum(EnumGroupName[enumId], val).Value);
                     }
                     catch
-                    { }
+                    { throw; }
                 }
             }
         }

@@ -67,10 +67,10 @@ namespace BelbeRa
                 var fracpart = mult * ValueThunks[idx].RightOfDec * Math.Pow(10, decpt - ValueThunks[idx].DecPos);
                 var result = intpart + fracpart;
 
-                ValueThunks[idx].Forced = true;
                 // Rounds to nearest and throws OverflowException outside Int32 range; the error
                 // surfaces when the value is read.
                 SetRawValue(idx, Convert.ToInt32(result));
+                ValueThunks[idx].Forced = true;
             }
         }
         void ForceAllThunks()

@@ -66,10 +66,10 @@ namespace BelbeRa
                 var fracpart = mult * ValueThunks[idx].RightOfDec * Math.Pow(10, decpt - ValueThunks[idx].DecPos);
                 var result = intpart + fracpart;
 
-                ValueThunks[idx].Forced = true;
                 // Convert.ToUInt32 rounds and throws OverflowException for negative results, so
                 // "-1" fails here when read, not when set.
                 SetRawValue(idx, Convert.ToUInt32(result));
+                ValueThunks[idx].Forced = true;
             }
         }
         void ForceAllThunks()

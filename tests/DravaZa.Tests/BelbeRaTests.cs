@@ -39,6 +39,15 @@ namespace DravaZa.Tests
         }
 
         [Fact]
+        public void UINT32NegativeTextFailsOnEveryRead()
+        {
+            var item = new OBTERENItemUINT32(5, 1, 0, uint.MaxValue, (sbyte)1);
+            item.SetStringValue(0, "-1");
+            Assert.Throws<OBTERENItemException>(item.ForceParse);
+            Assert.Throws<OverflowException>(() => item.GetStringValue(0));
+        }
+
+        [Fact]
         public async Task ModbusAsciiReadsAndWritesTheStandIn()
         {
             using var standIn = new OBTERENStandIn();
