@@ -208,11 +208,11 @@ namespace DravaZa.Common.DynamicElements
                         DataGridRow? dataGridRow = dataGrid.ItemContainerGenerator.ContainerFromIndex(groupItemPairs.IndexOf(itemByGroup)) as DataGridRow;
                         if (dataGridRow != null)
                         {
-                            // A row is greyed only when exactly one disable entry matches its
-                            // group index and item ID; two matching entries leave it enabled.
+                            // A row is greyed when any disable entry matches its group index
+                            // and item ID.
                             // Entries are gathered from every realized row first, so a later row
                             // can disable an earlier one.
-                            if (itemsToDisable.Count(kv => kv.Value == itemByGroup.Value.ID && kv.Key == itemByGroup.Key.Index) == 1)
+                            if (itemsToDisable.Count(kv => kv.Value == itemByGroup.Value.ID && kv.Key == itemByGroup.Key.Index) > 0)
                             {
                                 dataGridRow.Foreground = Brushes.LightGray;
                                 dataGridRow.Background = Brushes.DarkGray;
@@ -291,7 +291,7 @@ namespace DravaZa.Common.DynamicElements
                         DataGridRow? dataGridRow = dataGrid.ItemContainerGenerator.ContainerFromIndex(groupItemPairs.IndexOf(itemByGroup)) as DataGridRow;
                         if (dataGridRow != null)
                         {
-                            if (itemsToDisable.Count(kv => kv.Value == itemByGroup.Value.ID && kv.Key == itemByGroup.Key.Index) == 1)
+                            if (itemsToDisable.Count(kv => kv.Value == itemByGroup.Value.ID && kv.Key == itemByGroup.Key.Index) > 0)
                             {
                                 dataGridRow.Foreground = Brushes.LightGray;
                                 dataGridRow.Background = Brushes.DarkGray;
@@ -411,7 +411,7 @@ namespace DravaZa.Common.DynamicElements
                             DataGridRow? newRow = dataGrid.ItemContainerGenerator.ContainerFromIndex(groupItemPairs.IndexOf(itemByGroup)) as DataGridRow;
                             if (newRow != null)
                             {
-                                if (itemsToDisable.Count(kv => kv.Value == itemByGroup.Value.ID && kv.Key == itemByGroup.Key.Index) == 1)
+                                if (itemsToDisable.Count(kv => kv.Value == itemByGroup.Value.ID && kv.Key == itemByGroup.Key.Index) > 0)
                                 {
                                     newRow.Foreground = Brushes.LightGray;
                                     newRow.Background = Brushes.DarkGray;
@@ -518,15 +518,15 @@ namespace DravaZa.Common.DynamicElements
                         else
                         {
                             // Limits are checked on the raw text before parsing; text that passes
-                            // the limits but is not plain digits with at most one dot is neither
-                            // stored nor reported, so the old value stays.
+                            // the limits but is not plain digits with at most one decimal separator
+                            // is neither stored nor reported, so the old value stays.
                             if (item.Limits.IsWithinLimits(dataCell.Text))
                             {
                                 if (double.TryParse(dataCell.Text, out double val))
                                 {
-                                    if (dataCell.Text.Contains("."))
+                                    if (dataCell.Text.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
                                     {
-                                        var newValue = dataCell.Text.Split('.');
+                                        var newValue = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                                         // Only unsigned digit text is accepted here; a leading
                                         // minus sign or a second dot fails this test and nothing
                                         // is stored.
@@ -867,11 +867,10 @@ namespace DravaZa.Common.DynamicElements
         public class DataEditTemplateSelector : DataTemplateSelector
         {
             /// <summary>
-            /// These templates are static and rebuilt by every constructor call, so the last
-            /// configuration passed is the one all instances use.
+            /// Each instance builds its own templates, bound to the configuration it was given.
             /// </summary>
-            private static DataTemplate? _comboBoxTemplate;
-            private static DataTemplate? _textBoxTemplate;
+            private DataTemplate? _comboBoxTemplate;
+            private DataTemplate? _textBoxTemplate;
 
             public DataEditTemplateSelector(Configuration configuration)
             {
@@ -923,8 +922,8 @@ namespace DravaZa.Common.DynamicElements
 
         public class DataCellTemplateSelector : DataTemplateSelector
         {
-            private static DataTemplate? _textBlockTemplate;
-            private static DataTemplate? _dataGridTemplate;
+            private DataTemplate? _textBlockTemplate;
+            private DataTemplate? _dataGridTemplate;
 
             public DataCellTemplateSelector(Configuration configuration)
             {
@@ -1027,6 +1026,14 @@ namespace DravaZa.Common.DynamicElements
                                 }
                                 dataGrid.Columns.Add(templateColumn);
 
+                                // The handlers below stay on the grid when it unloads, so they are
+                                // added on its first load only.
+                                if (dataGrid.Tag is not null)
+                                {
+                                    return;
+                                }
+                                dataGrid.Tag = true;
+
                                 dataGrid.BeginningEdit += (s, e) =>
                                 {
                                     // Nested rows greyed above are refused editing the same way as
@@ -1070,9 +1077,9 @@ namespace DravaZa.Common.DynamicElements
                                                         {
                                                             if (double.TryParse(dataCell.Text, out double val))
                                                             {
-                                                                if (dataCell.Text.Contains("."))
+                                                                if (dataCell.Text.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
                                                                 {
-                                                                    var newValue = dataCell.Text.Split('.');
+                                                                    var newValue = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                                                                     if (newValue[0].All(character => char.IsDigit(character)) && newValue[1].All(character => char.IsDigit(character)))
                                                                     {
                                                                         if (item.DecimalPoint.Value >= newValue[1].Length)
@@ -1207,11 +1214,10 @@ namespace DravaZa.Common.DynamicElements
             private class NestedDataEditTemplateSelector : DataTemplateSelector
             {
                 /// <summary>
-                /// Static like the outer selector; each new instance replaces the templates for
-                /// all.
+                /// Per instance like the outer selector, bound to the configuration it was given.
                 /// </summary>
-                private static DataTemplate? _comboBoxTemplate;
-                private static DataTemplate? _textBoxTemplate;
+                private DataTemplate? _comboBoxTemplate;
+                private DataTemplate? _textBoxTemplate;
 
                 public NestedDataEditTemplateSelector(Configuration configuration)
                 {
