@@ -63,8 +63,7 @@ namespace DravaZa
 
             ShowDialog();
 
-            // The loop exits only when UpdateLoop sets _okToClose after seeing _closeSignaled; if
-            // UpdateLoop never reaches its loop this wait does not end.
+            // The loop exits only when UpdateLoop sets _okToClose after seeing _closeSignaled.
             do
             {
                 await Task.Delay(500);
@@ -83,7 +82,14 @@ namespace DravaZa
             do
             {
                 await Task.Delay(500);
-            } while (!IsVisible);
+            } while (!IsVisible && !_closeSignaled);
+
+            // A window closed before it was seen visible lets InitalizeAsync return.
+            if (_closeSignaled)
+            {
+                _okToClose = true;
+                return;
+            }
 
             DataGrid dataGridLiveEdit = UIHelper.FindVisualChild<DataGrid>(grdLiveEditWindow);
             dataGridLiveEdit.CellEditEnding += DataGrid_CellEditEnding;
@@ -180,6 +186,11 @@ namespace DravaZa
 
                     // Removed whether or not it changed, so each pass advances through the list.
                     _itemsToRead.RemoveAt(0);
+                }
+                else
+                {
+                    // Nothing to poll: the pass waits so the window keeps running.
+                    await Task.Delay(500);
                 }
             }
 
