@@ -588,7 +588,7 @@ namespace DravaZa
 						var tabName = "Tab";
 						var fileName = fileDialog.SafeFileName.Replace(FileExtensions.JC_CONFIG, string.Empty);
 
-						Border UITab = BuildTab($"{tabName} VS. {tabName}");
+						Border UITab = BuildTab($"{tabName} VS. {fileName}");
 						Grid grdConfiguration = BuildTabContentDiff(differences, $"{tabName} (Original)", $"{fileName} (File)");
 						Tab tab = Tab.BuildTab(props =>
 						{
@@ -1273,12 +1273,19 @@ namespace DravaZa
 					// Only the first OBTEREN port found is used. With several units attached, the rest
 					// are ignored.
 					var conn = new BelbeRa.OBTERENConnection(new BelbeRa.ModbusAscii(D4AUSBPorts.First()));
-					await conn.InitalizeAsync();
+					BelbeRa.OBTERENItemEnvironment environment;
+					try
+					{
+						await conn.InitalizeAsync();
 
-					var environment = await BelbeRa.OBTERENOperations.ReadPersistentEnvironmentFromOBTEREN(conn, progressReporter);
-					// The OBTEREN link is closed as soon as the environment is read, before
-					// conversion, so a conversion error cannot leave the port open.
-					conn.Close();
+						environment = await BelbeRa.OBTERENOperations.ReadPersistentEnvironmentFromOBTEREN(conn, progressReporter);
+					}
+					finally
+					{
+						// The OBTEREN link is closed as soon as the environment is read or fails,
+						// before conversion, so no error can leave the port open.
+						conn.Close();
+					}
 
 					var configuration = FileHandler.LoadAndConvertOBTERENFile(environment);
 					var itemByGroupList = configuration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
