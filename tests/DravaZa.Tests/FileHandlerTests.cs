@@ -183,6 +183,11 @@ namespace DravaZa.Tests
             Assert.Equal(2, differences.Count);
             Assert.Equal((configuration.ItemsByID["apD4B_TANK2Diameter"].Description, "96", "48"), (differences[0].ID, differences[0].Old.Single(), differences[0].New.Single()));
             Assert.Equal(("None", "Leak HD-A2 sensor"), (differences[1].Old.Single(), differences[1].New.Single()));
+
+            // A file of another model lacks each channel's slot of the per-channel items.
+            var other = Open("##JCFileVersion:NorrotoD1.1", "spD1_UnitName, STACK", "apD1_CalIntervalHours, 24", "apD1_OpacityAlarmSP, 20");
+            differences = configuration.GroupsTree.Compare(other.GroupsTree, configuration, other);
+            Assert.Equal(6, differences.Count(difference => difference.ID == configuration.ItemsByID["apD4B_TANKAinFunc"].Description && difference.New.Single() == ""));
         }
 
         [Fact]

@@ -95,8 +95,8 @@ namespace DravaZa.Controllers.Configurations.Groups
                 int count = combinedItems.Where(kv => kv.Value.ID == combinedItem.Value.ID).Count();
                 if (count > 1)
                 {
-                    oldValue = new List<string>() { oldValue.ElementAt(combinedItem.Key.Index) };
-                    newValue = new List<string>() { newValue.ElementAt(combinedItem.Key.Index) };
+                    oldValue = new List<string>() { oldValue.ElementAtOrDefault(combinedItem.Key.Index) };
+                    newValue = new List<string>() { newValue.ElementAtOrDefault(combinedItem.Key.Index) };
                 }
                 List<string> add = new List<string>();
                 List<string> remove = new List<string>();
