@@ -54,8 +54,7 @@ namespace DravaZa.Controllers
             double readItems = 0;
             // itemByGroupList will have items appear multiple times as the item appears multiple times in the configuration tree, this will condense all those items
             var itemByGroupList = configuration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string> { root.Name })).ToList();
-            // Keeps only the first group an item appears under, so that group's Index decides
-            // which element is copied back below for a multi-group item.
+            // Keeps only the first group an item appears under, so each item is read once.
             var condensedItems = itemByGroupList.GroupBy(itemByGroup => itemByGroup.Value.ID).Select(itemByGroupGrouped => itemByGroupGrouped.First()).ToList();
             if (progressReporter != null)
             {
@@ -95,10 +94,12 @@ namespace DravaZa.Controllers
                     }
                     else
                     {
-                        // An item shared by several groups copies only the slot of the group kept
-                        // by the condensing step; its other slots keep whatever ActualValue
-                        // already held.
-                        item.ActualValue[group.Index] = actualValue[group.Index];
+                        // An item shared by several groups copies the slot of each group it
+                        // sits under.
+                        foreach (var itemGroup in configuration.GroupsTree.GetGroups(item))
+                        {
+                            item.ActualValue[itemGroup.Index] = actualValue[itemGroup.Index];
+                        }
                     }
                 }
                 readItems++;
