@@ -39,9 +39,8 @@ namespace DravaZa.Common
 					{
 						case "IsSuggestFirmwareUpdateEnabled":
 							// Only text equal to "true" after trimming and ignoring case turns the
-							// setting on; any other text turns it off. An element with no text
-							// node makes SelectSingleNode return null here.
-							IsSuggestFirmwareUpdateEnabled = (n.SelectSingleNode("./text()").Value.Trim().ToLower() == "true");
+							// setting on; any other text, or none, turns it off.
+							IsSuggestFirmwareUpdateEnabled = (n.SelectSingleNode("./text()")?.Value.Trim().ToLower() == "true");
 							break;
 					}
 				}
