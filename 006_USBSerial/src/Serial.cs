@@ -1,9 +1,7 @@
 using System.IO.Ports;
 using System.Management;
-using System.Reflection;
 using LinqExtensions;
 using Extensions;
-using System.Runtime.CompilerServices;
 
 namespace USBSerial;
 
@@ -186,16 +184,9 @@ public static class Serial
 
     private static async Task<T> ExecuteInternalAsync<T>(Func<Task<T>> action)
     {
-        // Only lambdas compiled as async methods carry AsyncStateMachineAttribute; others are
-        // awaited the same way, so the calling thread is not blocked and errors arrive unwrapped.
-        if (action.Method.GetCustomAttribute<AsyncStateMachineAttribute>() != null)
-        {
-            return await action();
-        }
-        else
-        {
-            return await action();
-        }
+        // Every action is awaited, async lambda or not, so the calling thread is not blocked and
+        // errors arrive unwrapped.
+        return await action();
     }
 
     private static bool IsPortValid(SerialPort? port)
