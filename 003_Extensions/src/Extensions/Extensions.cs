@@ -61,10 +61,6 @@ namespace Extensions
                     {
                         // Port does not exist.
                     }
-                    catch (Exception)
-                    {
-                        throw;
-                    }
                 } while (!opened);
             }
         }
@@ -80,7 +76,7 @@ namespace Extensions
                     byteToSegment,
                     index
                 }).GroupBy(segmentGroup => segmentGroup.index / size)
-                    .Select(segmentGroup => segmentGroup.Select(segmentedByteGroup => segmentedByteGroup.byteToSegment))
+                    .Select(segmentGroup => segmentGroup.Select(segmentedByte => segmentedByte.byteToSegment))
                     .ToList();
         }
     }

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Extensions;
 
 namespace LinqExtensions
 {
@@ -23,13 +21,13 @@ namespace LinqExtensions
         /// </summary>
         public static IEnumerable<T> TakeAfter<T>(this IEnumerable<T> obj, Int32 count)
         {
-            var iterator = 0;
+            var skipped = 0;
             var enumerator = obj.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                if (iterator < count)
+                if (skipped < count)
                 {
-                    iterator++;
+                    skipped++;
                 }
                 else
                 {
