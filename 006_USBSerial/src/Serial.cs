@@ -13,7 +13,7 @@ public static class Serial
     private const string _descriptionToMatch = "Preferred Instruments COM Port";
     private const string _descriptionAltToMatch = "PI USB to Serial";
     private const string _OBTERENDescriptionToMatch = "USB Serial Port";
-    private const int _BAUDRate = 9600;
+    private const int _baudRate = 9600;
 
     /// <summary>
     /// Shared gate for callers that coordinate at instrument level; it is separate from the IO
@@ -88,10 +88,6 @@ public static class Serial
         {
             return await ExecuteActionsAsync(action);
         }
-        catch
-        {
-            throw;
-        }
         finally
         {
             // Released in finally so a throwing action cannot leave the semaphore held and lock
@@ -154,10 +150,6 @@ public static class Serial
             await ExecuteActionsAsync(action);
 
         }
-        catch
-        {
-            throw;
-        }
         finally
         {
             // Released in finally so a throwing action cannot leave the semaphore held and lock
@@ -191,14 +183,7 @@ public static class Serial
 
     private static bool IsPortValid(SerialPort? port)
     {
-        bool result = false;
-
-        if (port != null)
-        {
-            result = true;
-        }
-
-        return result;
+        return port != null;
     }
 
     /// <summary>
@@ -245,14 +230,14 @@ public static class Serial
 
                     // Only the name and baud rate are set; the port stays closed until a send
                     // method opens it.
-                    SerialPort serial = new SerialPort(port, _BAUDRate);
+                    SerialPort serial = new SerialPort(port, _baudRate);
                     ports.Add(serial);
                 }
                 else if (foundDescription == _descriptionAltToMatch)
                 {
                     string port = result["DeviceID"].ToString() ?? string.Empty;
 
-                    SerialPort serial = new SerialPort(port, _BAUDRate);
+                    SerialPort serial = new SerialPort(port, _baudRate);
                     ports.Add(serial);
                 }
             }
@@ -300,13 +285,11 @@ public static class Serial
                 // port.
                 if (foundDescription == _OBTERENDescriptionToMatch)
                 {
-                    string caption = result["Caption"].ToString();
-
                     // Takes the text inside the last parentheses of the caption, e.g. "USB Serial
                     // Port (COM5)" gives "COM5".
                     string strippedCOM = (result["Caption"].ToString() ?? string.Empty).Split("(").Last().Split(")").First();
 
-                    SerialPort serial = new SerialPort(strippedCOM, _BAUDRate);
+                    SerialPort serial = new SerialPort(strippedCOM, _baudRate);
                     ports.Add(serial);
                 }
             }
@@ -370,10 +353,6 @@ public static class Serial
                 // Timeouts are rethrown as a plain Exception, so callers cannot catch
                 // TimeoutException from this method.
                 throw new Exception("The operation timed out.");
-            }
-            catch (Exception)
-            {
-                throw;
             }
             finally
             {
@@ -452,10 +431,6 @@ public static class Serial
             catch (TimeoutException)
             {
                 throw new Exception("The operation timed out.");
-            }
-            catch (Exception)
-            {
-                throw;
             }
             finally
             {
@@ -557,10 +532,6 @@ public static class Serial
             catch (TimeoutException)
             {
                 throw new Exception("The operation timed out.");
-            }
-            catch (Exception)
-            {
-                throw;
             }
         });
 
