@@ -40,20 +40,20 @@ public static class Common {
 		}
 	}
 
-	public static byte[] Grab(this IEnumerable<byte> data, int count, out IEnumerable<byte> result) {
+	public static byte[] Grab(this IEnumerable<byte> data, int count, out IEnumerable<byte> remainder) {
 		// Copies fewer than count bytes when data is short, with no error; check the returned
 		// length.
-		var myData = data.Take(count).ToArray();
-		// TakeAfter comes from LinqExtensions; result is not copied here, so it may read the
+		var taken = data.Take(count).ToArray();
+		// TakeAfter comes from LinqExtensions; remainder is not copied here, so it may read the
 		// source again.
-		result = data.TakeAfter(count);
-		return myData;
+		remainder = data.TakeAfter(count);
+		return taken;
 	}
-	public static byte Grab(this IEnumerable<byte> data, out IEnumerable<byte> result) {
+	public static byte Grab(this IEnumerable<byte> data, out IEnumerable<byte> remainder) {
 		// Throws when data is empty, since element 0 of an empty array is read; the rest is still
 		// taken after one byte.
-		var myData = data.Take(1).ToArray()[0];
-		result = data.TakeAfter(1);
-		return myData;
+		var taken = data.Take(1).ToArray()[0];
+		remainder = data.TakeAfter(1);
+		return taken;
 	}
 }

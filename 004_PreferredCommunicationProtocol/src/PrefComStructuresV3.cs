@@ -1265,17 +1265,17 @@ namespace PreferredCommunicationProtocol
 
             public byte[] ToByteArray()
             {
-                List<byte> temp = new List<byte>();
-                temp.Add((byte)this.Error);
-                temp.Add(this.Month);
-                temp.Add(this.Day);
-                temp.Add(this.Year);
-                temp.Add(this.Hour);
-                temp.Add(this.Minute);
-                temp.Add(this.Second);
-                temp.Add(this.DayOfWeek);
-                this.Data.Each(d => Common.Add(temp, d));
-                return temp.ToArray();
+                List<byte> PacketData = new List<byte>();
+                PacketData.Add((byte)this.Error);
+                PacketData.Add(this.Month);
+                PacketData.Add(this.Day);
+                PacketData.Add(this.Year);
+                PacketData.Add(this.Hour);
+                PacketData.Add(this.Minute);
+                PacketData.Add(this.Second);
+                PacketData.Add(this.DayOfWeek);
+                this.Data.Each(d => Common.Add(PacketData, d));
+                return PacketData.ToArray();
             }
 
             public void FromByteArray(byte[] data)
@@ -2380,7 +2380,7 @@ namespace PreferredCommunicationProtocol
             public byte[] ValueUnitsStringAtTrigger = new byte[ALARM_UNITS_MESSAGE_SIZE];
 
             /// <summary>
-            /// The ten rows start null and get their length only from the abcdef passed to the
+            /// The ten rows start null and get their length only from the rowLength passed to the
             /// decoders. A new instance must have its rows filled before ToByteArray.
             /// </summary>
             public uint[][] Data = new uint[10][];
@@ -2419,18 +2419,18 @@ namespace PreferredCommunicationProtocol
                 return PacketData.ToArray();
             }
 
-            public void FromByteArray(byte[] data, int abcdef)
+            public void FromByteArray(byte[] data, int rowLength)
             {
-                FromByteArray(data.AsEnumerable(), abcdef);
+                FromByteArray(data.AsEnumerable(), rowLength);
             }
 
             /// <summary>
             /// The fixed part before Data is 145 bytes: 5 flags, two 7-byte times, two 4-byte
             /// timers, 5 flags, 64 + 32 bytes of text, a 4-byte float, 1 DP byte and 12 bytes of
-            /// units. abcdef sets how many uints each of the 10 Data rows holds, so the caller must
+            /// units. rowLength sets how many uints each of the 10 Data rows holds, so the caller must
             /// pass the same value that was used when the bytes were produced.
             /// </summary>
-            public void FromByteArray(IEnumerable<byte> data, int abcdef)
+            public void FromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 FirstRun = Common.Grab(data, out data);
                 ID = Common.Grab(data, out data);
@@ -2451,19 +2451,19 @@ namespace PreferredCommunicationProtocol
                 ValueAtTrigger = BitConverter.ToSingle(Common.Grab(data, 4, out data), 0);
                 ValueDPAtTrigger = Common.Grab(data, out data);
                 ValueUnitsStringAtTrigger = Common.Grab(data, ALARM_UNITS_MESSAGE_SIZE, out data);
-                // Data is read as 10 rows of abcdef uints, 40 × abcdef bytes in all. The Select
+                // Data is read as 10 rows of rowLength uints, 40 × rowLength bytes in all. The Select
                 // lambdas advance the captured data cursor as a side effect. The inner and outer
                 // ToArray calls run them immediately and in order, so the cursor has moved past
                 // them before any later read.
-                Data = new uint[10][].Select(x => { x = new uint[abcdef].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray();
+                Data = new uint[10][].Select(x => { x = new uint[rowLength].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray();
             }
 
-            public static tsAlarmData CreateFromByteArray(byte[] data, int abcdef)
+            public static tsAlarmData CreateFromByteArray(byte[] data, int rowLength)
             {
-                return CreateFromByteArray(data.AsEnumerable(), abcdef);
+                return CreateFromByteArray(data.AsEnumerable(), rowLength);
             }
 
-            public static tsAlarmData CreateFromByteArray(IEnumerable<byte> data, int abcdef)
+            public static tsAlarmData CreateFromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 tsAlarmData output = new tsAlarmData
                 {
@@ -2486,7 +2486,7 @@ namespace PreferredCommunicationProtocol
                     ValueAtTrigger = BitConverter.ToSingle(Common.Grab(data, 4, out data), 0),
                     ValueDPAtTrigger = Common.Grab(data, out data),
                     ValueUnitsStringAtTrigger = Common.Grab(data, ALARM_UNITS_MESSAGE_SIZE, out data),
-                    Data = new uint[10][].Select(x => { x = new uint[abcdef].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray(),
+                    Data = new uint[10][].Select(x => { x = new uint[rowLength].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray(),
                 };
                 return output;
             }
@@ -2608,30 +2608,30 @@ namespace PreferredCommunicationProtocol
                 return PacketData.ToArray();
             }
 
-            public void FromByteArray(byte[] data, int abcdef)
+            public void FromByteArray(byte[] data, int rowLength)
             {
-                FromByteArray(data.AsEnumerable(), abcdef);
+                FromByteArray(data.AsEnumerable(), rowLength);
             }
 
-            public void FromByteArray(IEnumerable<byte> data, int abcdef)
+            public void FromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 Count = Common.Grab(data, out data);
                 AckRequired = Common.Grab(data, out data);
                 ResetRequired = Common.Grab(data, out data);
                 LastCount = Common.Grab(data, out data);
                 LastCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0);
-                // Rows are read in order: 20 rows of abcdef entries, each 137 bytes. The total is
-                // 6 + 20 × abcdef × 137 bytes; for abcdef = 1 that is 2746. ToArray forces each
+                // Rows are read in order: 20 rows of rowLength entries, each 137 bytes. The total is
+                // 6 + 20 × rowLength × 137 bytes; for rowLength = 1 that is 2746. ToArray forces each
                 // row to be read before the next, which keeps the shared cursor in step.
-                ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x =>{x = new tsAlarmHistoryEntry[abcdef].Select(y =>{y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data));return y;}).ToArray();return x;}).ToArray();
+                ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x =>{x = new tsAlarmHistoryEntry[rowLength].Select(y =>{y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data));return y;}).ToArray();return x;}).ToArray();
             }
 
-            public static tsActiveAlarms CreateFromByteArray(byte[] data, int abcdef)
+            public static tsActiveAlarms CreateFromByteArray(byte[] data, int rowLength)
             {
-                return CreateFromByteArray(data.AsEnumerable(), abcdef);
+                return CreateFromByteArray(data.AsEnumerable(), rowLength);
             }
 
-            public static tsActiveAlarms CreateFromByteArray(IEnumerable<byte> data, int abcdef)
+            public static tsActiveAlarms CreateFromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 tsActiveAlarms output = new tsActiveAlarms
                 {
@@ -2640,7 +2640,7 @@ namespace PreferredCommunicationProtocol
                     ResetRequired = Common.Grab(data, out data),
                     LastCount = Common.Grab(data, out data),
                     LastCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0),
-                    ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => { x = new tsAlarmHistoryEntry[abcdef].Select(y => { y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data)); return y; }).ToArray(); return x; }).ToArray(),
+                    ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => { x = new tsAlarmHistoryEntry[rowLength].Select(y => { y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data)); return y; }).ToArray(); return x; }).ToArray(),
                 };
                 return output;
             }
@@ -3448,7 +3448,7 @@ namespace PreferredCommunicationProtocol
                 List<byte> PacketData = new List<byte>();
                 Common.Add(PacketData, TimeStamp.ToByteArray());
                 // The channels are flattened in index order, with no separators.
-                Common.Add(PacketData, ChannelData.SelectMany(data => data.ToByteArray()).ToArray());
+                Common.Add(PacketData, ChannelData.SelectMany(channel => channel.ToByteArray()).ToArray());
                 Common.Add(PacketData, CRC);
                 return PacketData.ToArray();
             }
