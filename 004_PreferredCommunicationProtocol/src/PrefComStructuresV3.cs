@@ -19,6 +19,9 @@ namespace PreferredCommunicationProtocol
         public const byte PREFCOM_PROTOCOL_VERSION = 3;
         public const byte MODEL_ID_STRING_LEN = 16;
 
+        // Packet payload between the type/version bytes and the CRC
+        public const int PREFCOM_PACKET_DATA_SIZE = 60;
+
         // Write Data Max Size, the amount of bytes we can toss at the device in one shot
         public const int FLASH_WRITE_DATA_MAX_SIZE = 48;    // Might be Changed Later - This is for Bootloader use only
 
@@ -189,7 +192,7 @@ namespace PreferredCommunicationProtocol
             /// The default payload is 60 bytes, so a default packet encodes to 1 type byte + 1
             /// version byte + 60 bytes + 2 CRC bytes = 64. That is MAX_HANDLE_MESSAGE_SIZE.
             /// </summary>
-            public byte[] Data { get; set; } = new byte[READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE + 4];
+            public byte[] Data { get; set; } = new byte[PREFCOM_PACKET_DATA_SIZE];
             public ushort CRC { get; set; }
 
             public tsPrefComPacket()
@@ -228,11 +231,9 @@ namespace PreferredCommunicationProtocol
             {
                 PacketType = (tePrefComPacketTypes)Common.Grab(data, out data);
                 ProtocolVersion = Common.Grab(data, out data);
-                // The payload is read as a fixed BLOWDOWN_HISTORY_NUM_ENTRIES (60) bytes. This
-                // equals the default Data length of READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE + 4 = 56 +
-                // 4. The two constants must stay equal or encode and decode will disagree on where
-                // the CRC starts.
-                Data = Common.Grab(data, BLOWDOWN_HISTORY_NUM_ENTRIES, out data);
+                // The payload is read as a fixed PREFCOM_PACKET_DATA_SIZE (60) bytes, the default
+                // Data length, so encode and decode agree on where the CRC starts.
+                Data = Common.Grab(data, PREFCOM_PACKET_DATA_SIZE, out data);
                 CRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data),0);
             }
 
@@ -251,7 +252,7 @@ namespace PreferredCommunicationProtocol
                 {
                     PacketType = (tePrefComPacketTypes)Common.Grab(data, out data),
                     ProtocolVersion = Common.Grab(data, out data),
-                    Data = Common.Grab(data, BLOWDOWN_HISTORY_NUM_ENTRIES, out data),
+                    Data = Common.Grab(data, PREFCOM_PACKET_DATA_SIZE, out data),
                     CRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0)
                 };
                 return output;
@@ -277,7 +278,7 @@ namespace PreferredCommunicationProtocol
             public teBootloaderModelIDs BootloaderModelID { get; set; }
             public byte BootloaderModelMajorVer { get; set; }
             public byte BootloaderModelMinorVer { get; set; }
-            public byte[] ModelIDString { get; set; } = new byte[STRING_ITEM_DEFAULT_SIZE];
+            public byte[] ModelIDString { get; set; } = new byte[MODEL_ID_STRING_LEN];
 
             public tsPrefComIDPacket()
             {
@@ -339,7 +340,7 @@ namespace PreferredCommunicationProtocol
                 BootloaderModelID = (teBootloaderModelIDs)Common.Grab(data, out data);
                 BootloaderModelMajorVer = Common.Grab(data, out data);
                 BootloaderModelMinorVer = Common.Grab(data, out data);
-                ModelIDString = Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data);
+                ModelIDString = Common.Grab(data, MODEL_ID_STRING_LEN, out data);
             }
 
             public static tsPrefComIDPacket CreateFromByteArray(byte[] data)
@@ -368,7 +369,7 @@ namespace PreferredCommunicationProtocol
                     BootloaderModelID = (teBootloaderModelIDs)Common.Grab(data, out data),
                     BootloaderModelMajorVer = Common.Grab(data, out data),
                     BootloaderModelMinorVer = Common.Grab(data, out data),
-                    ModelIDString = Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data),
+                    ModelIDString = Common.Grab(data, MODEL_ID_STRING_LEN, out data),
                 };
                 return output;
             }
@@ -449,10 +450,10 @@ namespace PreferredCommunicationProtocol
 
             public void FromByteArray(IEnumerable<byte> data)
             {
-                // The definition header is read as STRING_ITEM_DEFAULT_SIZE bytes, 16. That
+                // The definition header is read as 16 bytes. That
                 // matches its layout: 4 single bytes + 4-byte address + 4-byte size + 2-byte CRC +
                 // 2-byte header CRC. The 2-byte CalcCRC follows.
-                BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data));
+                BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, 16, out data));
                 CalcCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data),0);
             }
 
@@ -465,7 +466,7 @@ namespace PreferredCommunicationProtocol
             {
                 tsPrefComVerifyBootloaderResponsePacket output = new tsPrefComVerifyBootloaderResponsePacket
                 {
-                    BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data)),
+                    BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, 16, out data)),
                     CalcCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0)
                 };
                 return output;
