@@ -1298,7 +1298,7 @@ namespace PreferredCommunicationProtocol
                 // The four uints take 16 bytes after the 8 single-byte fields, 24 bytes in all.
                 // The Select lambda moves the shared cursor, and ToArray makes the four reads
                 // happen here in index order.
-                Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray();
+                Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray();
             }
 
             public static tsFatalError CreateFromByteArray(byte[] data)
@@ -1318,7 +1318,7 @@ namespace PreferredCommunicationProtocol
                     Minute = Common.Grab(data, out data),
                     Second = Common.Grab(data, out data),
                     DayOfWeek = Common.Grab(data, out data),
-                    Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray(),
+                    Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray(),
                 };
                 return output;
             }
@@ -2456,7 +2456,7 @@ namespace PreferredCommunicationProtocol
                 // lambdas advance the captured data cursor as a side effect. The inner and outer
                 // ToArray calls run them immediately and in order, so the cursor has moved past
                 // them before any later read.
-                Data = new uint[10][].Select(x => { x = new uint[rowLength].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray();
+                Data = new uint[10][].Select(x => new uint[rowLength].Select(y => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray()).ToArray();
             }
 
             public static tsAlarmData CreateFromByteArray(byte[] data, int rowLength)
@@ -2487,7 +2487,7 @@ namespace PreferredCommunicationProtocol
                     ValueAtTrigger = BitConverter.ToSingle(Common.Grab(data, 4, out data), 0),
                     ValueDPAtTrigger = Common.Grab(data, out data),
                     ValueUnitsStringAtTrigger = Common.Grab(data, ALARM_UNITS_MESSAGE_SIZE, out data),
-                    Data = new uint[10][].Select(x => { x = new uint[rowLength].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray(),
+                    Data = new uint[10][].Select(x => new uint[rowLength].Select(y => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray()).ToArray(),
                 };
                 return output;
             }
@@ -2548,7 +2548,7 @@ namespace PreferredCommunicationProtocol
                 ValueExists = Common.Grab(data, out data);
                 // Ten uints, 40 bytes, are read in index order through the side-effecting lambda.
                 // The whole record is 2 + 64 + 12 + 12 + 4 + 4 + 1 + 40 = 139 bytes.
-                Parameters = new uint[10].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray();
+                Parameters = new uint[10].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray();
             }
 
             public static tsAlarmSetup CreateFromByteArray(byte[] data)
@@ -2568,7 +2568,7 @@ namespace PreferredCommunicationProtocol
                     OutVar = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0),
                     UnitIDParam = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0),
                     ValueExists = Common.Grab(data, out data),
-                    Parameters = new uint[10].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray(),
+                    Parameters = new uint[10].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray(),
                 };
                 return output;
             }
@@ -2624,7 +2624,7 @@ namespace PreferredCommunicationProtocol
                 // Rows are read in order: 20 rows of rowLength entries, each 137 bytes. The total is
                 // 6 + 20 × rowLength × 137 bytes; for rowLength = 1 that is 2746. ToArray forces each
                 // row to be read before the next, which keeps the shared cursor in step.
-                ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x =>{x = new tsAlarmHistoryEntry[rowLength].Select(y =>{y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data));return y;}).ToArray();return x;}).ToArray();
+                ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => new tsAlarmHistoryEntry[rowLength].Select(y => tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data))).ToArray()).ToArray();
             }
 
             public static tsActiveAlarms CreateFromByteArray(byte[] data, int rowLength)
@@ -2641,7 +2641,7 @@ namespace PreferredCommunicationProtocol
                     ResetRequired = Common.Grab(data, out data),
                     LastCount = Common.Grab(data, out data),
                     LastCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0),
-                    ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => { x = new tsAlarmHistoryEntry[rowLength].Select(y => { y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data)); return y; }).ToArray(); return x; }).ToArray(),
+                    ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => new tsAlarmHistoryEntry[rowLength].Select(y => tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data))).ToArray()).ToArray(),
                 };
                 return output;
             }
