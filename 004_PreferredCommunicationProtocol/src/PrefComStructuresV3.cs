@@ -19,6 +19,9 @@ namespace PreferredCommunicationProtocol
         public const byte PREFCOM_PROTOCOL_VERSION = 3;
         public const byte MODEL_ID_STRING_LEN = 16;
 
+        // Packet payload between the type/version bytes and the CRC
+        public const int PREFCOM_PACKET_DATA_SIZE = 60;
+
         // Write Data Max Size, the amount of bytes we can toss at the device in one shot
         public const int FLASH_WRITE_DATA_MAX_SIZE = 48;    // Might be Changed Later - This is for Bootloader use only
 
@@ -189,7 +192,7 @@ namespace PreferredCommunicationProtocol
             /// The default payload is 60 bytes, so a default packet encodes to 1 type byte + 1
             /// version byte + 60 bytes + 2 CRC bytes = 64. That is MAX_HANDLE_MESSAGE_SIZE.
             /// </summary>
-            public byte[] Data { get; set; } = new byte[READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE + 4];
+            public byte[] Data { get; set; } = new byte[PREFCOM_PACKET_DATA_SIZE];
             public ushort CRC { get; set; }
 
             public tsPrefComPacket()
@@ -228,11 +231,9 @@ namespace PreferredCommunicationProtocol
             {
                 PacketType = (tePrefComPacketTypes)Common.Grab(data, out data);
                 ProtocolVersion = Common.Grab(data, out data);
-                // The payload is read as a fixed BLOWDOWN_HISTORY_NUM_ENTRIES (60) bytes. This
-                // equals the default Data length of READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE + 4 = 56 +
-                // 4. The two constants must stay equal or encode and decode will disagree on where
-                // the CRC starts.
-                Data = Common.Grab(data, BLOWDOWN_HISTORY_NUM_ENTRIES, out data);
+                // The payload is read as a fixed PREFCOM_PACKET_DATA_SIZE (60) bytes, the default
+                // Data length, so encode and decode agree on where the CRC starts.
+                Data = Common.Grab(data, PREFCOM_PACKET_DATA_SIZE, out data);
                 CRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data),0);
             }
 
@@ -251,7 +252,7 @@ namespace PreferredCommunicationProtocol
                 {
                     PacketType = (tePrefComPacketTypes)Common.Grab(data, out data),
                     ProtocolVersion = Common.Grab(data, out data),
-                    Data = Common.Grab(data, BLOWDOWN_HISTORY_NUM_ENTRIES, out data),
+                    Data = Common.Grab(data, PREFCOM_PACKET_DATA_SIZE, out data),
                     CRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0)
                 };
                 return output;
@@ -277,7 +278,7 @@ namespace PreferredCommunicationProtocol
             public teBootloaderModelIDs BootloaderModelID { get; set; }
             public byte BootloaderModelMajorVer { get; set; }
             public byte BootloaderModelMinorVer { get; set; }
-            public byte[] ModelIDString { get; set; } = new byte[STRING_ITEM_DEFAULT_SIZE];
+            public byte[] ModelIDString { get; set; } = new byte[MODEL_ID_STRING_LEN];
 
             public tsPrefComIDPacket()
             {
@@ -339,7 +340,7 @@ namespace PreferredCommunicationProtocol
                 BootloaderModelID = (teBootloaderModelIDs)Common.Grab(data, out data);
                 BootloaderModelMajorVer = Common.Grab(data, out data);
                 BootloaderModelMinorVer = Common.Grab(data, out data);
-                ModelIDString = Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data);
+                ModelIDString = Common.Grab(data, MODEL_ID_STRING_LEN, out data);
             }
 
             public static tsPrefComIDPacket CreateFromByteArray(byte[] data)
@@ -368,7 +369,7 @@ namespace PreferredCommunicationProtocol
                     BootloaderModelID = (teBootloaderModelIDs)Common.Grab(data, out data),
                     BootloaderModelMajorVer = Common.Grab(data, out data),
                     BootloaderModelMinorVer = Common.Grab(data, out data),
-                    ModelIDString = Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data),
+                    ModelIDString = Common.Grab(data, MODEL_ID_STRING_LEN, out data),
                 };
                 return output;
             }
@@ -449,10 +450,10 @@ namespace PreferredCommunicationProtocol
 
             public void FromByteArray(IEnumerable<byte> data)
             {
-                // The definition header is read as STRING_ITEM_DEFAULT_SIZE bytes, 16. That
+                // The definition header is read as 16 bytes. That
                 // matches its layout: 4 single bytes + 4-byte address + 4-byte size + 2-byte CRC +
                 // 2-byte header CRC. The 2-byte CalcCRC follows.
-                BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data));
+                BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, 16, out data));
                 CalcCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data),0);
             }
 
@@ -465,7 +466,7 @@ namespace PreferredCommunicationProtocol
             {
                 tsPrefComVerifyBootloaderResponsePacket output = new tsPrefComVerifyBootloaderResponsePacket
                 {
-                    BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, STRING_ITEM_DEFAULT_SIZE, out data)),
+                    BootloaderDefHeader = tsBootloaderDefHeader.CreateFromByteArray(Common.Grab(data, 16, out data)),
                     CalcCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0)
                 };
                 return output;
@@ -1265,17 +1266,17 @@ namespace PreferredCommunicationProtocol
 
             public byte[] ToByteArray()
             {
-                List<byte> temp = new List<byte>();
-                temp.Add((byte)this.Error);
-                temp.Add(this.Month);
-                temp.Add(this.Day);
-                temp.Add(this.Year);
-                temp.Add(this.Hour);
-                temp.Add(this.Minute);
-                temp.Add(this.Second);
-                temp.Add(this.DayOfWeek);
-                this.Data.Each(d => Common.Add(temp, d));
-                return temp.ToArray();
+                List<byte> PacketData = new List<byte>();
+                PacketData.Add((byte)this.Error);
+                PacketData.Add(this.Month);
+                PacketData.Add(this.Day);
+                PacketData.Add(this.Year);
+                PacketData.Add(this.Hour);
+                PacketData.Add(this.Minute);
+                PacketData.Add(this.Second);
+                PacketData.Add(this.DayOfWeek);
+                this.Data.Each(d => Common.Add(PacketData, d));
+                return PacketData.ToArray();
             }
 
             public void FromByteArray(byte[] data)
@@ -1297,7 +1298,7 @@ namespace PreferredCommunicationProtocol
                 // The four uints take 16 bytes after the 8 single-byte fields, 24 bytes in all.
                 // The Select lambda moves the shared cursor, and ToArray makes the four reads
                 // happen here in index order.
-                Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray();
+                Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray();
             }
 
             public static tsFatalError CreateFromByteArray(byte[] data)
@@ -1317,7 +1318,7 @@ namespace PreferredCommunicationProtocol
                     Minute = Common.Grab(data, out data),
                     Second = Common.Grab(data, out data),
                     DayOfWeek = Common.Grab(data, out data),
-                    Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray(),
+                    Data = new uint[FATAL_ERRORS_NUM_ERRORS].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray(),
                 };
                 return output;
             }
@@ -2380,7 +2381,7 @@ namespace PreferredCommunicationProtocol
             public byte[] ValueUnitsStringAtTrigger = new byte[ALARM_UNITS_MESSAGE_SIZE];
 
             /// <summary>
-            /// The ten rows start null and get their length only from the abcdef passed to the
+            /// The ten rows start null and get their length only from the rowLength passed to the
             /// decoders. A new instance must have its rows filled before ToByteArray.
             /// </summary>
             public uint[][] Data = new uint[10][];
@@ -2419,18 +2420,18 @@ namespace PreferredCommunicationProtocol
                 return PacketData.ToArray();
             }
 
-            public void FromByteArray(byte[] data, int abcdef)
+            public void FromByteArray(byte[] data, int rowLength)
             {
-                FromByteArray(data.AsEnumerable(), abcdef);
+                FromByteArray(data.AsEnumerable(), rowLength);
             }
 
             /// <summary>
             /// The fixed part before Data is 145 bytes: 5 flags, two 7-byte times, two 4-byte
             /// timers, 5 flags, 64 + 32 bytes of text, a 4-byte float, 1 DP byte and 12 bytes of
-            /// units. abcdef sets how many uints each of the 10 Data rows holds, so the caller must
+            /// units. rowLength sets how many uints each of the 10 Data rows holds, so the caller must
             /// pass the same value that was used when the bytes were produced.
             /// </summary>
-            public void FromByteArray(IEnumerable<byte> data, int abcdef)
+            public void FromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 FirstRun = Common.Grab(data, out data);
                 ID = Common.Grab(data, out data);
@@ -2451,19 +2452,19 @@ namespace PreferredCommunicationProtocol
                 ValueAtTrigger = BitConverter.ToSingle(Common.Grab(data, 4, out data), 0);
                 ValueDPAtTrigger = Common.Grab(data, out data);
                 ValueUnitsStringAtTrigger = Common.Grab(data, ALARM_UNITS_MESSAGE_SIZE, out data);
-                // Data is read as 10 rows of abcdef uints, 40 × abcdef bytes in all. The Select
+                // Data is read as 10 rows of rowLength uints, 40 × rowLength bytes in all. The Select
                 // lambdas advance the captured data cursor as a side effect. The inner and outer
                 // ToArray calls run them immediately and in order, so the cursor has moved past
                 // them before any later read.
-                Data = new uint[10][].Select(x => { x = new uint[abcdef].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray();
+                Data = new uint[10][].Select(x => new uint[rowLength].Select(y => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray()).ToArray();
             }
 
-            public static tsAlarmData CreateFromByteArray(byte[] data, int abcdef)
+            public static tsAlarmData CreateFromByteArray(byte[] data, int rowLength)
             {
-                return CreateFromByteArray(data.AsEnumerable(), abcdef);
+                return CreateFromByteArray(data.AsEnumerable(), rowLength);
             }
 
-            public static tsAlarmData CreateFromByteArray(IEnumerable<byte> data, int abcdef)
+            public static tsAlarmData CreateFromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 tsAlarmData output = new tsAlarmData
                 {
@@ -2486,7 +2487,7 @@ namespace PreferredCommunicationProtocol
                     ValueAtTrigger = BitConverter.ToSingle(Common.Grab(data, 4, out data), 0),
                     ValueDPAtTrigger = Common.Grab(data, out data),
                     ValueUnitsStringAtTrigger = Common.Grab(data, ALARM_UNITS_MESSAGE_SIZE, out data),
-                    Data = new uint[10][].Select(x => { x = new uint[abcdef].Select(y => { y = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return y; }).ToArray(); return x; }).ToArray(),
+                    Data = new uint[10][].Select(x => new uint[rowLength].Select(y => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray()).ToArray(),
                 };
                 return output;
             }
@@ -2547,7 +2548,7 @@ namespace PreferredCommunicationProtocol
                 ValueExists = Common.Grab(data, out data);
                 // Ten uints, 40 bytes, are read in index order through the side-effecting lambda.
                 // The whole record is 2 + 64 + 12 + 12 + 4 + 4 + 1 + 40 = 139 bytes.
-                Parameters = new uint[10].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray();
+                Parameters = new uint[10].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray();
             }
 
             public static tsAlarmSetup CreateFromByteArray(byte[] data)
@@ -2567,7 +2568,7 @@ namespace PreferredCommunicationProtocol
                     OutVar = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0),
                     UnitIDParam = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0),
                     ValueExists = Common.Grab(data, out data),
-                    Parameters = new uint[10].Select(x => { x = BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0); return x; }).ToArray(),
+                    Parameters = new uint[10].Select(x => BitConverter.ToUInt32(Common.Grab(data, 4, out data), 0)).ToArray(),
                 };
                 return output;
             }
@@ -2608,30 +2609,30 @@ namespace PreferredCommunicationProtocol
                 return PacketData.ToArray();
             }
 
-            public void FromByteArray(byte[] data, int abcdef)
+            public void FromByteArray(byte[] data, int rowLength)
             {
-                FromByteArray(data.AsEnumerable(), abcdef);
+                FromByteArray(data.AsEnumerable(), rowLength);
             }
 
-            public void FromByteArray(IEnumerable<byte> data, int abcdef)
+            public void FromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 Count = Common.Grab(data, out data);
                 AckRequired = Common.Grab(data, out data);
                 ResetRequired = Common.Grab(data, out data);
                 LastCount = Common.Grab(data, out data);
                 LastCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0);
-                // Rows are read in order: 20 rows of abcdef entries, each 137 bytes. The total is
-                // 6 + 20 × abcdef × 137 bytes; for abcdef = 1 that is 2746. ToArray forces each
+                // Rows are read in order: 20 rows of rowLength entries, each 137 bytes. The total is
+                // 6 + 20 × rowLength × 137 bytes; for rowLength = 1 that is 2746. ToArray forces each
                 // row to be read before the next, which keeps the shared cursor in step.
-                ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x =>{x = new tsAlarmHistoryEntry[abcdef].Select(y =>{y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data));return y;}).ToArray();return x;}).ToArray();
+                ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => new tsAlarmHistoryEntry[rowLength].Select(y => tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data))).ToArray()).ToArray();
             }
 
-            public static tsActiveAlarms CreateFromByteArray(byte[] data, int abcdef)
+            public static tsActiveAlarms CreateFromByteArray(byte[] data, int rowLength)
             {
-                return CreateFromByteArray(data.AsEnumerable(), abcdef);
+                return CreateFromByteArray(data.AsEnumerable(), rowLength);
             }
 
-            public static tsActiveAlarms CreateFromByteArray(IEnumerable<byte> data, int abcdef)
+            public static tsActiveAlarms CreateFromByteArray(IEnumerable<byte> data, int rowLength)
             {
                 tsActiveAlarms output = new tsActiveAlarms
                 {
@@ -2640,7 +2641,7 @@ namespace PreferredCommunicationProtocol
                     ResetRequired = Common.Grab(data, out data),
                     LastCount = Common.Grab(data, out data),
                     LastCRC = BitConverter.ToUInt16(Common.Grab(data, 2, out data), 0),
-                    ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => { x = new tsAlarmHistoryEntry[abcdef].Select(y => { y = tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data)); return y; }).ToArray(); return x; }).ToArray(),
+                    ActiveAlarms = new tsAlarmHistoryEntry[MAX_NUM_ACTIVE_ALARMS][].Select(x => new tsAlarmHistoryEntry[rowLength].Select(y => tsAlarmHistoryEntry.CreateFromByteArray(Common.Grab(data, SIZE_OF_tsAlarmHistoryEntry, out data))).ToArray()).ToArray(),
                 };
                 return output;
             }
@@ -3448,7 +3449,7 @@ namespace PreferredCommunicationProtocol
                 List<byte> PacketData = new List<byte>();
                 Common.Add(PacketData, TimeStamp.ToByteArray());
                 // The channels are flattened in index order, with no separators.
-                Common.Add(PacketData, ChannelData.SelectMany(data => data.ToByteArray()).ToArray());
+                Common.Add(PacketData, ChannelData.SelectMany(channel => channel.ToByteArray()).ToArray());
                 Common.Add(PacketData, CRC);
                 return PacketData.ToArray();
             }
