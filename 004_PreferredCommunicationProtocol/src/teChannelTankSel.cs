@@ -11,24 +11,24 @@ namespace PreferredCommunicationProtocol
 		/// Channel is unused.
 		/// </summary>
 		[Description("None")]
-		eChannelTankSeTNone = 0,
+		eChannelTankSelNone = 0,
 
 		/// <summary>
 		/// Channel is configured for Tank 1.
 		/// </summary>
 		[Description("Tank 1")]
-		eChannelTankSeT1,
+		eChannelTankSel1,
 
 		/// <summary>
 		/// Channel is configured for Tank 2.
 		/// </summary>
 		[Description("Tank 2")]
-		eChannelTankSeT2,
+		eChannelTankSel2,
 
 		/// <summary>
 		/// Channel is configured as common 
 		/// </summary>
 		[Description("Common")]
-		eChannelTankSeTCommon,
+		eChannelTankSelCommon,
 	}
 }

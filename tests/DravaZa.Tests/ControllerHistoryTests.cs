@@ -104,7 +104,7 @@ namespace DravaZa.Tests
             {
                 TimeStamp = At<tsTimestamp>(),
                 ChannelData = Enumerable.Range(0, HDA2_TEST_HISTORY_NUM_CHANNELS).Select(i => new tsHDA2TestHistoryChannelEntry
-                    { ChannelID = (byte)i, ChannelNameString = Text($"Probe {i}", 12), ChannelTankSelect = teChannelTankSel.eChannelTankSeT2, Result = teHDA2TestResults.eHDA2TestResultPassed }).ToArray()
+                    { ChannelID = (byte)i, ChannelNameString = Text($"Probe {i}", 12), ChannelTankSelect = teChannelTankSel.eChannelTankSel2, Result = teHDA2TestResults.eHDA2TestResultPassed }).ToArray()
             }.ToByteArray()];
             standIn.Histories[tePrefComPacketTypes.ePrefComReadBlowdownHistoryHeader] = [new tsBlowdownHistoryEntry { BlowdownID = 3, BlowdownIDString = Text("Stack blowdown", 32), TimeStamp = At<tsTimestamp>() }.ToByteArray()];
             var controller = await ControllerTests.ConnectAsync(standIn);
@@ -114,7 +114,7 @@ namespace DravaZa.Tests
 
             Assert.Equal(When, test.Date);
             Assert.Equal(Enumerable.Range(0, 8).Select(i => (i, $"Probe {i}")), test.ChannelData.Select(c => (c.ChannelID, c.ChannelName)));
-            Assert.All(test.ChannelData, c => Assert.Equal((teChannelTankSel.eChannelTankSeT2, teHDA2TestResults.eHDA2TestResultPassed), (c.ChannelTankSelect, c.Result)));
+            Assert.All(test.ChannelData, c => Assert.Equal((teChannelTankSel.eChannelTankSel2, teHDA2TestResults.eHDA2TestResultPassed), (c.ChannelTankSelect, c.Result)));
             Assert.Equal((3, "Stack blowdown", When), (blowdown.ID, blowdown.BlowdownName, blowdown.Date));
         }
 

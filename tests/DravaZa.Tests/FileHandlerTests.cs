@@ -95,7 +95,7 @@ namespace DravaZa.Tests
             var entry = new V3.tsHDA2TestHistoryEntry { TimeStamp = T3() };
             for (byte i = 0; i < entry.ChannelData.Length; i++)
             {
-                entry.ChannelData[i] = new V3.tsHDA2TestHistoryChannelEntry { ChannelID = i, ChannelNameString = B($"Ch{i}"), ChannelTankSelect = teChannelTankSel.eChannelTankSeT1, Result = teHDA2TestResults.eHDA2TestResultInProgress };
+                entry.ChannelData[i] = new V3.tsHDA2TestHistoryChannelEntry { ChannelID = i, ChannelNameString = B($"Ch{i}"), ChannelTankSelect = teChannelTankSel.eChannelTankSel1, Result = teHDA2TestResults.eHDA2TestResultInProgress };
             }
             var tests = new List<HDA2TestHistory> { new(entry) };
             Assert.Equal(new[] { "TimeStamp", "Channel Data", "Ch0 Result" }, Export(p => FileHandler.SaveAs(tests, p), 1)[..3]);
