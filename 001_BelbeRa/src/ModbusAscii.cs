@@ -476,7 +476,6 @@ namespace BelbeRa
             yPduBufReq.AddRange(Helper.CvtUInt16ToByte2((UInt16)count));
 
             byte[] yMBReqBuf_Ascii = FmtIntoAscii(yPduBufReq.ToArray());
-            byte[] yMBRespBufPdu;
             byte[]? yMBRespBuf_AduRespBuf_Ascii = null;
             byte[]? yMBRespBuf_AduRespBuf = null;
 
@@ -495,7 +494,6 @@ namespace BelbeRa
             {
                 throw new System.IO.IOException("Server responded with a truncated message");
             }
-            yMBRespBufPdu = yMBRespBuf_AduRespBuf;
 
 
             byte[] lowHigh = new byte[2];
@@ -504,8 +502,8 @@ namespace BelbeRa
             // order.
             for (int i=0; i < count; i++)
             {
-                lowHigh[0] = yMBRespBufPdu[2 + v++];
-                lowHigh[1] = yMBRespBufPdu[2 + v++];
+                lowHigh[0] = yMBRespBuf_AduRespBuf[2 + v++];
+                lowHigh[1] = yMBRespBuf_AduRespBuf[2 + v++];
                 Reg[i] = Helper.CvtByte2ToUInt16(lowHigh);
             }
 

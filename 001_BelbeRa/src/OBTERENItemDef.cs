@@ -349,8 +349,7 @@ namespace BelbeRa
 			// Items are persistent unless the attribute says "false", in any letter case.
 			if(ItemNav.GetAttribute("persistent", "").ToLower() == "false")
 				persistent = false;
-			string statusItem = "";
-			statusItem = ItemNav.GetAttribute("status", "");
+			string statusItem = ItemNav.GetAttribute("status", "");
 			string description = "";
 			Int32 MBAddress = -1;
 			Int32 switchval = 0;
@@ -611,7 +610,7 @@ namespace BelbeRa
 				}
 			} while(ConvNav.MoveToNext());
 			// A repeated version attribute replaces the earlier list of conversion functions.
-			this.ConversionFuncs[(double)versionkey] = algorthims;
+			this.ConversionFuncs[versionkey] = algorthims;
 		}
 
 		private void ProcessEditInfo(XPathNavigator InfoNav) {
@@ -744,8 +743,7 @@ namespace BelbeRa
 
         private Dictionary<string, List<string>> MakeItemCatalog() {
 
-			Dictionary<string, List<string>> catalog = null;
-			catalog = new Dictionary<string, List<string>>();
+			Dictionary<string, List<string>> catalog = new Dictionary<string, List<string>>();
 			foreach(string name in this.GetItemNames()){
 				OBTERENItem unit = this.GetItem(name);
 				foreach(OBTERENItemGroup group in unit.Groups) {
@@ -766,8 +764,7 @@ namespace BelbeRa
 
 		private Dictionary<string, List<string>> MakehisItemCatalog() {
 
-			Dictionary<string, List<string>> catalog = null;
-			catalog = new Dictionary<string, List<string>>();
+			Dictionary<string, List<string>> catalog = new Dictionary<string, List<string>>();
 			foreach(string name in this.GetItemNames()){
 				OBTERENItem unit = this.GetItem(name);
 				foreach(OBTERENItemGroup group in unit.hisGroups) {

@@ -20,7 +20,7 @@ namespace BelbeRa
 
         public override UInt16 FromUInt16(UInt16 val)
         {
-            return (UInt16)val;
+            return val;
         }
 
         public override UInt16 FromInt32(Int32 val)

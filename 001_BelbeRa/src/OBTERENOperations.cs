@@ -60,7 +60,6 @@ namespace BelbeRa
 			// Creates a fresh environment on the connection's definition. The values read from the
 			// controller are put over its contents.
 			OBTERENItemEnvironment env = new OBTERENItemEnvironment(conn.ItemDef);
-			OBTERENItemDef def = env.ItemDef;
 			await foreach(OBTERENItem item in conn.GetItems(names, progressReporter)) {
 				env.PutItem(item);
 			}
