@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO.Ports;
-using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using BelbeRa;
 
 
 namespace BelbeRa

@@ -253,14 +253,9 @@ namespace BelbeRa
                 }
                 if (EnumGroupName.Count != 0)
                 {
-                    try
-                    {
-                        // An unknown name makes GetEnum throw KeyNotFoundException, which is
-                        // passed on, as non-number text throws in the 32-bit types.
-                        SetInt16Val(idx, (Int16)Environment.ItemDef.GetEnum(EnumGroupName[enumId], val).Value);
-                    }
-                    catch
-                    { throw; }
+                    // An unknown name makes GetEnum throw KeyNotFoundException, which is
+                    // passed on, as non-number text throws in the 32-bit types.
+                    SetInt16Val(idx, (Int16)Environment.ItemDef.GetEnum(EnumGroupName[enumId], val).Value);
                 }
             }
         }
