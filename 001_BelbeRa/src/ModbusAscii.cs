@@ -376,7 +376,7 @@ namespace BelbeRa
             {
                 throw new ArgumentOutOfRangeException("count", "Count must be a positive integer");
             }
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
@@ -409,7 +409,7 @@ namespace BelbeRa
              int Written = 0;
             addr += _nCoilAddAdj;
 
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
@@ -463,7 +463,7 @@ namespace BelbeRa
             {
                 throw new ArgumentOutOfRangeException("count", "Count must be a positive integer");
             }
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
@@ -514,7 +514,7 @@ namespace BelbeRa
 
             addr += _nRegAddAdj;
 
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
