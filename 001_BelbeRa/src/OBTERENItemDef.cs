@@ -106,7 +106,7 @@ namespace BelbeRa
         /// on. A list is attached to the item whose name equals that first entry, and items with no
         /// match keep their existing dependency.
         /// </summary>
-        public static void DependencyGenerator(OBTERENItemDef list)
+        public static void DependencyGenerator(OBTERENItemDef def)
         {
             List<List<string>> dependencies = new List<List<string>>();
             for (int i = 1; i <= 6; i++)
@@ -160,9 +160,9 @@ namespace BelbeRa
                 List<string> volW = new List<string>();
                 List<string> volP = new List<string>();
                 List<string> SPG = new List<string>();
-                List<string> depth = new List<string>();
-                List<string> strikerht = new List<string>();
                 List<string> numparallel = new List<string>();
+                List<string> fullvol = new List<string>();
+                List<string> strikerht = new List<string>();
                 List<string> stickInchesDiff = new List<string>();
 
                 volD.Add("eVdTANK" + i.ToString() + "Diameter");
@@ -177,14 +177,14 @@ namespace BelbeRa
                 volP.Add("eVdTANK" + i.ToString() + "FullDepth");
                 volP.Add("eVsTANK" + i.ToString() + "Type");
 
-                strikerht.Add("eVdTANK" + i.ToString() + "VolumeAtFullDepth");
+                fullvol.Add("eVdTANK" + i.ToString() + "VolumeAtFullDepth");
+                fullvol.Add("eVsTANK" + i.ToString() + "Type");
+
+                strikerht.Add("eVdTANK" + i.ToString() + "StrikerHeight");
                 strikerht.Add("eVsTANK" + i.ToString() + "Type");
 
-                numparallel.Add("eVdTANK" + i.ToString() + "StrikerHeight");
+                numparallel.Add("eVsTANK" + i.ToString() + "NumTanksInParallel");
                 numparallel.Add("eVsTANK" + i.ToString() + "Type");
-
-                depth.Add("eVsTANK" + i.ToString() + "NumTanksInParallel");
-                depth.Add("eVsTANK" + i.ToString() + "Type");
 
                 SPG.Add("eVdTANK" + i.ToString() + "SpecificGravity");
                 SPG.Add("eVsTANK" + i.ToString() + "Type");
@@ -196,16 +196,16 @@ namespace BelbeRa
                 dependencies.Add(volL);
                 dependencies.Add(volW);
                 dependencies.Add(volP);
+                dependencies.Add(fullvol);
                 dependencies.Add(strikerht);
                 dependencies.Add(numparallel);
-                dependencies.Add(depth);
                 dependencies.Add(SPG);
                 dependencies.Add(stickInchesDiff);
             }
 
-            foreach (string item in list.GetItemNames())
+            foreach (string item in def.GetItemNames())
             {
-                OBTERENItem element = list.GetItem(item);
+                OBTERENItem element = def.GetItem(item);
                 for (int i = 0; i < dependencies.Count; i++)
                 {
                     // If several lists start with the same name, the last one wins, because each
@@ -219,10 +219,10 @@ namespace BelbeRa
         }
 
         public static OBTERENItemDef GetItemDef(Int32 ver) {
-            foreach (var us in AvailableDefs)
+            foreach (var def in AvailableDefs)
             {
-                if (us.Version == ver)
-                    return us;
+                if (def.Version == ver)
+                    return def;
             }
             // Turns the integer version into display form by putting a dot before the last two
             // digits, e.g. 111 becomes "1.11". A value with fewer than two digits makes Insert
@@ -357,11 +357,11 @@ namespace BelbeRa
 			int count = 1;
 			string min = "";
 			string max = "";
-			// Despite its name, this holds the DecimalPoint text. It is either a literal digit
+			// Holds the DecimalPoint text. It is either a literal digit
 			// count or, when type="parameter", the name of another item.
-			string defaultVal = "0";
+			string decPt = "0";
 			Common.eDecPtType decPtType = Common.eDecPtType.eLiteral;
-			string parameter = null;
+			string rule = null;
 			List<string> enumtypes = new List<string>();
 			string Default = "0";
 			Boolean safe = false;
@@ -378,7 +378,7 @@ namespace BelbeRa
 							SecurityLevel = System.Convert.ToInt32(ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace));
 							break;
 						case "OBTERENRule":
-							parameter = ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
+							rule = ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
 							break;
 						case "ValueType":
 							varType = ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
@@ -407,7 +407,7 @@ namespace BelbeRa
 							Default = ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
 							break;
 						case "DecimalPoint":
-							defaultVal = ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
+							decPt = ItemNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
 							if(ItemNav.HasAttributes) {
 								if(ItemNav.GetAttribute("type", "") == "parameter") {
 									decPtType = Common.eDecPtType.eItem;
@@ -446,27 +446,27 @@ namespace BelbeRa
 				case "SINT16":
 					if (decPtType == Common.eDecPtType.eLiteral)
 					{
-						item = new OBTERENItemSINT16(Int16.Parse(Default), count, -32768, 32767, SByte.Parse(defaultVal));
+						item = new OBTERENItemSINT16(Int16.Parse(Default), count, -32768, 32767, SByte.Parse(decPt));
 					}
 					else
 					{
-						item = new OBTERENItemSINT16(Int16.Parse(Default), count, -32768, 32767, defaultVal);
+						item = new OBTERENItemSINT16(Int16.Parse(Default), count, -32768, 32767, decPt);
 					}
 					break;
 				case "UINT32":
 					if (decPtType == Common.eDecPtType.eLiteral) { 
-						item = new OBTERENItemUINT32(UInt32.Parse(Default),count, 0, 4294967295, SByte.Parse(defaultVal));
+						item = new OBTERENItemUINT32(UInt32.Parse(Default),count, 0, 4294967295, SByte.Parse(decPt));
 					}
 					else {
-						item = new OBTERENItemUINT32(UInt32.Parse(Default),count, 0, 4294967295, defaultVal);
+						item = new OBTERENItemUINT32(UInt32.Parse(Default),count, 0, 4294967295, decPt);
 					}
 					break;
 				case "SINT32":
 					if (decPtType == Common.eDecPtType.eLiteral) { 
-						item = new OBTERENItemSINT32(Int32.Parse(Default), count, Int32.MinValue, Int32.MaxValue, SByte.Parse(defaultVal));
+						item = new OBTERENItemSINT32(Int32.Parse(Default), count, Int32.MinValue, Int32.MaxValue, SByte.Parse(decPt));
 					}
 					else {
-						item = new OBTERENItemSINT32(Int32.Parse(Default), count, Int32.MinValue, Int32.MaxValue, defaultVal);
+						item = new OBTERENItemSINT32(Int32.Parse(Default), count, Int32.MinValue, Int32.MaxValue, decPt);
 					}
 					break;
 			}
@@ -485,7 +485,7 @@ namespace BelbeRa
 			item.StatusItemName = statusItem;
 			item.Description = description;
 			item.SafeStart = safe;
-			item.Rule = Rule.Parse(parameter);
+			item.Rule = Rule.Parse(rule);
 			// A min or max that fails to parse is ignored silently and the type's full range is
 			// kept. Bit items skip this step because their range is always 0 to 1.
 			try {
@@ -602,15 +602,15 @@ namespace BelbeRa
 
 		private void ProcessConversion(XPathNavigator ConvNav) {
 			Int32 versionkey = Int32.Parse(ConvNav.GetAttribute("version", ""));
-			List<String> algorthims = new List<String>();
+			List<String> algorithms = new List<String>();
 			ConvNav.MoveToFirstChild();
 			do {
 				if(ConvNav.NodeType == XPathNodeType.Element && ConvNav.LocalName == "ConversionFunc") {
-					algorthims.Add(ConvNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace));
+					algorithms.Add(ConvNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace));
 				}
 			} while(ConvNav.MoveToNext());
 			// A repeated version attribute replaces the earlier list of conversion functions.
-			this.ConversionFuncs[versionkey] = algorthims;
+			this.ConversionFuncs[versionkey] = algorithms;
 		}
 
 		private void ProcessEditInfo(XPathNavigator InfoNav) {
@@ -631,8 +631,8 @@ namespace BelbeRa
 							item.DocNum.Add(docNum);
 						}
 						else if(InfoNav.LocalName == "IndexOffset") {
-							String docNum = InfoNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
-							item.IndexOffset = System.Convert.ToInt32(docNum);
+							String indexOffset = InfoNav.SelectSingleNode("./text()").Value.Trim(m_common.whiteSpace);
+							item.IndexOffset = System.Convert.ToInt32(indexOffset);
 						}
 						else if(InfoNav.LocalName == "NoWrite") {
 							item.NoWrite = true;
