@@ -112,26 +112,26 @@ namespace BelbeRa
             var CleanMBBuf = new byte[ModbusRespBuf.Length - 3];
            
             Buffer.BlockCopy(ModbusRespBuf, 1, CleanMBBuf, 0, CleanMBBuf.Length); // remove the ':' and Terminator chars from the buffer.
-            var nMBBufyte = new byte[CleanMBBuf.Length / 2];
+            var yMBBuf = new byte[CleanMBBuf.Length / 2];
 
-            var JB = -1;
+            var j = -1;
             for (var i = 0; i < CleanMBBuf.Length; i += 2)
             {
                 var sAscii = new StringBuilder();
                 sAscii.Append((char)CleanMBBuf[i]);
                 sAscii.Append((char)CleanMBBuf[i + 1]);
-                nMBBufyte[++JB] = Helper.AsciiHexToByte(sAscii.ToString());
+                yMBBuf[++j] = Helper.AsciiHexToByte(sAscii.ToString());
             }
             // The LRC is taken over the decoded bytes with the received LRC included, and a valid
             // frame gives 0.
-            if (Helper.CalcLRC(nMBBufyte) != 0) // Invalid ModBus ASCII frame.
+            if (Helper.CalcLRC(yMBBuf) != 0) // Invalid ModBus ASCII frame.
             {
                 throw new FormatException("ModBus ASCII LRC failure");
             }
             // Strips the leading device address byte and the trailing LRC byte, leaving the
             // function code and data.
-            ModbusRespBufConverted = new byte[nMBBufyte.Length - 2];
-            Buffer.BlockCopy(nMBBufyte, 1, ModbusRespBufConverted, 0, ModbusRespBufConverted.Length);
+            ModbusRespBufConverted = new byte[yMBBuf.Length - 2];
+            Buffer.BlockCopy(yMBBuf, 1, ModbusRespBufConverted, 0, ModbusRespBufConverted.Length);
             return ModbusRespBufConverted;
         }
 
