@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Shared;
 using System.Xml.XPath;
 using System.IO;
 using System.Reflection;
