@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO.Ports;
-using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using BelbeRa;
 
 
 namespace BelbeRa
@@ -114,26 +112,26 @@ namespace BelbeRa
             var CleanMBBuf = new byte[ModbusRespBuf.Length - 3];
            
             Buffer.BlockCopy(ModbusRespBuf, 1, CleanMBBuf, 0, CleanMBBuf.Length); // remove the ':' and Terminator chars from the buffer.
-            var nMBBufyte = new byte[CleanMBBuf.Length / 2];
+            var yMBBuf = new byte[CleanMBBuf.Length / 2];
 
-            var JB = -1;
+            var j = -1;
             for (var i = 0; i < CleanMBBuf.Length; i += 2)
             {
                 var sAscii = new StringBuilder();
                 sAscii.Append((char)CleanMBBuf[i]);
                 sAscii.Append((char)CleanMBBuf[i + 1]);
-                nMBBufyte[++JB] = Helper.AsciiHexToByte(sAscii.ToString());
+                yMBBuf[++j] = Helper.AsciiHexToByte(sAscii.ToString());
             }
             // The LRC is taken over the decoded bytes with the received LRC included, and a valid
             // frame gives 0.
-            if (Helper.CalcLRC(nMBBufyte) != 0) // Invalid ModBus ASCII frame.
+            if (Helper.CalcLRC(yMBBuf) != 0) // Invalid ModBus ASCII frame.
             {
                 throw new FormatException("ModBus ASCII LRC failure");
             }
             // Strips the leading device address byte and the trailing LRC byte, leaving the
             // function code and data.
-            ModbusRespBufConverted = new byte[nMBBufyte.Length - 2];
-            Buffer.BlockCopy(nMBBufyte, 1, ModbusRespBufConverted, 0, ModbusRespBufConverted.Length);
+            ModbusRespBufConverted = new byte[yMBBuf.Length - 2];
+            Buffer.BlockCopy(yMBBuf, 1, ModbusRespBufConverted, 0, ModbusRespBufConverted.Length);
             return ModbusRespBufConverted;
         }
 
@@ -378,7 +376,7 @@ namespace BelbeRa
             {
                 throw new ArgumentOutOfRangeException("count", "Count must be a positive integer");
             }
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
@@ -411,7 +409,7 @@ namespace BelbeRa
              int Written = 0;
             addr += _nCoilAddAdj;
 
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
@@ -465,7 +463,7 @@ namespace BelbeRa
             {
                 throw new ArgumentOutOfRangeException("count", "Count must be a positive integer");
             }
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
@@ -476,7 +474,6 @@ namespace BelbeRa
             yPduBufReq.AddRange(Helper.CvtUInt16ToByte2((UInt16)count));
 
             byte[] yMBReqBuf_Ascii = FmtIntoAscii(yPduBufReq.ToArray());
-            byte[] yMBRespBufPdu;
             byte[]? yMBRespBuf_AduRespBuf_Ascii = null;
             byte[]? yMBRespBuf_AduRespBuf = null;
 
@@ -495,7 +492,6 @@ namespace BelbeRa
             {
                 throw new System.IO.IOException("Server responded with a truncated message");
             }
-            yMBRespBufPdu = yMBRespBuf_AduRespBuf;
 
 
             byte[] lowHigh = new byte[2];
@@ -504,8 +500,8 @@ namespace BelbeRa
             // order.
             for (int i=0; i < count; i++)
             {
-                lowHigh[0] = yMBRespBufPdu[2 + v++];
-                lowHigh[1] = yMBRespBufPdu[2 + v++];
+                lowHigh[0] = yMBRespBuf_AduRespBuf[2 + v++];
+                lowHigh[1] = yMBRespBuf_AduRespBuf[2 + v++];
                 Reg[i] = Helper.CvtByte2ToUInt16(lowHigh);
             }
 
@@ -518,7 +514,7 @@ namespace BelbeRa
 
             addr += _nRegAddAdj;
 
-            if (addr < 0 || addr > _nMaxAdd)
+            if (addr < _nMinAdd || addr > _nMaxAdd)
             {
                 throw new ArgumentOutOfRangeException("addr", "Address must be a within the legal range for ModBus addresses");
             }
