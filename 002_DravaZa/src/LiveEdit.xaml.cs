@@ -1,5 +1,4 @@
 using DravaZa.Common;
-using DravaZa.Common.DynamicElements;
 using DravaZa.Controllers;
 using DravaZa.Controllers.Configurations;
 using DravaZa.Controllers.Configurations.Groups;
@@ -14,7 +13,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace DravaZa
 {

@@ -5,7 +5,6 @@ using DravaZa.Controllers.Configurations.Groups;
 using DravaZa.Controllers.Configurations.Items;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using System.Windows.Documents;
 
 namespace DravaZa.Common
 {

@@ -4,7 +4,6 @@ using Extensions;
 using DravaZa.Controllers.Configurations;
 using DravaZa.Controllers.Configurations.Groups;
 using DravaZa.Controllers.Configurations.Items;
-using DravaZa.Controllers.Histories;
 using DravaZa.Controllers.Histories.Alarm;
 using DravaZa.Controllers.Histories.Blowdown;
 using DravaZa.Controllers.Histories.Calibration;

@@ -1,6 +1,4 @@
 using System;
-using System.IO.Ports;
-using System.Linq.Expressions;
 using System.Xml.Linq;
 using System.Xml.XPath;
 

@@ -5,15 +5,12 @@ using DravaZa.Controllers.Configurations.Items;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Brushes = System.Windows.Media.Brushes;
-using DataTemplate = System.Windows.DataTemplate;
 
 namespace DravaZa.Common.DynamicElements
 {

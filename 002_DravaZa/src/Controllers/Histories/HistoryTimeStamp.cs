@@ -1,5 +1,4 @@
 using System.Globalization;
-using PreferredCommunicationProtocol;
 
 namespace DravaZa.Controllers.Histories
 {

@@ -1,5 +1,3 @@
-using Extensions;
-
 namespace DravaZa.Controllers.Configurations.Items {
     /// <summary>
     /// Decimal places for an item's value: a fixed count, or, for type Item, a reference to another

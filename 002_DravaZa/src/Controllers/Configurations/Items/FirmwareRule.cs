@@ -1,5 +1,3 @@
-using Extensions;
-
 namespace DravaZa.Controllers.Configurations.Items {
    public class FirmwareRule {
         public string Name { get; set; }

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Shared;
 
 namespace DravaZa.Controllers.Histories.Alarm;
 
