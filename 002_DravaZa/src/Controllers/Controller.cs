@@ -329,7 +329,7 @@ namespace DravaZa.Controllers
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(alarmHistoryHeaderResponse.HistoryEntrySizeBytes));
                     // Only AlarmCount entries are parsed; slots beyond the count are ignored, so a
                     // count of 0 yields an empty list even when bytes were read.
-                    alarmHistories = historyByteEntries.Take((int)alarmHistoryHeaderResponse.AlarmCount).Select(V2.tsAlarmHistoryEntry.CreateFromByteArray).Select(alarmHistoryEntry => new AlarmHistory(alarmHistoryEntry)).ToList();
+                    alarmHistories = historyByteEntries.Take(alarmHistoryHeaderResponse.AlarmCount).Select(V2.tsAlarmHistoryEntry.CreateFromByteArray).Select(alarmHistoryEntry => new AlarmHistory(alarmHistoryEntry)).ToList();
 
                 }
                 else if (Connection.ProtocolVersion == 3)
@@ -406,7 +406,7 @@ namespace DravaZa.Controllers
                         totalBytesRead.AddRange(readAlarmHistoryResponse.Bytes.Take(readAlarmHistoryRequest.NumBytes));
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(alarmHistoryHeaderResponse.HistoryEntrySizeBytes));
-                    alarmHistories = historyByteEntries.Take((int)alarmHistoryHeaderResponse.AlarmCount).Select(tsAlarmHistoryEntry.CreateFromByteArray).Select(alarmHistoryEntry => new AlarmHistory(alarmHistoryEntry)).ToList();
+                    alarmHistories = historyByteEntries.Take(alarmHistoryHeaderResponse.AlarmCount).Select(tsAlarmHistoryEntry.CreateFromByteArray).Select(alarmHistoryEntry => new AlarmHistory(alarmHistoryEntry)).ToList();
                 }
                 return alarmHistories;
             }, false);
@@ -504,7 +504,7 @@ namespace DravaZa.Controllers
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(calHistoryHeaderResponse.HistoryEntrySizeBytes));
                     // The configuration is passed to each entry, which is built with it alongside
                     // the raw record.
-                    calibrationHistories = historyByteEntries.Take((int)calHistoryHeaderResponse.CalCount).Select(tsCalHistoryEntry.CreateFromByteArray).Select(calibrationHistoryEntry => new CalibrationHistory(configuration, calibrationHistoryEntry)).ToList();
+                    calibrationHistories = historyByteEntries.Take(calHistoryHeaderResponse.CalCount).Select(tsCalHistoryEntry.CreateFromByteArray).Select(calibrationHistoryEntry => new CalibrationHistory(configuration, calibrationHistoryEntry)).ToList();
                 }
                 return calibrationHistories;
             }, false);
@@ -596,7 +596,7 @@ namespace DravaZa.Controllers
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(deliveryHistoryHeaderResponse.HistoryEntrySizeBytes));
                     // The number of entries kept is taken from the header's CalCount field.
-                    deliveryHistories = historyByteEntries.Take((int)deliveryHistoryHeaderResponse.CalCount).Select(V2.tsDeliveryHistoryEntry.CreateFromByteArray).Select(deliveryHistoryEntry => new DeliveryHistory(deliveryHistoryEntry)).ToList();
+                    deliveryHistories = historyByteEntries.Take(deliveryHistoryHeaderResponse.CalCount).Select(V2.tsDeliveryHistoryEntry.CreateFromByteArray).Select(deliveryHistoryEntry => new DeliveryHistory(deliveryHistoryEntry)).ToList();
                 }
                 else if (Connection.ProtocolVersion == 3)
                 {
@@ -671,7 +671,7 @@ namespace DravaZa.Controllers
                         totalBytesRead.AddRange(readDeliveryHistoryResponse.Bytes.Take(readDeliveryHistoryRequest.NumBytes));
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(deliveryHistoryHeaderResponse.HistoryEntrySizeBytes));
-                    deliveryHistories = historyByteEntries.Take((int)deliveryHistoryHeaderResponse.CalCount).Select(tsDeliveryHistoryEntry.CreateFromByteArray).Select(deliveryHistoryEntry => new DeliveryHistory(deliveryHistoryEntry)).ToList();
+                    deliveryHistories = historyByteEntries.Take(deliveryHistoryHeaderResponse.CalCount).Select(tsDeliveryHistoryEntry.CreateFromByteArray).Select(deliveryHistoryEntry => new DeliveryHistory(deliveryHistoryEntry)).ToList();
                 }
                 return deliveryHistories;
             }, false);
@@ -761,7 +761,7 @@ namespace DravaZa.Controllers
                         totalBytesRead.AddRange(readConsumptionHistoryResponse.Bytes.Take(readConsumptionHistoryRequest.NumBytes));
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryEntrySizeBytes));
-                    consumptionHistories = historyByteEntries.Take((int)consumptionHistoryHeaderResponse.CalCount).Select(V2.tsDailyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new DailyConsumptionHistory(consumptionHistoryEntry)).ToList();
+                    consumptionHistories = historyByteEntries.Take(consumptionHistoryHeaderResponse.CalCount).Select(V2.tsDailyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new DailyConsumptionHistory(consumptionHistoryEntry)).ToList();
                 }
                 else if (Connection.ProtocolVersion == 3)
                 {
@@ -836,7 +836,7 @@ namespace DravaZa.Controllers
                         totalBytesRead.AddRange(readConsumptionHistoryResponse.Bytes.Take(readConsumptionHistoryRequest.NumBytes));
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryEntrySizeBytes));
-                    consumptionHistories = historyByteEntries.Take((int)consumptionHistoryHeaderResponse.CalCount).Select(tsDailyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new DailyConsumptionHistory(consumptionHistoryEntry)).ToList();
+                    consumptionHistories = historyByteEntries.Take(consumptionHistoryHeaderResponse.CalCount).Select(tsDailyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new DailyConsumptionHistory(consumptionHistoryEntry)).ToList();
                 }
                 return consumptionHistories;
             }, false);
@@ -926,7 +926,7 @@ namespace DravaZa.Controllers
                         totalBytesRead.AddRange(readConsumptionHistoryResponse.Bytes.Take(readConsumptionHistoryRequest.NumBytes));
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryEntrySizeBytes));
-                    consumptionHistories = historyByteEntries.Take((int)consumptionHistoryHeaderResponse.CalCount).Select(V2.tsWeeklyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new WeeklyConsumptionHistory(consumptionHistoryEntry)).ToList();
+                    consumptionHistories = historyByteEntries.Take(consumptionHistoryHeaderResponse.CalCount).Select(V2.tsWeeklyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new WeeklyConsumptionHistory(consumptionHistoryEntry)).ToList();
                 }
                 else if (Connection.ProtocolVersion == 3)
                 {
@@ -1001,7 +1001,7 @@ namespace DravaZa.Controllers
                         totalBytesRead.AddRange(readConsumptionHistoryResponse.Bytes.Take(readConsumptionHistoryRequest.NumBytes));
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryEntrySizeBytes));
-                    consumptionHistories = historyByteEntries.Take((int)consumptionHistoryHeaderResponse.CalCount).Select(tsWeeklyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new WeeklyConsumptionHistory(consumptionHistoryEntry)).ToList();
+                    consumptionHistories = historyByteEntries.Take(consumptionHistoryHeaderResponse.CalCount).Select(tsWeeklyConsumptionHistoryEntry.CreateFromByteArray).Select(consumptionHistoryEntry => new WeeklyConsumptionHistory(consumptionHistoryEntry)).ToList();
                 }
 
                 return consumptionHistories;
@@ -1096,7 +1096,7 @@ namespace DravaZa.Controllers
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(HDA2HistoryHeaderResponse.HistoryEntrySizeBytes));
                     // The number of entries kept comes from HDA2TestHistoryCount.
-                    HDA2Histories = historyByteEntries.Take((int)HDA2HistoryHeaderResponse.HDA2TestHistoryCount).Select(tsHDA2TestHistoryEntry.CreateFromByteArray).Select(HDA2HistoryEntry => new HDA2TestHistory(HDA2HistoryEntry)).ToList();
+                    HDA2Histories = historyByteEntries.Take(HDA2HistoryHeaderResponse.HDA2TestHistoryCount).Select(tsHDA2TestHistoryEntry.CreateFromByteArray).Select(HDA2HistoryEntry => new HDA2TestHistory(HDA2HistoryEntry)).ToList();
                 }
 
                 return HDA2Histories;
@@ -1191,7 +1191,7 @@ namespace DravaZa.Controllers
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(blowdownHistoryHeaderResponse.HistoryEntrySizeBytes));
                     // The number of entries kept comes from BlowdownCount.
-                    blowdownHistories = historyByteEntries.Take((int)blowdownHistoryHeaderResponse.BlowdownCount).Select(tsBlowdownHistoryEntry.CreateFromByteArray).Select(cycleHistoryEntry => new BlowdownHistory(cycleHistoryEntry)).ToList();
+                    blowdownHistories = historyByteEntries.Take(blowdownHistoryHeaderResponse.BlowdownCount).Select(tsBlowdownHistoryEntry.CreateFromByteArray).Select(blowdownHistoryEntry => new BlowdownHistory(blowdownHistoryEntry)).ToList();
                 }
                 return blowdownHistories;
             }, false);
@@ -1285,7 +1285,7 @@ namespace DravaZa.Controllers
                     }
                     var historyByteEntries = totalBytesRead.ToArray().Segment(Convert.ToInt32(cycleHistoryHeaderResponse.HistoryEntrySizeBytes));
                     // The number of entries kept comes from CycleCount.
-                    cycleHistories = historyByteEntries.Take((int)cycleHistoryHeaderResponse.CycleCount).Select(tsCycleHistoryEntry.CreateFromByteArray).Select(cycleHistoryEntry => new CycleHistory(configuration, cycleHistoryEntry)).ToList();
+                    cycleHistories = historyByteEntries.Take(cycleHistoryHeaderResponse.CycleCount).Select(tsCycleHistoryEntry.CreateFromByteArray).Select(cycleHistoryEntry => new CycleHistory(configuration, cycleHistoryEntry)).ToList();
                 }
                 return cycleHistories;
             }, false);
@@ -1510,8 +1510,8 @@ namespace DravaZa.Controllers
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
                             // Each numeric slot is the 4 bytes from offset 10 of the reply,
                             // converted according to the item's type.
-                            var readAinValue = readBuffer.Skip(10).Take(4).ToArray();
-                            itemValues.Add(item.ConvertBytesToString(readAinValue));
+                            var valueBytes = readBuffer.Skip(10).Take(4).ToArray();
+                            itemValues.Add(item.ConvertBytesToString(valueBytes));
                         }
                         return itemValues;
                     }
@@ -1531,7 +1531,7 @@ namespace DravaZa.Controllers
                         AppModelID = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppModelID,
                         AppModelItemMapVersion = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppModelItemMapVersion,
                         ItemClass = (PreferredCommunicationProtocol.PrefComStructuresV3.teItemClass)item.GetItemClass(),
-                        ItemID = (ushort)((Configuration)configuration).GenerateItemID(item),
+                        ItemID = (ushort)configuration.GenerateItemID(item),
                         Offset = 0 // offset reset
                     };
                     if (item.ValueType == "STRING")
@@ -1564,8 +1564,8 @@ namespace DravaZa.Controllers
                             packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(60, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
-                            var readAinValue = readBuffer.Skip(10).Take(4).ToArray();
-                            itemValues.Add(item.ConvertBytesToString(readAinValue));
+                            var valueBytes = readBuffer.Skip(10).Take(4).ToArray();
+                            itemValues.Add(item.ConvertBytesToString(valueBytes));
                         }
                         return itemValues;
                     }
@@ -1619,28 +1619,28 @@ namespace DravaZa.Controllers
                         for (int i = 0; i < item.Count; i++)
                         {
                             writeItemRequest.Offset = (ushort)i;
-                            var byteRead = new byte[4];
+                            var bytesToWrite = new byte[4];
                             if (i < inStr.Length)
                             {
-                                byteRead = item.ConvertStringToBytes(inStr.ElementAt(i).ToString());
+                                bytesToWrite = item.ConvertStringToBytes(inStr.ElementAt(i).ToString());
                             }
                             // BitConverter.ToUInt32 reads the first 4 bytes, so
                             // ConvertStringToBytes must return at least 4.
-                            writeItemRequest.Value = BitConverter.ToUInt32(byteRead);
+                            writeItemRequest.Value = BitConverter.ToUInt32(bytesToWrite);
                             packet.Data = writeItemRequest.ToByteArray().ExtendTo(60, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
-                            var ainWriteItemResponsePacket = new V2.tsPrefComPacket();
-                            var ainWriteItemResponse = new V2.tsPrefComWriteItemResponse();
-                            ainWriteItemResponsePacket.FromByteArray(readBuffer);
-                            ainWriteItemResponse.FromByteArray(ainWriteItemResponsePacket.Data);
+                            var writeItemResponsePacket = new V2.tsPrefComPacket();
+                            var writeItemResponse = new V2.tsPrefComWriteItemResponse();
+                            writeItemResponsePacket.FromByteArray(readBuffer);
+                            writeItemResponse.FromByteArray(writeItemResponsePacket.Data);
 
                             // A non-zero WriteFailed carries a null-terminated message, reported
                             // with the item description as prefix.
-                            if (ainWriteItemResponse.WriteFailed > 0)
+                            if (writeItemResponse.WriteFailed > 0)
                             {
-                                errorMessages.Add($"{item.Description}: {Extensions.Extensions.ToNullTerminatedString(ainWriteItemResponse.Message)}");
+                                errorMessages.Add($"{item.Description}: {writeItemResponse.Message.ToNullTerminatedString()}");
                             }
                         }
                     }
@@ -1660,14 +1660,14 @@ namespace DravaZa.Controllers
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
-                            var ainWriteItemResponsePacket = new V2.tsPrefComPacket();
-                            var ainWriteItemResponse = new V2.tsPrefComWriteItemResponse();
-                            ainWriteItemResponsePacket.FromByteArray(readBuffer);
-                            ainWriteItemResponse.FromByteArray(ainWriteItemResponsePacket.Data);
+                            var writeItemResponsePacket = new V2.tsPrefComPacket();
+                            var writeItemResponse = new V2.tsPrefComWriteItemResponse();
+                            writeItemResponsePacket.FromByteArray(readBuffer);
+                            writeItemResponse.FromByteArray(writeItemResponsePacket.Data);
 
-                            if (ainWriteItemResponse.WriteFailed > 0)
+                            if (writeItemResponse.WriteFailed > 0)
                             {
-                                errorMessages.Add($"{item.Description}: {Extensions.Extensions.ToNullTerminatedString(ainWriteItemResponse.Message)}");
+                                errorMessages.Add($"{item.Description}: {writeItemResponse.Message.ToNullTerminatedString()}");
                             }
                         }
                     }
@@ -1701,24 +1701,24 @@ namespace DravaZa.Controllers
                         for (int i = 0; i < item.Count; i++)
                         {
                             writeItemRequest.Offset = (ushort)i;
-                            var byteRead = new byte[4];
+                            var bytesToWrite = new byte[4];
                             if (i < inStr.Length)
                             {
-                                byteRead = item.ConvertStringToBytes(inStr.ElementAt(i).ToString());
+                                bytesToWrite = item.ConvertStringToBytes(inStr.ElementAt(i).ToString());
                             }
-                            writeItemRequest.Value = BitConverter.ToUInt32(byteRead);
+                            writeItemRequest.Value = BitConverter.ToUInt32(bytesToWrite);
                             packet.Data = writeItemRequest.ToByteArray().ExtendTo(60, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
-                            var ainWriteItemResponsePacket = new V2.tsPrefComPacket();
-                            var ainWriteItemResponse = new V2.tsPrefComWriteItemResponse();
-                            ainWriteItemResponsePacket.FromByteArray(readBuffer);
-                            ainWriteItemResponse.FromByteArray(ainWriteItemResponsePacket.Data);
+                            var writeItemResponsePacket = new V2.tsPrefComPacket();
+                            var writeItemResponse = new V2.tsPrefComWriteItemResponse();
+                            writeItemResponsePacket.FromByteArray(readBuffer);
+                            writeItemResponse.FromByteArray(writeItemResponsePacket.Data);
 
-                            if (ainWriteItemResponse.WriteFailed > 0)
+                            if (writeItemResponse.WriteFailed > 0)
                             {
-                                errorMessages.Add($"{item.Description}: {Extensions.Extensions.ToNullTerminatedString(ainWriteItemResponse.Message)}");
+                                errorMessages.Add($"{item.Description}: {writeItemResponse.Message.ToNullTerminatedString()}");
                             }
                         }
                     }
@@ -1736,14 +1736,14 @@ namespace DravaZa.Controllers
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
-                            var ainWriteItemResponsePacket = new V2.tsPrefComPacket();
-                            var ainWriteItemResponse = new V2.tsPrefComWriteItemResponse();
-                            ainWriteItemResponsePacket.FromByteArray(readBuffer);
-                            ainWriteItemResponse.FromByteArray(ainWriteItemResponsePacket.Data);
+                            var writeItemResponsePacket = new V2.tsPrefComPacket();
+                            var writeItemResponse = new V2.tsPrefComWriteItemResponse();
+                            writeItemResponsePacket.FromByteArray(readBuffer);
+                            writeItemResponse.FromByteArray(writeItemResponsePacket.Data);
 
-                            if (ainWriteItemResponse.WriteFailed > 0)
+                            if (writeItemResponse.WriteFailed > 0)
                             {
-                                errorMessages.Add($"{item.Description}: {Extensions.Extensions.ToNullTerminatedString(ainWriteItemResponse.Message)}");
+                                errorMessages.Add($"{item.Description}: {writeItemResponse.Message.ToNullTerminatedString()}");
                             }
                         }
                     }

@@ -28,7 +28,7 @@ namespace DravaZa.Controllers.Histories.Alarm
             StateMessage = alarmHistory.StateMessage.ToNullTerminatedString();
             Message = alarmHistory.Message.ToNullTerminatedString();
             // ValueDP sets the number of decimal places, e.g. 2 gives "#,##0.00"
-            Value = alarmHistory.ValueExists != 0 ? alarmHistory.Value.ToString("#,##0" + (alarmHistory.ValueDP > 0 ? "." : "") + "".PadRight((int)alarmHistory.ValueDP, '0')) + " " + alarmHistory.ValueUnitsString.ToNullTerminatedString() : "";
+            Value = alarmHistory.ValueExists != 0 ? alarmHistory.Value.ToString("#,##0" + (alarmHistory.ValueDP > 0 ? "." : "") + "".PadRight(alarmHistory.ValueDP, '0')) + " " + alarmHistory.ValueUnitsString.ToNullTerminatedString() : "";
             // Units are also kept separately, even though Value already ends with them.
             Units = alarmHistory.ValueUnitsString.ToNullTerminatedString();
         }
@@ -40,7 +40,7 @@ namespace DravaZa.Controllers.Histories.Alarm
             AlarmType = (AlarmType)(alarmHistory.IsAlarm != 0 ? 0 : 1);
             StateMessage = alarmHistory.StateMessage.ToNullTerminatedString();
             Message = alarmHistory.Message.ToNullTerminatedString();
-            Value = alarmHistory.ValueExists != 0 ? alarmHistory.Value.ToString("#,##0" + (alarmHistory.ValueDP > 0 ? "." : "") + "".PadRight((int)alarmHistory.ValueDP, '0')) + " " + alarmHistory.ValueUnitsString.ToNullTerminatedString() : "";
+            Value = alarmHistory.ValueExists != 0 ? alarmHistory.Value.ToString("#,##0" + (alarmHistory.ValueDP > 0 ? "." : "") + "".PadRight(alarmHistory.ValueDP, '0')) + " " + alarmHistory.ValueUnitsString.ToNullTerminatedString() : "";
             Units = alarmHistory.ValueUnitsString.ToNullTerminatedString();
         }
     }

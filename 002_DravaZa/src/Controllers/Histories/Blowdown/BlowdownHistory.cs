@@ -12,12 +12,12 @@ namespace DravaZa.Controllers.Histories.Blowdown
         public string BlowdownName { get; private set; }
         public DateTime? Date { get; private set; }
 
-        public BlowdownHistory(tsBlowdownHistoryEntry cycleHistory)
+        public BlowdownHistory(tsBlowdownHistoryEntry blowdownHistory)
         {
-            ID = Convert.ToInt32(cycleHistory.BlowdownID);
+            ID = Convert.ToInt32(blowdownHistory.BlowdownID);
             // Cut at the first terminator of the fixed-size name field.
-            BlowdownName = cycleHistory.BlowdownIDString.ToNullTerminatedString();
-            Date = HistoryTimeStamp.BuildDateTime(cycleHistory.TimeStamp);
+            BlowdownName = blowdownHistory.BlowdownIDString.ToNullTerminatedString();
+            Date = HistoryTimeStamp.BuildDateTime(blowdownHistory.TimeStamp);
         }
     }
 }

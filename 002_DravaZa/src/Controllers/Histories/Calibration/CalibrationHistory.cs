@@ -29,8 +29,8 @@ namespace DravaZa.Controllers.Histories.Calibration
             Date = HistoryTimeStamp.BuildDateTime(calibrationHistory.TimeStamp);
             // The code is an index into the enumeration list, so the list order has to match the
             // code values; an out-of-range code throws.
-            AutoRangeMessage = configuration.EnumerationsByID.GetValue("te30AutoRangeMessageCodes").ElementAt((int)calibrationHistory.AutoRangeResultMessageCode).Value;
-            CalibrationMessage = configuration.EnumerationsByID.GetValue("te30CalMessageCodes").ElementAt((int)calibrationHistory.CalResultMessageCode).Value;
+            AutoRangeMessage = configuration.EnumerationsByID.GetValue("te30AutoRangeMessageCodes").ElementAt(calibrationHistory.AutoRangeResultMessageCode).Value;
+            CalibrationMessage = configuration.EnumerationsByID.GetValue("te30CalMessageCodes").ElementAt(calibrationHistory.CalResultMessageCode).Value;
             OpacityBefore = calibrationHistory.OpacityBeforeCal;
             OpacityAfter = calibrationHistory.OpacityAfterCal;
             // Any nonzero value counts as true.

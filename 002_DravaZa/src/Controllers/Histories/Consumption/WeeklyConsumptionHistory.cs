@@ -16,25 +16,25 @@ namespace DravaZa.Controllers.Histories.Consumption
         public float Value { get; private set; }
         public string Units { get; private set; }
 
-        public WeeklyConsumptionHistory(tsWeeklyConsumptionHistoryEntry dailyConsumptionHistory)
+        public WeeklyConsumptionHistory(tsWeeklyConsumptionHistoryEntry weeklyConsumptionHistory)
         {
-            TankID = Convert.ToInt32(dailyConsumptionHistory.TankID);
-            TankName = dailyConsumptionHistory.TankIDString.ToNullTerminatedString();
+            TankID = Convert.ToInt32(weeklyConsumptionHistory.TankID);
+            TankName = weeklyConsumptionHistory.TankIDString.ToNullTerminatedString();
             // The date shown for a weekly entry is the start of the week's period.
-            Date = HistoryTimeStamp.BuildDateTime(dailyConsumptionHistory.StartTime);
-            // The V2 value is cast to float, which keeps fractions; daily entries are converted to
-            // int instead.
-            Value = (float)dailyConsumptionHistory.Value;
-            Units = dailyConsumptionHistory.TankUnitsString.ToNullTerminatedString();
+            Date = HistoryTimeStamp.BuildDateTime(weeklyConsumptionHistory.StartTime);
+            // The value stays a float, which keeps fractions; daily entries are converted to int
+            // instead.
+            Value = weeklyConsumptionHistory.Value;
+            Units = weeklyConsumptionHistory.TankUnitsString.ToNullTerminatedString();
         }
 
-        public WeeklyConsumptionHistory(tsWeeklyConsumptionHistoryV3 dailyConsumptionHistory)
+        public WeeklyConsumptionHistory(tsWeeklyConsumptionHistoryV3 weeklyConsumptionHistory)
         {
-            TankID = Convert.ToInt32(dailyConsumptionHistory.TankID);
-            TankName = dailyConsumptionHistory.TankIDString.ToNullTerminatedString();
-            Date = HistoryTimeStamp.BuildDateTime(dailyConsumptionHistory.StartTime);
-            Value = dailyConsumptionHistory.Value;
-            Units = dailyConsumptionHistory.TankUnitsString.ToNullTerminatedString();
+            TankID = Convert.ToInt32(weeklyConsumptionHistory.TankID);
+            TankName = weeklyConsumptionHistory.TankIDString.ToNullTerminatedString();
+            Date = HistoryTimeStamp.BuildDateTime(weeklyConsumptionHistory.StartTime);
+            Value = weeklyConsumptionHistory.Value;
+            Units = weeklyConsumptionHistory.TankUnitsString.ToNullTerminatedString();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace DravaZa.Controllers.Histories.Cycle
             Zone = Convert.ToInt32(cycleHistory.ZoneNumber);
             // The code is used as a position in the "teZoneStatus" list, so the list order has to
             // match the code values; a code past the end throws.
-            CycleResultMessage = configuration.EnumerationsByID.GetValue("teZoneStatus").ElementAt((int)cycleHistory.CycleResultMessageCode).Value;
+            CycleResultMessage = configuration.EnumerationsByID.GetValue("teZoneStatus").ElementAt(cycleHistory.CycleResultMessageCode).Value;
             CycleNumber = Convert.ToInt32(cycleHistory.CycleNumber);
             CycleSeconds = Convert.ToInt32(cycleHistory.CycleLengthSeconds);
             Date = HistoryTimeStamp.BuildDateTime(cycleHistory.TimeStamp);
