@@ -157,8 +157,7 @@ namespace DravaZa.Controllers.Configurations {
         private void ProcessReleaseName(XPathNavigator xPathNavigator) {
             string releaseName = xPathNavigator.SelectSingleNode("./text()").Value.Trim();
             int idx = releaseName.IndexOf(".");
-            string productName = releaseName.Substring(0, idx);
-            ProductName = productName;
+            ProductName = releaseName.Substring(0, idx);
         }
 
         /// <summary>
@@ -206,8 +205,8 @@ namespace DravaZa.Controllers.Configurations {
                         case "MBAddress": item.ModbusAddress = Convert.ToInt32(xPathNavigator.SelectSingleNode("./text()").Value.Trim()); break;
                         case "Count": item.Count = Convert.ToInt32(xPathNavigator.SelectSingleNode("./text()").Value.Trim()); break;
                         case "Limits":
-                            string min = xPathNavigator.GetAttribute("min","").ToString();
-                            string max = xPathNavigator.GetAttribute("max","").ToString();
+                            string min = xPathNavigator.GetAttribute("min","");
+                            string max = xPathNavigator.GetAttribute("max","");
                             item.Limits = new Limits(min, max);
                             break;
                         case "Default": item.Default = xPathNavigator.SelectSingleNode("./text()").Value.Trim(); break;
@@ -342,7 +341,7 @@ namespace DravaZa.Controllers.Configurations {
         /// Functions are kept in file order.
         /// </summary>
         private void ProcessConversion(XPathNavigator xPathNavigator) {
-            int version = Convert.ToInt32(xPathNavigator.GetAttribute("version", "").ToString());
+            int version = Convert.ToInt32(xPathNavigator.GetAttribute("version", ""));
             Conversion conversion = new Conversion();
             xPathNavigator.MoveToFirstChild();
             do {
@@ -363,8 +362,7 @@ namespace DravaZa.Controllers.Configurations {
 
             var index = xPathNavigator.GetAttribute("index", "");
             if (index != string.Empty)  {
-                int indexValue = Convert.ToInt32(xPathNavigator.GetAttribute("index", ""));
-                group.Index = indexValue;
+                group.Index = Convert.ToInt32(index);
             }
 
             // Iterate through the child nodes (if any) of the group
@@ -384,9 +382,7 @@ namespace DravaZa.Controllers.Configurations {
 
         private Item ProcessEditInfo(XPathNavigator xPathNavigator) {
             string itemID = xPathNavigator.GetAttribute("item", "");
-            Item item = ItemsByID.GetValue(itemID);
-
-            return item;
+            return ItemsByID.GetValue(itemID);
         }
 
         /// <summary>
@@ -418,8 +414,7 @@ namespace DravaZa.Controllers.Configurations {
         /// </summary>
         public int GenerateItemID(Item item) {
             var itemsOfSameClass = ItemsByID.Values.Where(itemMatch => itemMatch.GetItemClass() == item.GetItemClass()).ToList();
-            var index = itemsOfSameClass.FindIndex(itemMatch => itemMatch.ID == item.ID);
-            return index;
+            return itemsOfSameClass.FindIndex(itemMatch => itemMatch.ID == item.ID);
         }
 
         /// <summary>

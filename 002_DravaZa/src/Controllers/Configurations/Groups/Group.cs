@@ -86,8 +86,7 @@ namespace DravaZa.Controllers.Configurations.Groups
                     groupsList.Add(childGroup);
                 groupsList.AddRange(childGroup.GetGroups(itemID));
             }
-            List<Group> groups = groupsList;
-            return groups;
+            return groupsList;
         }
 
         /// <summary>
@@ -96,14 +95,13 @@ namespace DravaZa.Controllers.Configurations.Groups
         /// </summary>
         public Group Clone(Dictionary<string, Items.Item> itemsByID)
         {
-            Group clone = new Group()
+            return new Group()
             {
                 Name = new string(this.Name),
                 Index = this.Index,
                 Items = new List<Items.Item>(this.Items?.Where(item => item is not null).Select(item => itemsByID.GetValue(item.ID))),
                 Groups = new List<Group>(this.Groups?.Select(group => group?.Clone(itemsByID)))
             };
-            return clone;
         }
     }
 }

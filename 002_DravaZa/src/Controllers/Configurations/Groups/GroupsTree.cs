@@ -64,12 +64,11 @@ namespace DravaZa.Controllers.Configurations.Groups
             List<Group> groupsList = new List<Group>();
             foreach (Group root in Roots)
             {
-                if ((root.Items).Any(sourceItem => sourceItem.ID == item.ID))
+                if (root.Items.Any(sourceItem => sourceItem.ID == item.ID))
                     groupsList.Add(root);
                 groupsList.AddRange(root.GetGroups(item.ID));
             }
-            List<Group> groups = groupsList;
-            return groups;
+            return groupsList;
         }
         /// <summary>
         /// Builds a readable diff of persistent item values. The pairs are keyed by (group Index,
@@ -79,17 +78,17 @@ namespace DravaZa.Controllers.Configurations.Groups
         public List<Difference> Compare(GroupsTree newTree, Configuration oldConfig, Configuration newConfig)
         {
             List<Difference> differences = new();
-            List<KeyValuePair<Group, Item>> sourceItemMap = this.BuildItemMapRoot(new List<string>());
-            List<KeyValuePair<Group, Item>> list = newTree.BuildItemMapRoot(new List<string>());
-            IEnumerable<KeyValuePair<Group, Item>> combinedItems = sourceItemMap.UnionBy<KeyValuePair<Group, Item>, (int, string)>(list, selector => (selector.Key.Index, selector.Value.ID));
+            List<KeyValuePair<Group, Item>> oldItemMap = this.BuildItemMapRoot(new List<string>());
+            List<KeyValuePair<Group, Item>> newItemMap = newTree.BuildItemMapRoot(new List<string>());
+            IEnumerable<KeyValuePair<Group, Item>> combinedItems = oldItemMap.UnionBy<KeyValuePair<Group, Item>, (int, string)>(newItemMap, selector => (selector.Key.Index, selector.Value.ID));
             foreach (var combinedItem in combinedItems)
             {
                 // SingleOrDefault throws if the same (Index, ID) appears twice on one side; a pair
                 // missing on one side gives a default pair with a null Value.
-                KeyValuePair<Group, Item> keyValuePair1 = sourceItemMap.SingleOrDefault(keyValue => keyValue.Key.Index == combinedItem.Key.Index && keyValue.Value.ID == combinedItem.Value.ID);
-                KeyValuePair<Group, Item> keyValuePair2 = list.SingleOrDefault(keyValue => keyValue.Key.Index == combinedItem.Key.Index && keyValue.Value.ID == combinedItem.Value.ID);
-                IEnumerable<string> oldValue = keyValuePair1.Value?.ActualValue ?? Enumerable.Empty<string>();
-                IEnumerable<string> newValue = keyValuePair2.Value?.ActualValue ?? Enumerable.Empty<string>();
+                KeyValuePair<Group, Item> oldPair = oldItemMap.SingleOrDefault(keyValue => keyValue.Key.Index == combinedItem.Key.Index && keyValue.Value.ID == combinedItem.Value.ID);
+                KeyValuePair<Group, Item> newPair = newItemMap.SingleOrDefault(keyValue => keyValue.Key.Index == combinedItem.Key.Index && keyValue.Value.ID == combinedItem.Value.ID);
+                IEnumerable<string> oldValue = oldPair.Value?.ActualValue ?? Enumerable.Empty<string>();
+                IEnumerable<string> newValue = newPair.Value?.ActualValue ?? Enumerable.Empty<string>();
                 // A count above 1 means the item sits in several groups, each standing for a
                 // single element at the group's Index.
                 int count = combinedItems.Where(kv => kv.Value.ID == combinedItem.Value.ID).Count();
@@ -98,16 +97,16 @@ namespace DravaZa.Controllers.Configurations.Groups
                     oldValue = new List<string>() { oldValue.ElementAtOrDefault(combinedItem.Key.Index) };
                     newValue = new List<string>() { newValue.ElementAtOrDefault(combinedItem.Key.Index) };
                 }
-                List<string> add = new List<string>();
-                List<string> remove = new List<string>();
+                List<string> oldTexts = new List<string>();
+                List<string> newTexts = new List<string>();
                 if (!oldValue.SequenceEqual(newValue))
                 {
-                    // Despite their names, add receives the old value and remove the new one. This
-                    // order is what Difference receives.
+                    // The old values go first and the new ones second, the order Difference
+                    // takes.
                     if (combinedItem.Value.ValueType == "STRING")
                     {
-                        add.Add(keyValuePair1.Value?.ActualValue.First() ?? string.Empty);
-                        remove.Add(keyValuePair2.Value?.ActualValue.First() ?? string.Empty);
+                        oldTexts.Add(oldPair.Value?.ActualValue.First() ?? string.Empty);
+                        newTexts.Add(newPair.Value?.ActualValue.First() ?? string.Empty);
                     }
                     else if (count == 1)
                     {
@@ -115,33 +114,33 @@ namespace DravaZa.Controllers.Configurations.Groups
                         // Count long.
                         for (int i = 0; i < combinedItem.Value?.Count; i++)
                         {
-                            add.Add(keyValuePair1.Value?.ActualValue[i] ?? string.Empty);
-                            remove.Add(keyValuePair2.Value?.ActualValue[i] ?? string.Empty);
+                            oldTexts.Add(oldPair.Value?.ActualValue[i] ?? string.Empty);
+                            newTexts.Add(newPair.Value?.ActualValue[i] ?? string.Empty);
                         }
                     }
                     else
                     {
-                        add.Add(keyValuePair1.Value?.ActualValue[keyValuePair1.Key.Index] ?? string.Empty);
-                        remove.Add(keyValuePair2.Value?.ActualValue[keyValuePair2.Key.Index] ?? string.Empty);
+                        oldTexts.Add(oldPair.Value?.ActualValue[oldPair.Key.Index] ?? string.Empty);
+                        newTexts.Add(newPair.Value?.ActualValue[newPair.Key.Index] ?? string.Empty);
                     }
 
                     if (!string.IsNullOrEmpty(combinedItem.Value?.EnumType))
                     {
-                        if (keyValuePair1.Value != null)
+                        if (oldPair.Value != null)
                         {
-                            IEnumerable<string> enumerationValues = oldConfig.GetEnumeration(keyValuePair1.Value).Values;
+                            IEnumerable<string> enumerationValues = oldConfig.GetEnumeration(oldPair.Value).Values;
                             // Maps a numeric value to its enumeration label by position. Example:
                             // "2" becomes the third value. A value that is not an integer throws.
-                            add = add.Select(value => enumerationValues.ElementAt(Convert.ToInt32(value))).ToList();
+                            oldTexts = oldTexts.Select(value => enumerationValues.ElementAt(Convert.ToInt32(value))).ToList();
                         }
-                        if (keyValuePair2.Value != null)
+                        if (newPair.Value != null)
                         {
-                            IEnumerable<string> enumerationValues = newConfig.GetEnumeration(keyValuePair2.Value).Values;
-                            remove = remove.Select(value => enumerationValues.ElementAt(Convert.ToInt32(value))).ToList();
+                            IEnumerable<string> enumerationValues = newConfig.GetEnumeration(newPair.Value).Values;
+                            newTexts = newTexts.Select(value => enumerationValues.ElementAt(Convert.ToInt32(value))).ToList();
                         }
                     }
 
-                    differences.Add(new Difference(combinedItem.Value?.Description, add, remove));
+                    differences.Add(new Difference(combinedItem.Value?.Description, oldTexts, newTexts));
                 }
             }
             return differences;
@@ -155,10 +154,10 @@ namespace DravaZa.Controllers.Configurations.Groups
         public List<KeyValuePair<Group, Item>> BuildItemMapRoot(List<string> nodeNames)
         {
             IEnumerable<Item> items = GetItems(nodeNames).Where(item => item != null).Where(item => item.IsPersistent);
-            IEnumerable<Group> groups1 = GetGroups(nodeNames);
+            IEnumerable<Group> pathGroups = GetGroups(nodeNames);
             // Intersect compares groups by reference, so both queries must walk this same tree.
-            IEnumerable<Group> source = items.SelectMany(item => GetGroups(item)).Where(item => item != null).Distinct()
-                .Intersect(groups1);
+            IEnumerable<Group> source = items.SelectMany(item => GetGroups(item)).Where(group => group != null).Distinct()
+                .Intersect(pathGroups);
             return source.SelectMany(group => group.Items.Select(item => new KeyValuePair<Group, Item>(group, item))).ToList();
         }
         /// <summary>
@@ -166,11 +165,10 @@ namespace DravaZa.Controllers.Configurations.Groups
         /// </summary>
         public GroupsTree Clone(Dictionary<string, Item> itemsByID)
         {
-            GroupsTree clone = new GroupsTree()
+            return new GroupsTree()
             {
                 Roots = new List<Group>(this.Roots?.Select(root => root?.Clone(itemsByID)))
             };
-            return clone;
         }
     }
 }

@@ -117,8 +117,7 @@ namespace DravaZa.Controllers.Configurations.Items
                     str = BitConverter.ToInt16(bytes, 0).ToString();
                     break;
                 case "UINT32":
-                    uint uint32 = BitConverter.ToUInt32(bytes, 0);
-                    str = uint32.ToString();
+                    str = BitConverter.ToUInt32(bytes, 0).ToString();
                     break;
                 case "SINT32":
                     str = BitConverter.ToInt32(bytes, 0).ToString();
@@ -142,80 +141,80 @@ namespace DravaZa.Controllers.Configurations.Items
         /// Always returns exactly 4 bytes, zero-padded. A parse failure or unknown ValueType gives
         /// four zero bytes, and a STRING whose encoding exceeds 4 bytes makes Array.Copy throw.
         /// </summary>
-        public byte[] ConvertStringToBytes(string stringImplementation)
+        public byte[] ConvertStringToBytes(string value)
         {
-            byte[] bytes1 = Array.Empty<byte>();
+            byte[] bytes = Array.Empty<byte>();
             switch (ValueType)
             {
                 case "UINT8":
-                    if (ushort.TryParse(stringImplementation, out var result1))
+                    if (ushort.TryParse(value, out var uint8))
                     {
-                        bytes1 = BitConverter.GetBytes(result1);
+                        bytes = BitConverter.GetBytes(uint8);
                         break;
                     }
                     break;
                 case "SINT8":
-                    if (short.TryParse(stringImplementation, out var result2))
+                    if (short.TryParse(value, out var sint8))
                     {
-                        bytes1 = BitConverter.GetBytes(result2);
+                        bytes = BitConverter.GetBytes(sint8);
                         break;
                     }
                     break;
                 case "UINT16":
-                    if (ushort.TryParse(stringImplementation, out var result3))
+                    if (ushort.TryParse(value, out var uint16))
                     {
-                        bytes1 = BitConverter.GetBytes(result3);
+                        bytes = BitConverter.GetBytes(uint16);
                         break;
                     }
                     break;
                 case "SINT16":
-                    if (short.TryParse(stringImplementation, out var result4))
+                    if (short.TryParse(value, out var sint16))
                     {
-                        bytes1 = BitConverter.GetBytes(result4);
+                        bytes = BitConverter.GetBytes(sint16);
                         break;
                     }
                     break;
                 case "UINT32":
-                    if (uint.TryParse(stringImplementation, out var result5))
+                    if (uint.TryParse(value, out var uint32))
                     {
-                        bytes1 = BitConverter.GetBytes(result5);
+                        bytes = BitConverter.GetBytes(uint32);
                         break;
                     }
                     break;
                 case "SINT32":
-                    if (int.TryParse(stringImplementation, out var result6))
+                    if (int.TryParse(value, out var sint32))
                     {
-                        bytes1 = BitConverter.GetBytes(result6);
+                        bytes = BitConverter.GetBytes(sint32);
                         break;
                     }
                     break;
                 case "FLOAT":
                     // Parsing uses the current culture, so the decimal separator depends on the
                     // machine's locale.
-                    if (float.TryParse(stringImplementation, out var result7))
-                        bytes1 = BitConverter.GetBytes(result7);
+                    if (float.TryParse(value, out var single))
+                        bytes = BitConverter.GetBytes(single);
                     // The reversal runs even when parsing failed, in which case it reverses an
                     // empty array and has no effect.
                     if (!BitConverter.IsLittleEndian)
                     {
-                        bytes1 = bytes1.Reverse<byte>().ToArray<byte>();
+                        bytes = bytes.Reverse<byte>().ToArray<byte>();
                         break;
                     }
                     break;
                 case "Bit":
-                    if (ushort.TryParse(stringImplementation, out var result8))
+                    if (ushort.TryParse(value, out var bit))
                     {
-                        bytes1 = BitConverter.GetBytes(result8);
+                        bytes = BitConverter.GetBytes(bit);
                         break;
                     }
                     break;
                 case "STRING":
-                    bytes1 = Encoding.Default.GetBytes(stringImplementation);
+                    bytes = Encoding.Default.GetBytes(value);
                     break;
             }
-            byte[] bytes2 = new byte[4];
-            Array.Copy(bytes1, bytes2, bytes1.Length);
-            return bytes2;
+            byte[] paddedBytes = new byte[4];
+            Array.Copy(bytes, paddedBytes, bytes.Length);
+            return paddedBytes;
         }
 
         /// <summary>
@@ -224,7 +223,7 @@ namespace DravaZa.Controllers.Configurations.Items
         /// </summary>
         public Item Clone()
         {
-            Item clone = new Item()
+            return new Item()
             {
                 ID = new string(this.ID),
                 arrayIndex = this.arrayIndex,
@@ -248,7 +247,6 @@ namespace DravaZa.Controllers.Configurations.Items
                 ActualValue = new List<string>(this.ActualValue?.Select(actualValue => new string(actualValue)) ?? Enumerable.Empty<string>()),
                 DecimalPoint = this.DecimalPoint?.Clone()
             };
-            return clone;
         }
     }
 }

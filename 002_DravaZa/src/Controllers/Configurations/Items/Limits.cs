@@ -31,10 +31,10 @@ namespace DravaZa.Controllers.Configurations.Items
             switch (limit)
             {
                 case "UINT8_MIN":
-                    limitFromConstant = unchecked((Int16)0x8000).ToString();
+                    limitFromConstant = short.MinValue.ToString();
                     break;
                 case "UINT8_MAX":
-                    limitFromConstant = ((Int16)0x7FFF).ToString();
+                    limitFromConstant = short.MaxValue.ToString();
                     break;
                 case "FLT_MIN":
                     limitFromConstant = float.MinValue.ToString();
@@ -55,18 +55,18 @@ namespace DravaZa.Controllers.Configurations.Items
         /// </summary>
         public bool IsWithinLimits(string value)
         {
-            bool flag = false;
+            bool withinLimits = false;
             if (double.TryParse(value, out var result))
             {
                 double max;
                 string maximum = Maximum;
                 if (maximum == "UINT8_MAX")
                 {
-                    max = 32767.0;
+                    max = short.MaxValue;
                 }
                 else if (maximum == "FLT_MAX")
                 {
-                    max = 3.4028234663852886E+38;
+                    max = float.MaxValue;
                 }
                 else
                 {
@@ -77,13 +77,12 @@ namespace DravaZa.Controllers.Configurations.Items
                 switch (Minimum)
                 {
                     case "UINT8_MIN":
-                        min = -32768.0;
+                        min = short.MinValue;
                         break;
                     case "FLT_MIN":
-                        // Negative float max is used rather than float.MinValue's positive
-                        // smallest-normal meaning; float.MinValue in .NET is already
-                        // -3.4028235E+38.
-                        min = -3.4028234663852886E+38;
+                        // float.MinValue is the most negative float, -3.4028235E+38, not the
+                        // smallest positive normal value that FLT_MIN names in C.
+                        min = float.MinValue;
                         break;
                     default:
                         if (!double.TryParse(Minimum, out min))
@@ -91,19 +90,18 @@ namespace DravaZa.Controllers.Configurations.Items
                         break;
                 }
                 if (result >= min && result <= max)
-                    flag = true;
+                    withinLimits = true;
             }
-            return flag;
+            return withinLimits;
         }
 
         public Limits Clone()
         {
-            Limits clone = new Limits()
+            return new Limits()
             {
                 Maximum = new string(this.Maximum),
                 Minimum = new string(this.Minimum)
             };
-            return clone;
         }
     }
 }

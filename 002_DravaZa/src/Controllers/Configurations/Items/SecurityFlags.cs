@@ -58,7 +58,7 @@ namespace DravaZa.Controllers.Configurations.Items
         }
         public SecurityFlags Clone()
         {
-            SecurityFlags clone = new SecurityFlags()
+            return new SecurityFlags()
             {
                 ReadOnlyPC = this.ReadOnlyPC,
                 ReadOnlyModbus = this.ReadOnlyModbus,
@@ -66,7 +66,6 @@ namespace DravaZa.Controllers.Configurations.Items
                 ReadOnlyTouchscreen = this.ReadOnlyTouchscreen,
                 ReadOnlyWeb = this.ReadOnlyWeb
             };
-            return clone;
         }
     }
 }
