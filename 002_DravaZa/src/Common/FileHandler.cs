@@ -119,8 +119,7 @@ namespace DravaZa.Common
 
         public static Configuration LoadAndConvertOBTERENFile(string filePath)
         {
-            OBTERENItemEnvironment file = null;
-            file = OBTERENCsv.ReadCsv(filePath, out _, out _);
+            OBTERENItemEnvironment file = OBTERENCsv.ReadCsv(filePath, out _, out _);
 
             return BuildD4BFromOBTEREN(file);
         }
@@ -379,119 +378,112 @@ namespace DravaZa.Common
             new ("eVsTANKDin10Func", new("apD4B_TANKDinFunc", 4)),
             new ("eVsDIN10PrioritySel", new("apD4B_DINSensorOptions", 4))};
 
-            try
+            foreach (KeyValuePair<string, KeyValuePair<string, int>> itemIDIndexValue in itemIDIndexValuesByOBTERENItemID)
             {
-                foreach (KeyValuePair<string, KeyValuePair<string, int>> itemIDIndexValue in itemIDIndexValuesByOBTERENItemID)
+                // Entries whose source item is missing from the OBTEREN file keep the default set
+                // above.
+                if (file.HasItem(itemIDIndexValue.Key))
                 {
-                    // Entries whose source item is missing from the OBTEREN file keep the default set
-                    // above.
-                    if (file.HasItem(itemIDIndexValue.Key))
+                    string value = string.Empty;
+                    short converted = 0;
+                    int index = default;
+                    Item item = configuration.ItemsByID.GetValue(itemIDIndexValue.Value.Key);
+                    switch (itemIDIndexValue.Key)
                     {
-                        string value = string.Empty;
-                        short converted = 0;
-                        int index = default;
-                        Item item = configuration.ItemsByID.GetValue(itemIDIndexValue.Value.Key);
-                        switch (itemIDIndexValue.Key)
+                        case "eVsTANKAin1Func":
+                            converted = file.GetItem("eVsTANKAin1Func").GetInt16Val(0);
+                            // Function codes of 6 and above are shifted down by one, so 7
+                            // becomes 6 and 5 stays 5.
+                            index = converted >= 6 ? converted - 1 : converted;
+                            value = index.ToString();
+                            break;
+                        case "eVsTANKAin2Func":
+                            converted = file.GetItem("eVsTANKAin2Func").GetInt16Val(0);
+                            index = converted >= 6 ? converted - 1 : converted;
+                            value = index.ToString();
+                            break;
+                        case "eVsTANKAin3Func":
+                            converted = file.GetItem("eVsTANKAin3Func").GetInt16Val(0);
+                            index = converted >= 6 ? converted - 1 : converted;
+                            value = index.ToString();
+                            break;
+                        case "eVsTANKAin4Func":
+                            converted = file.GetItem("eVsTANKAin4Func").GetInt16Val(0);
+                            index = converted >= 6 ? converted - 1 : converted;
+                            value = index.ToString();
+                            break;
+                        case "eVsTANKAin5Func":
+                            converted = file.GetItem("eVsTANKAin5Func").GetInt16Val(0);
+                            index = converted >= 6 ? converted - 1 : converted;
+                            value = index.ToString();
+                            break;
+                        case "eVsTANKAin6Func":
+                            converted = file.GetItem("eVsTANKAin6Func").GetInt16Val(0);
+                            index = converted >= 6 ? converted - 1 : converted;
+                            value = index.ToString();
+                            break;
+                        default:
+                            value = file.GetItem(itemIDIndexValue.Key).GetInt32Val(0).ToString();
+                            break;
+                    }
+                    // FLOAT targets re-read the raw integer and place a decimal point
+                    // DecPtLiteral digits from the right. With literal 2, 1234 gives "12.34",
+                    // and 5 is padded to "05" and gives "0.05". 8- and 16-bit unsigned and Bit
+                    // sources get no decimal point.
+                    if (item.ValueType == "FLOAT")
+                    {
+                        OBTERENItem dpConvertSource = file.GetItem(itemIDIndexValue.Key);
+                        value = dpConvertSource.GetInt32Val(0).ToString();
+                        int offsetFromRight;
+                        switch (dpConvertSource)
                         {
-                            case "eVsTANKAin1Func":
-                                converted = file.GetItem("eVsTANKAin1Func").GetInt16Val(0);
-                                // Function codes of 6 and above are shifted down by one, so 7
-                                // becomes 6 and 5 stays 5.
-                                index = converted >= 6 ? converted - 1 : converted;
-                                value = index.ToString();
+                            case OBTERENItemBit efr:
+                                offsetFromRight = 0;
                                 break;
-                            case "eVsTANKAin2Func":
-                                converted = file.GetItem("eVsTANKAin2Func").GetInt16Val(0);
-                                index = converted >= 6 ? converted - 1 : converted;
-                                value = index.ToString();
+                            case OBTERENItemUINT8 efr:
+                                offsetFromRight = 0;
                                 break;
-                            case "eVsTANKAin3Func":
-                                converted = file.GetItem("eVsTANKAin3Func").GetInt16Val(0);
-                                index = converted >= 6 ? converted - 1 : converted;
-                                value = index.ToString();
+                            case OBTERENItemSINT8 efr:
+                                offsetFromRight = 0;
                                 break;
-                            case "eVsTANKAin4Func":
-                                converted = file.GetItem("eVsTANKAin4Func").GetInt16Val(0);
-                                index = converted >= 6 ? converted - 1 : converted;
-                                value = index.ToString();
+                            case OBTERENItemUINT16 efr:
+                                offsetFromRight = 0;
                                 break;
-                            case "eVsTANKAin5Func":
-                                converted = file.GetItem("eVsTANKAin5Func").GetInt16Val(0);
-                                index = converted >= 6 ? converted - 1 : converted;
-                                value = index.ToString();
+                            case OBTERENItemSINT16 efr:
+                                offsetFromRight = efr.DecPtLiteral;
                                 break;
-                            case "eVsTANKAin6Func":
-                                converted = file.GetItem("eVsTANKAin6Func").GetInt16Val(0);
-                                index = converted >= 6 ? converted - 1 : converted;
-                                value = index.ToString();
+                            case OBTERENItemUINT32 efr:
+                                offsetFromRight = efr.DecPtLiteral;
+                                break;
+                            case OBTERENItemSINT32 efr:
+                                offsetFromRight = efr.DecPtLiteral;
                                 break;
                             default:
-                                value = file.GetItem(itemIDIndexValue.Key).GetInt32Val(0).ToString();
-                                break;
+                                // Any other OBTEREN item type aborts the whole conversion.
+                                throw new Exception("Type not found");
                         }
-                        // FLOAT targets re-read the raw integer and place a decimal point
-                        // DecPtLiteral digits from the right. With literal 2, 1234 gives "12.34",
-                        // and 5 is padded to "05" and gives "0.05". 8- and 16-bit unsigned and Bit
-                        // sources get no decimal point.
-                        if (item.ValueType == "FLOAT")
+
+                        if (offsetFromRight > 0)
                         {
-                            OBTERENItem dpConvertSource = file.GetItem(itemIDIndexValue.Key);
-                            value = dpConvertSource.GetInt32Val(0).ToString();
-                            int offsetFromRight;
-                            switch (dpConvertSource)
+                            value = value.PadLeft(offsetFromRight, '0');
+                            value = value.Insert(value.Length - offsetFromRight, ".");
+                            if (value.StartsWith("."))
                             {
-                                case OBTERENItemBit efr:
-                                    offsetFromRight = 0;
-                                    break;
-                                case OBTERENItemUINT8 efr:
-                                    offsetFromRight = 0;
-                                    break;
-                                case OBTERENItemSINT8 efr:
-                                    offsetFromRight = 0;
-                                    break;
-                                case OBTERENItemUINT16 efr:
-                                    offsetFromRight = 0;
-                                    break;
-                                case OBTERENItemSINT16 efr:
-                                    offsetFromRight = efr.DecPtLiteral;
-                                    break;
-                                case OBTERENItemUINT32 efr:
-                                    offsetFromRight = efr.DecPtLiteral;
-                                    break;
-                                case OBTERENItemSINT32 efr:
-                                    offsetFromRight = efr.DecPtLiteral;
-                                    break;
-                                default:
-                                    // Any other OBTEREN item type aborts the whole conversion.
-                                    throw new Exception("Type not found");
-                            }
-
-                            if (offsetFromRight > 0)
-                            {
-                                value = value.PadLeft(offsetFromRight, '0');
-                                value = value.Insert(value.Length - offsetFromRight, ".");
-                                if (value.StartsWith("."))
-                                {
-                                    value = value.Insert(0, "0");
-                                }
+                                value = value.Insert(0, "0");
                             }
                         }
-
-                        item.ActualValue[itemIDIndexValue.Value.Value] = value;
                     }
+
+                    item.ActualValue[itemIDIndexValue.Value.Value] = value;
                 }
-                // These fixed values are written after the mapped ones, so they always win over
-                // anything mapped from the OBTEREN file.
-                configuration.ItemsByID.GetValue("dpCOM1_StopBits").ActualValue[0] = "1";
-                configuration.ItemsByID.GetValue("dpD4B_TANK1TrackDelCon").ActualValue[0] = "1";
-                configuration.ItemsByID.GetValue("dpD4B_TANK2TrackDelCon").ActualValue[0] = "1";
-                configuration.ItemsByID.GetValue("dpD4B_PrinterOption").ActualValue[0] = "1";
-                configuration.ItemsByID.GetValue("apD4B_NumberOfTanks").ActualValue[0] = "2";
             }
-            catch (Exception)
-            {
-                throw;
-            }
+            // These fixed values are written after the mapped ones, so they always win over
+            // anything mapped from the OBTEREN file.
+            configuration.ItemsByID.GetValue("dpCOM1_StopBits").ActualValue[0] = "1";
+            configuration.ItemsByID.GetValue("dpD4B_TANK1TrackDelCon").ActualValue[0] = "1";
+            configuration.ItemsByID.GetValue("dpD4B_TANK2TrackDelCon").ActualValue[0] = "1";
+            configuration.ItemsByID.GetValue("dpD4B_PrinterOption").ActualValue[0] = "1";
+            configuration.ItemsByID.GetValue("apD4B_NumberOfTanks").ActualValue[0] = "2";
 
             return configuration;
         }

@@ -898,7 +898,6 @@ namespace DravaZa.Common.DynamicElements
             {
                 if (item is KeyValuePair<Group, Item> itemByGroup)
                 {
-                    Group key = itemByGroup.Key;
                     Item value = itemByGroup.Value;
 
                     // Items with an enumeration type edit through a combo box; everything else,
@@ -1190,7 +1189,6 @@ namespace DravaZa.Common.DynamicElements
                 if (item is KeyValuePair<Group, Item> itemByGroup)
                 {
                     Configuration? configuration = UIHelper.FindVisualParent<DataGrid>(container)?.DataContext as Configuration;
-                    Group key = itemByGroup.Key;
                     Item value = itemByGroup.Value;
                     var groups = configuration.GroupsTree.GetGroups(value);
                     // Several non-string values in at most one group are shown as a nested grid of
