@@ -70,7 +70,7 @@ namespace DravaZa.Common
         /// </summary>
         public static Configuration LoadJCD2File(string fileName)
         {
-            List<string>? lines = System.IO.File.ReadLines(fileName).ToList();
+            List<string>? lines = File.ReadLines(fileName).ToList();
 
             string versionLine = lines.Take(1).Single();
             string[] versionInfo = versionLine.Split(':')[1].Split('.');
@@ -153,10 +153,10 @@ namespace DravaZa.Common
             }
 
             // Copy all configurations to the work space.
-            Directory.GetFiles(executableConfigurationsDirectory).ToList().ForEach(file => { System.IO.File.Copy(file, Path.Combine(configurationsDirectory, Path.GetFileName(file)), true); });
+            Directory.GetFiles(executableConfigurationsDirectory).ToList().ForEach(file => { File.Copy(file, Path.Combine(configurationsDirectory, Path.GetFileName(file)), true); });
 
             // Get all of the configuration files from the work directory.
-            List<string> configurationFiles = System.IO.Directory.GetFiles(configurationsDirectory).ToList();
+            List<string> configurationFiles = Directory.GetFiles(configurationsDirectory).ToList();
 
             // Files with the configuration prefix and an extension ending in "A" are configuration
             // definitions.
@@ -1081,7 +1081,7 @@ namespace DravaZa.Common
             List<string> lines = BuildJCD2File(configuration);
             string tempFileName = fileName + ".tmp";
             Write(tempFileName, lines);
-            System.IO.File.Replace(tempFileName, fileName, null);
+            File.Replace(tempFileName, fileName, null);
         }
 
         /// <summary>
@@ -1692,7 +1692,7 @@ namespace DravaZa.Common
 
         private static void Write(string path, List<string> lines)
         {
-            System.IO.File.WriteAllLines(path, lines);
+            File.WriteAllLines(path, lines);
         }
 
         /// <summary>

@@ -1530,7 +1530,7 @@ namespace DravaZa.Controllers
                         AppFirmwareHardwareID = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppFirmwareHardwareID,
                         AppModelID = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppModelID,
                         AppModelItemMapVersion = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppModelItemMapVersion,
-                        ItemClass = (PreferredCommunicationProtocol.PrefComStructuresV3.teItemClass)item.GetItemClass(),
+                        ItemClass = (teItemClass)item.GetItemClass(),
                         ItemID = (ushort)configuration.GenerateItemID(item),
                         Offset = 0 // offset reset
                     };
@@ -1686,7 +1686,7 @@ namespace DravaZa.Controllers
                         AppFirmwareHardwareID = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppFirmwareHardwareID,
                         AppModelID = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppModelID,
                         AppModelItemMapVersion = (Connection.DeviceIDPacket as tsPrefComIDPacketBaseV2thru_).AppModelItemMapVersion,
-                        ItemClass = (PreferredCommunicationProtocol.PrefComStructuresV3.teItemClass)item.GetItemClass(),
+                        ItemClass = (teItemClass)item.GetItemClass(),
                         ItemID = (ushort)configuration.GenerateItemID(item),
                         Offset = 0, // offset reset
                         Value = 0,

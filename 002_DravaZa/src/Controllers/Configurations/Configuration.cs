@@ -78,7 +78,7 @@ namespace DravaZa.Controllers.Configurations {
         /// </summary>
         private void LoadConfigurationFile(string configurationFile) {
             string aFilePath = configurationFile + JCConfigurationFileType.A.GetDescription();
-            if (System.IO.File.Exists(aFilePath)) {
+            if (File.Exists(aFilePath)) {
                 var aDocument = new XPathDocument(aFilePath);
                 XPathNavigator aNavigator = aDocument.CreateNavigator();
                 aNavigator.MoveToFirstChild();
@@ -88,7 +88,7 @@ namespace DravaZa.Controllers.Configurations {
             }
 
             string bFilePath = configurationFile + JCConfigurationFileType.B.GetDescription();
-            if (System.IO.File.Exists(bFilePath)) {
+            if (File.Exists(bFilePath)) {
                 var bDocument = new XPathDocument(bFilePath);
                 XPathNavigator bNavigator = bDocument.CreateNavigator();
                 bNavigator.MoveToFirstChild();
@@ -289,7 +289,7 @@ namespace DravaZa.Controllers.Configurations {
             // in a letter that is not a type name makes Enum.Parse throw.
             var configurationFileType = (JCConfigurationFileType)Enum.Parse(typeof(JCConfigurationFileType), filePath.Substring(filePath.Length - 1));
             string configurationFile = Path.Combine(ApplicationResources.WorkingDirectory, ApplicationResources.ConfigurationsFolder, filePath);
-            if (System.IO.File.Exists(configurationFile)) {
+            if (File.Exists(configurationFile)) {
                 // An include that has already been loaded stops the whole load, which also keeps
                 // include cycles from recursing forever.
                 if (Includes.Contains(filePath)) throw new Exception("Duplicate included file: " + filePath + ".\n\n Referenced by file " + _aFile);
