@@ -5,15 +5,12 @@ using DravaZa.Controllers.Configurations.Items;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Brushes = System.Windows.Media.Brushes;
-using DataTemplate = System.Windows.DataTemplate;
 
 namespace DravaZa.Common.DynamicElements
 {
@@ -901,7 +898,6 @@ namespace DravaZa.Common.DynamicElements
             {
                 if (item is KeyValuePair<Group, Item> itemByGroup)
                 {
-                    Group key = itemByGroup.Key;
                     Item value = itemByGroup.Value;
 
                     // Items with an enumeration type edit through a combo box; everything else,
@@ -1193,7 +1189,6 @@ namespace DravaZa.Common.DynamicElements
                 if (item is KeyValuePair<Group, Item> itemByGroup)
                 {
                     Configuration? configuration = UIHelper.FindVisualParent<DataGrid>(container)?.DataContext as Configuration;
-                    Group key = itemByGroup.Key;
                     Item value = itemByGroup.Value;
                     var groups = configuration.GroupsTree.GetGroups(value);
                     // Several non-string values in at most one group are shown as a nested grid of
