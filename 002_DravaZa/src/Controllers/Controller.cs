@@ -280,14 +280,14 @@ namespace DravaZa.Controllers
                     var readAlarmHistoryRequest = new V2.tsPrefComReadAlarmHistory
                     {
                         Offset = 0,
-                        NumBytes = 56
+                        NumBytes = V2.READ_ALARM_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(alarmHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // Here the byte count is total minus one entry. For example, 1370 - 137 = 1233
                     // bytes gives 22 full packets of 56 and a last packet of 1, so 23 in all.
                     var alarmsToRead = totalBytesToRead - Convert.ToInt32(alarmHistoryHeaderResponse.HistoryEntrySizeBytes);
-                    var totalPacketsToSend = alarmsToRead / 56;
-                    var lastPacketSize = alarmsToRead % 56;
+                    var totalPacketsToSend = alarmsToRead / V2.READ_ALARM_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = alarmsToRead % V2.READ_ALARM_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         // Adding one for a partial remainder makes this a ceiling division. A
@@ -310,8 +310,8 @@ namespace DravaZa.Controllers
                         }
                         // The offset is a byte position within the history. A ushort holds 65535
                         // at most, so a history that reaches 65536 bytes would wrap the offset.
-                        readAlarmHistoryRequest.Offset = (ushort)(56 * (packetNumber - 1));
-                        readAlarmHistoryPacket.Data = readAlarmHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readAlarmHistoryRequest.Offset = (ushort)(V2.READ_ALARM_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readAlarmHistoryPacket.Data = readAlarmHistoryRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                         readAlarmHistoryPacket.CRC = CRC16.CRCrev16(readAlarmHistoryPacket.ToByteArray().Take(62).ToArray());
 
                         // Progress counts packets, 1 to totalPacketsToSend, matching the Total set
@@ -346,7 +346,7 @@ namespace DravaZa.Controllers
 
                     var readAlarmHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var alarmHistoryHeaderResponse = tsAlarmHistoryHeader.CreateFromByteArray(readAlarmHistoryHeaderResponsePacket.Data);
-                    if (alarmHistoryHeaderResponse.HistoryVersion != 2)
+                    if (alarmHistoryHeaderResponse.HistoryVersion != ALARM_HISTORY_VERSION)
                     {
                         throw new Exception("Alarm history version incorrect");
                     }
@@ -358,7 +358,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("Alarm history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (alarmHistoryHeaderResponse.HistoryEntrySizeBytes != 137)
+                    if (alarmHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsAlarmHistoryEntry)
                     {
                         throw new Exception("Alarm history total size does not match expected size");
                     }
@@ -372,13 +372,13 @@ namespace DravaZa.Controllers
                     var readAlarmHistoryRequest = new tsPrefComReadAlarmHistory
                     {
                         Offset = 0,
-                        NumBytes = 56
+                        NumBytes = READ_ALARM_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(alarmHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // Here the whole total is requested. For example, 1370 bytes gives 24 packets
                     // of 56 plus one of 26, so 25 in all.
-                    var totalPacketsToSend = totalBytesToRead / 56;
-                    var lastPacketSize = totalBytesToRead % 56;
+                    var totalPacketsToSend = totalBytesToRead / READ_ALARM_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_ALARM_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -394,8 +394,8 @@ namespace DravaZa.Controllers
                         {
                             readAlarmHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readAlarmHistoryRequest.Offset = (ushort)(56 * (packetNumber - 1));
-                        readAlarmHistoryPacket.Data = readAlarmHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readAlarmHistoryRequest.Offset = (ushort)(READ_ALARM_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readAlarmHistoryPacket.Data = readAlarmHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readAlarmHistoryPacket.CRC = CRC16.CRCrev16(readAlarmHistoryPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Alarm History", Convert.ToDouble(packetNumber));
@@ -441,7 +441,7 @@ namespace DravaZa.Controllers
 
                     var readCalHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var calHistoryHeaderResponse = tsCalHistoryHeader.CreateFromByteArray(readCalHistoryHeaderResponsePacket.Data);
-                    if (calHistoryHeaderResponse.HistoryVersion != 1)
+                    if (calHistoryHeaderResponse.HistoryVersion != CAL_HISTORY_VERSION)
                     {
                         throw new Exception("Calibration history version incorrect");
                     }
@@ -454,7 +454,7 @@ namespace DravaZa.Controllers
                         throw new Exception("Calibration history total size does not match reported totaled entry size for the number entries");
                     }
                     // 67 bytes is the layout tsCalHistoryEntry expects.
-                    if (calHistoryHeaderResponse.HistoryEntrySizeBytes != 67)
+                    if (calHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsCalHistoryEntry)
                     {
                         throw new Exception("Calibration history total size does not match expected size");
                     }
@@ -468,13 +468,13 @@ namespace DravaZa.Controllers
                     var readCalHistoryRequest = new tsPrefComReadCalHistory
                     {
                         Offset = 0,
-                        NumBytes = 56
+                        NumBytes = READ_CAL_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(calHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 20 entries of 67 bytes is 1340 bytes, which is 23 full packets
                     // of 56 and one of 52, so 24 packets.
-                    var totalPacketsToSend = totalBytesToRead / 56;
-                    var lastPacketSize = totalBytesToRead % 56;
+                    var totalPacketsToSend = totalBytesToRead / READ_CAL_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_CAL_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -490,8 +490,8 @@ namespace DravaZa.Controllers
                         {
                             readCalHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readCalHistoryRequest.Offset = (ushort)(56 * (packetNumber - 1));
-                        readCalHistoryPacket.Data = readCalHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readCalHistoryRequest.Offset = (ushort)(READ_CAL_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readCalHistoryPacket.Data = readCalHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readCalHistoryPacket.CRC = CRC16.CRCrev16(readCalHistoryPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Calibration History", Convert.ToDouble(packetNumber));
@@ -558,14 +558,14 @@ namespace DravaZa.Controllers
                     var readDeliveryHistoryRequest = new V2.tsPrefComReadDeliveryHistory
                     {
                         Offset = 0,
-                        NumBytes = 38
+                        NumBytes = V2.READ_DELIVERY_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(deliveryHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 10 entries is 380 bytes; minus one entry leaves 342, which is 9
                     // packets of 38 and nothing left over.
                     var deliveriesToRead = totalBytesToRead - Convert.ToInt32(deliveryHistoryHeaderResponse.HistoryEntrySizeBytes);
-                    var totalPacketsToSend = deliveriesToRead / 38;
-                    var lastPacketSize = deliveriesToRead % 38;
+                    var totalPacketsToSend = deliveriesToRead / V2.READ_DELIVERY_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = deliveriesToRead % V2.READ_DELIVERY_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -583,8 +583,8 @@ namespace DravaZa.Controllers
                         }
                         // Because the chunk equals the entry size, packet n starts at entry n-1:
                         // offset 38 * (n - 1).
-                        readDeliveryHistoryRequest.Offset = (ushort)(38 * (packetNumber - 1));
-                        readDeliveryHistoryRequestPacket.Data = readDeliveryHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readDeliveryHistoryRequest.Offset = (ushort)(V2.READ_DELIVERY_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readDeliveryHistoryRequestPacket.Data = readDeliveryHistoryRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                         readDeliveryHistoryRequestPacket.CRC = CRC16.CRCrev16(readDeliveryHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Delivery History", Convert.ToDouble(packetNumber));
@@ -612,7 +612,7 @@ namespace DravaZa.Controllers
 
                     var readDeliveryHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var deliveryHistoryHeaderResponse = tsDeliveryHistoryHeader.CreateFromByteArray(readDeliveryHistoryHeaderResponsePacket.Data);
-                    if (deliveryHistoryHeaderResponse.HistoryVersion != 1)
+                    if (deliveryHistoryHeaderResponse.HistoryVersion != DELIVERY_HISTORY_VERSION)
                     {
                         throw new Exception("Delivery history version incorrect");
                     }
@@ -624,7 +624,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("Delivery history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (deliveryHistoryHeaderResponse.HistoryEntrySizeBytes != 38)
+                    if (deliveryHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsDeliveryHistoryEntry)
                     {
                         throw new Exception("Delivery history total size does not match expected size");
                     }
@@ -638,12 +638,12 @@ namespace DravaZa.Controllers
                     var readDeliveryHistoryRequest = new tsPrefComReadDeliveryHistory
                     {
                         Offset = 0,
-                        NumBytes = 38
+                        NumBytes = READ_DELIVERY_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(deliveryHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 380 bytes gives exactly 10 packets and no partial last packet.
-                    var totalPacketsToSend = totalBytesToRead / 38;
-                    var lastPacketSize = totalBytesToRead % 38;
+                    var totalPacketsToSend = totalBytesToRead / READ_DELIVERY_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_DELIVERY_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -659,8 +659,8 @@ namespace DravaZa.Controllers
                         {
                             readDeliveryHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readDeliveryHistoryRequest.Offset = (ushort)(38 * (packetNumber - 1));
-                        readDeliveryHistoryRequestPacket.Data = readDeliveryHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readDeliveryHistoryRequest.Offset = (ushort)(READ_DELIVERY_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readDeliveryHistoryRequestPacket.Data = readDeliveryHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readDeliveryHistoryRequestPacket.CRC = CRC16.CRCrev16(readDeliveryHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Delivery History", Convert.ToDouble(packetNumber));
@@ -726,14 +726,14 @@ namespace DravaZa.Controllers
                     var readConsumptionHistoryRequest = new V2.tsPrefComReadDailyConsumptionHistory
                     {
                         Offset = 0,
-                        NumBytes = 38
+                        NumBytes = V2.READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 7 entries is 266 bytes; minus 38 leaves 228, which is 6
                     // packets.
                     var consumptionsToRead = totalBytesToRead - Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryEntrySizeBytes);
-                    var totalPacketsToSend = consumptionsToRead / 38;
-                    var lastPacketSize = consumptionsToRead % 38;
+                    var totalPacketsToSend = consumptionsToRead / V2.READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = consumptionsToRead % V2.READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -749,8 +749,8 @@ namespace DravaZa.Controllers
                         {
                             readConsumptionHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readConsumptionHistoryRequest.Offset = (ushort)(38 * (packetNumber - 1));
-                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readConsumptionHistoryRequest.Offset = (ushort)(V2.READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                         readConsumptionHistoryRequestPacket.CRC = CRC16.CRCrev16(readConsumptionHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Daily Consumption History", Convert.ToDouble(packetNumber));
@@ -777,7 +777,7 @@ namespace DravaZa.Controllers
 
                     var readConsumptionHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var consumptionHistoryHeaderResponse = tsDailyConsumptionHistoryHeader.CreateFromByteArray(readConsumptionHistoryHeaderResponsePacket.Data);
-                    if (consumptionHistoryHeaderResponse.HistoryVersion != 1)
+                    if (consumptionHistoryHeaderResponse.HistoryVersion != DAILY_CONSUMPTION_HISTORY_VERSION)
                     {
                         throw new Exception("Daily Consumption history version incorrect");
                     }
@@ -789,7 +789,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("Daily Consumption history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (consumptionHistoryHeaderResponse.HistoryEntrySizeBytes != 38)
+                    if (consumptionHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsDailyConsumptionHistoryEntry)
                     {
                         throw new Exception("Daily Consumption history total size does not match expected size");
                     }
@@ -803,12 +803,12 @@ namespace DravaZa.Controllers
                     var readConsumptionHistoryRequest = new tsPrefComReadDailyConsumptionHistory
                     {
                         Offset = 0,
-                        NumBytes = 38
+                        NumBytes = READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 266 bytes gives 7 packets of 38.
-                    var totalPacketsToSend = totalBytesToRead / 38;
-                    var lastPacketSize = totalBytesToRead % 38;
+                    var totalPacketsToSend = totalBytesToRead / READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -824,8 +824,8 @@ namespace DravaZa.Controllers
                         {
                             readConsumptionHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readConsumptionHistoryRequest.Offset = (ushort)(38 * (packetNumber - 1));
-                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readConsumptionHistoryRequest.Offset = (ushort)(READ_DAILY_CONSUMPTION_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readConsumptionHistoryRequestPacket.CRC = CRC16.CRCrev16(readConsumptionHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Daily Consumption History", Convert.ToDouble(packetNumber));
@@ -891,14 +891,14 @@ namespace DravaZa.Controllers
                     var readConsumptionHistoryRequest = new V2.tsPrefComReadWeeklyConsumptionHistory
                     {
                         Offset = 0,
-                        NumBytes = 45
+                        NumBytes = V2.READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryTotalSizeBytes);
                     var consumptionsToRead = totalBytesToRead - Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryEntrySizeBytes);
                     // For example, 4 entries is 180 bytes; minus 45 leaves 135, which is 3
                     // packets.
-                    var totalPacketsToSend = consumptionsToRead / 45;
-                    var lastPacketSize = consumptionsToRead % 45;
+                    var totalPacketsToSend = consumptionsToRead / V2.READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = consumptionsToRead % V2.READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -914,8 +914,8 @@ namespace DravaZa.Controllers
                         {
                             readConsumptionHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readConsumptionHistoryRequest.Offset = (ushort)(45 * (packetNumber - 1));
-                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readConsumptionHistoryRequest.Offset = (ushort)(V2.READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                         readConsumptionHistoryRequestPacket.CRC = CRC16.CRCrev16(readConsumptionHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Weekly Consumption History", Convert.ToDouble(packetNumber));
@@ -942,7 +942,7 @@ namespace DravaZa.Controllers
 
                     var readConsumptionHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var consumptionHistoryHeaderResponse = tsWeeklyConsumptionHistoryHeader.CreateFromByteArray(readConsumptionHistoryHeaderResponsePacket.Data);
-                    if (consumptionHistoryHeaderResponse.HistoryVersion != 1)
+                    if (consumptionHistoryHeaderResponse.HistoryVersion != WEEKLY_CONSUMPTION_HISTORY_VERSION)
                     {
                         throw new Exception("Weekly Consumption history version incorrect");
                     }
@@ -954,7 +954,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("Weekly Consumption history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (consumptionHistoryHeaderResponse.HistoryEntrySizeBytes != 45)
+                    if (consumptionHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsWeeklyConsumptionHistoryEntry)
                     {
                         throw new Exception("Weekly Consumption history total size does not match expected size");
                     }
@@ -968,12 +968,12 @@ namespace DravaZa.Controllers
                     var readConsumptionHistoryRequest = new tsPrefComReadWeeklyConsumptionHistory
                     {
                         Offset = 0,
-                        NumBytes = 45
+                        NumBytes = READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(consumptionHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 180 bytes gives 4 packets of 45.
-                    var totalPacketsToSend = totalBytesToRead / 45;
-                    var lastPacketSize = totalBytesToRead % 45;
+                    var totalPacketsToSend = totalBytesToRead / READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -989,8 +989,8 @@ namespace DravaZa.Controllers
                         {
                             readConsumptionHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readConsumptionHistoryRequest.Offset = (ushort)(45 * (packetNumber - 1));
-                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readConsumptionHistoryRequest.Offset = (ushort)(READ_WEEKLY_CONSUMPTION_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readConsumptionHistoryRequestPacket.Data = readConsumptionHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readConsumptionHistoryRequestPacket.CRC = CRC16.CRCrev16(readConsumptionHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Weekly Consumption History", Convert.ToDouble(packetNumber));
@@ -1035,7 +1035,7 @@ namespace DravaZa.Controllers
 
                     var readHDA2HistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var HDA2HistoryHeaderResponse = tsHDA2TestHistoryHeader.CreateFromByteArray(readHDA2HistoryHeaderResponsePacket.Data);
-                    if (HDA2HistoryHeaderResponse.HistoryVersion != 1)
+                    if (HDA2HistoryHeaderResponse.HistoryVersion != HDA2_TEST_HISTORY_VERSION)
                     {
                         throw new Exception("HDA2 history version incorrect");
                     }
@@ -1047,7 +1047,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("HDA2 history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (HDA2HistoryHeaderResponse.HistoryEntrySizeBytes != 129)
+                    if (HDA2HistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsHDA2TestHistoryEntry)
                     {
                         throw new Exception("HDA2 history total size does not match expected size");
                     }
@@ -1061,13 +1061,13 @@ namespace DravaZa.Controllers
                     var readHDA2HistoryRequest = new tsPrefComReadHDA2TestHistory
                     {
                         Offset = 0,
-                        NumBytes = 56
+                        NumBytes = READ_HDA2_TEST_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(HDA2HistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 3 entries is 387 bytes, which is 6 packets of 56 and one of 51,
                     // so 7 packets; Segment then rejoins the chunks into 129-byte entries.
-                    var totalPacketsToSend = totalBytesToRead / 56;
-                    var lastPacketSize = totalBytesToRead % 56;
+                    var totalPacketsToSend = totalBytesToRead / READ_HDA2_TEST_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_HDA2_TEST_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -1083,8 +1083,8 @@ namespace DravaZa.Controllers
                         {
                             readHDA2HistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readHDA2HistoryRequest.Offset = (ushort)(56 * (packetNumber - 1));
-                        readHDA2HistoryRequestPacket.Data = readHDA2HistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readHDA2HistoryRequest.Offset = (ushort)(READ_HDA2_TEST_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readHDA2HistoryRequestPacket.Data = readHDA2HistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readHDA2HistoryRequestPacket.CRC = CRC16.CRCrev16(readHDA2HistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading HD-A2 Test History", Convert.ToDouble(packetNumber));
@@ -1130,7 +1130,7 @@ namespace DravaZa.Controllers
 
                     var readBlowdownHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var blowdownHistoryHeaderResponse = tsBlowdownHistoryHeader.CreateFromByteArray(readBlowdownHistoryHeaderResponsePacket.Data);
-                    if (blowdownHistoryHeaderResponse.HistoryVersion != 1)
+                    if (blowdownHistoryHeaderResponse.HistoryVersion != BLOWDOWN_HISTORY_VERSION)
                     {
                         throw new Exception("Blowdown history version incorrect");
                     }
@@ -1142,7 +1142,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("Blowdown history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (blowdownHistoryHeaderResponse.HistoryEntrySizeBytes != 42)
+                    if (blowdownHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsBlowdownHistoryEntry)
                     {
                         throw new Exception("Blowdown history total size does not match expected size");
                     }
@@ -1156,13 +1156,13 @@ namespace DravaZa.Controllers
                     var readBlowdownHistoryRequest = new tsPrefComReadBlowdownHistory
                     {
                         Offset = 0,
-                        NumBytes = 56
+                        NumBytes = READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(blowdownHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 5 entries is 210 bytes, which is 3 packets of 56 and one of 42,
                     // so 4 packets.
-                    var totalPacketsToSend = totalBytesToRead / 56;
-                    var lastPacketSize = totalBytesToRead % 56;
+                    var totalPacketsToSend = totalBytesToRead / READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -1178,8 +1178,8 @@ namespace DravaZa.Controllers
                         {
                             readBlowdownHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readBlowdownHistoryRequest.Offset = (ushort)(56 * (packetNumber - 1));
-                        readBlowdownHistoryRequestPacket.Data = readBlowdownHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readBlowdownHistoryRequest.Offset = (ushort)(READ_BLOWDOWN_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readBlowdownHistoryRequestPacket.Data = readBlowdownHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readBlowdownHistoryRequestPacket.CRC = CRC16.CRCrev16(readBlowdownHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Blowdown History", Convert.ToDouble(packetNumber));
@@ -1224,7 +1224,7 @@ namespace DravaZa.Controllers
 
                     var readCycleHistoryHeaderResponsePacket = tsPrefComPacket.CreateFromByteArray(readBuffer);
                     var cycleHistoryHeaderResponse = tsCycleHistoryHeader.CreateFromByteArray(readCycleHistoryHeaderResponsePacket.Data);
-                    if (cycleHistoryHeaderResponse.HistoryVersion != 1)
+                    if (cycleHistoryHeaderResponse.HistoryVersion != CYCLE_HISTORY_VERSION)
                     {
                         throw new Exception("Cycle history version incorrect");
                     }
@@ -1236,7 +1236,7 @@ namespace DravaZa.Controllers
                     {
                         throw new Exception("Cycle history total size does not match reported totaled entry size for the number entries");
                     }
-                    if (cycleHistoryHeaderResponse.HistoryEntrySizeBytes != 15)
+                    if (cycleHistoryHeaderResponse.HistoryEntrySizeBytes != SIZE_OF_tsCycleHistoryEntry)
                     {
                         throw new Exception("Cycle history total size does not match expected size");
                     }
@@ -1250,13 +1250,13 @@ namespace DravaZa.Controllers
                     var readCycleHistoryRequest = new tsPrefComReadCycleHistory
                     {
                         Offset = 0,
-                        NumBytes = 56
+                        NumBytes = READ_CYCLE_HISTORY_DATA_MAX_SIZE
                     };
                     var totalBytesToRead = Convert.ToInt32(cycleHistoryHeaderResponse.HistoryTotalSizeBytes);
                     // For example, 100 entries is 1500 bytes, which is 26 packets of 56 and one of
                     // 44, so 27 packets.
-                    var totalPacketsToSend = totalBytesToRead / 56;
-                    var lastPacketSize = totalBytesToRead % 56;
+                    var totalPacketsToSend = totalBytesToRead / READ_CYCLE_HISTORY_DATA_MAX_SIZE;
+                    var lastPacketSize = totalBytesToRead % READ_CYCLE_HISTORY_DATA_MAX_SIZE;
                     if (lastPacketSize > 0)
                     {
                         totalPacketsToSend++;
@@ -1272,8 +1272,8 @@ namespace DravaZa.Controllers
                         {
                             readCycleHistoryRequest.NumBytes = Convert.ToByte(lastPacketSize);
                         }
-                        readCycleHistoryRequest.Offset = (ushort)(56 * (packetNumber - 1));
-                        readCycleHistoryRequestPacket.Data = readCycleHistoryRequest.ToByteArray().ExtendTo(60, 0);
+                        readCycleHistoryRequest.Offset = (ushort)(READ_CYCLE_HISTORY_DATA_MAX_SIZE * (packetNumber - 1));
+                        readCycleHistoryRequestPacket.Data = readCycleHistoryRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                         readCycleHistoryRequestPacket.CRC = CRC16.CRCrev16(readCycleHistoryRequestPacket.ToByteArray().Take(62).ToArray());
 
                         progressReporter?.Report("Reading Cycle History", Convert.ToDouble(packetNumber));
@@ -1478,7 +1478,7 @@ namespace DravaZa.Controllers
                         for (int i = 0; i < item.Count; i++)
                         {
                             pcReadItemRequest.Offset = (ushort)i;
-                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
                             // The value starts at byte 10 of the reply; for a string slot only
@@ -1505,7 +1505,7 @@ namespace DravaZa.Controllers
                         for (int i = 0; i < item.Count; i++)
                         {
                             pcReadItemRequest.Offset = (ushort)i;
-                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
                             // Each numeric slot is the 4 bytes from offset 10 of the reply,
@@ -1540,7 +1540,7 @@ namespace DravaZa.Controllers
                         for (int i = 0; i < item.Count; i++)
                         {
                             pcReadItemRequest.Offset = (ushort)i;
-                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
                             byte byteRead = readBuffer.ElementAt(10);
@@ -1561,7 +1561,7 @@ namespace DravaZa.Controllers
                         for (int i = 0; i < item.Count; i++)
                         {
                             pcReadItemRequest.Offset = (ushort)i;
-                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = pcReadItemRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
                             var valueBytes = readBuffer.Skip(10).Take(4).ToArray();
@@ -1627,7 +1627,7 @@ namespace DravaZa.Controllers
                             // BitConverter.ToUInt32 reads the first 4 bytes, so
                             // ConvertStringToBytes must return at least 4.
                             writeItemRequest.Value = BitConverter.ToUInt32(bytesToWrite);
-                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
@@ -1656,7 +1656,7 @@ namespace DravaZa.Controllers
                             // type before being packed into Value.
                             var val = item.ConvertStringToBytes(item.ActualValue.ElementAt(i));
                             writeItemRequest.Value = BitConverter.ToUInt32(val);
-                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(V2.PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
@@ -1707,7 +1707,7 @@ namespace DravaZa.Controllers
                                 bytesToWrite = item.ConvertStringToBytes(inStr.ElementAt(i).ToString());
                             }
                             writeItemRequest.Value = BitConverter.ToUInt32(bytesToWrite);
-                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
@@ -1732,7 +1732,7 @@ namespace DravaZa.Controllers
                             writeItemRequest.Offset = (ushort)i;
                             var val = item.ConvertStringToBytes(item.ActualValue.ElementAt(i));
                             writeItemRequest.Value = BitConverter.ToUInt32(val);
-                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(60, 0);
+                            packet.Data = writeItemRequest.ToByteArray().ExtendTo(PREFCOM_PACKET_DATA_SIZE, 0);
                             packet.CRC = CRC16.CRCrev16(packet.ToByteArray().Take(62).ToArray());
                             byte[] readBuffer = await Connection.Port.SendReceive(packet.ToByteArray());
 
