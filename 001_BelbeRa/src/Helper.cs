@@ -11,7 +11,7 @@ namespace BelbeRa
         /// <summary>
         /// The two upper-case ASCII hex characters of a byte: 0x3A gives "3A".
         /// </summary>
-        public static byte[] ByteToAcsiiHex(byte b)
+        public static byte[] ByteToAsciiHex(byte b)
         {
             return Encoding.ASCII.GetBytes(b.ToString("X2"));
         }

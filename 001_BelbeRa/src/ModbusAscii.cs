@@ -83,7 +83,7 @@ namespace BelbeRa
                 var i = 0;
                 foreach (var b in yMBReqBuf_AduLrc)
                 {
-                    var ascii = Helper.ByteToAcsiiHex(b);
+                    var ascii = Helper.ByteToAsciiHex(b);
                     // The pre-increment leaves slot 0 free for the ':' written after the loop.
                     yMBReqBuf_Ascii[++i] = ascii[0];
                     yMBReqBuf_Ascii[++i] = ascii[1];

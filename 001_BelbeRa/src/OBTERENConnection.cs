@@ -30,7 +30,7 @@ namespace BelbeRa
         /// Reads the firmware version and takes its definition; GetItemDef throws for a version
         /// without one.
         /// </summary>
-        public async Task InitalizeAsync()
+        public async Task InitializeAsync()
         {
             ItemDef = OBTERENItemDef.GetItemDef(await modbus.ReadRegister(FirmwareVersionRegister));
         }

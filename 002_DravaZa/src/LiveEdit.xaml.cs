@@ -47,7 +47,7 @@ namespace DravaZa
         /// window closes. After that it keeps waiting until UpdateLoop has left its loop, so the
         /// caller does not resume while a device read or write is still in flight.
         /// </summary>
-        public async Task InitalizeAsync(ProgressReporter progressReporter)
+        public async Task InitializeAsync(ProgressReporter progressReporter)
         {
             _configuration = await _controller.ReadConfiguration(_configuration, progressReporter);
 
@@ -82,7 +82,7 @@ namespace DravaZa
                 await Task.Delay(500);
             } while (!IsVisible && !_closeSignaled);
 
-            // A window closed before it was seen visible lets InitalizeAsync return.
+            // A window closed before it was seen visible lets InitializeAsync return.
             if (_closeSignaled)
             {
                 _okToClose = true;

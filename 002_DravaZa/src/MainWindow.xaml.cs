@@ -51,7 +51,7 @@ namespace DravaZa
 		{
 			InitializeComponent();
 		 
-			// The window stays hidden until InitalizeAsync reaches its finally block and calls
+			// The window stays hidden until InitializeAsync reaches its finally block and calls
 			// Show, so the user never sees menus before the connection state is known.
 			Hide();
 			LoadRequiredFiles();
@@ -74,7 +74,7 @@ namespace DravaZa
 			// This is fire-and-forget from the constructor: the constructor returns before the
 			// ports are scanned, and the async method's finally block finishes startup later on
 			// the UI thread.
-			InitalizeAsync();
+			InitializeAsync();
 		}
 
 		private void MainWindow_Closing(object sender, CancelEventArgs e)
@@ -101,7 +101,7 @@ namespace DravaZa
 			}
 		}
 
-		private async void InitalizeAsync()
+		private async void InitializeAsync()
 		{
 			bool errorOccurred = false;
 
@@ -110,7 +110,7 @@ namespace DravaZa
 				// A OBTEREN unit counts as present when at least one of its serial ports is found. The
 				// connection is not opened here.
 				_isOBTERENConnected = (await BelbeRa.OBTERENOperations.GetSerialPortsAsync()).Count > 0;
-				await _controller.InitalizeAsync();
+				await _controller.InitializeAsync();
 			}
 			catch (Exception)
 			{
@@ -1272,7 +1272,7 @@ namespace DravaZa
 					BelbeRa.OBTERENItemEnvironment environment;
 					try
 					{
-						await conn.InitalizeAsync();
+						await conn.InitializeAsync();
 
 						environment = await BelbeRa.OBTERENOperations.ReadPersistentEnvironmentFromOBTEREN(conn, progressReporter);
 					}
@@ -1343,7 +1343,7 @@ namespace DravaZa
 				liveEditForm = new LiveEdit(_controller) { Owner = this };
 				// If initialisation throws, a live edit window that was already shown is closed
 				// before the message.
-				await liveEditForm.InitalizeAsync(progressReporter);
+				await liveEditForm.InitializeAsync(progressReporter);
 			}
 			catch (Exception)
 			{

@@ -80,7 +80,7 @@ namespace DravaZa.Tests
             standIn.Registers[4] = 0x86A1;
             standIn.Registers[5] = 1;
             var conn = new OBTERENConnection(new ModbusAscii(new SerialPort(standIn.PortName, 9600)));
-            await conn.InitalizeAsync();
+            await conn.InitializeAsync();
 
             var env = await OBTERENOperations.ReadPersistentEnvironmentFromOBTEREN(conn, null);
             Assert.Equal("1", env.GetItem("eVsTANKPrintAlarm").GetStringValue(0));
@@ -92,7 +92,7 @@ namespace DravaZa.Tests
 
             standIn.Registers[0] = 120;
             var unsupported = new OBTERENConnection(new ModbusAscii(new SerialPort(standIn.PortName, 9600)));
-            Assert.Contains("version 1.20", (await Assert.ThrowsAsync<Exception>(unsupported.InitalizeAsync)).Message);
+            Assert.Contains("version 1.20", (await Assert.ThrowsAsync<Exception>(unsupported.InitializeAsync)).Message);
         }
 
         [Fact]

@@ -221,7 +221,7 @@ namespace DravaZa.Tests
             standIn.Registers[5] = 0;
             FileHandler.LoadRequiredFiles();
             var conn = new OBTERENConnection(new ModbusAscii(new SerialPort(standIn.PortName, 9600)));
-            await conn.InitalizeAsync();
+            await conn.InitializeAsync();
 
             var configuration = FileHandler.LoadAndConvertOBTERENFile(await OBTERENOperations.ReadPersistentEnvironmentFromOBTEREN(conn, null));
             conn.Close();

@@ -42,7 +42,7 @@ namespace DravaZa.Controllers
 
         #region Methods
 
-        public async Task InitalizeAsync()
+        public async Task InitializeAsync()
         {
             Connection = await Connection.CreateAsync();
         }
