@@ -119,16 +119,16 @@ namespace DravaZa
 
                     foreach (KeyValuePair<Group, Item> itemByGroup in changedItems)
                     {
-                        List<string> hexFromConfig = await _controller.ReadItemValue(itemByGroup.Value, _configuration, null);
+                        List<string> hexFromDevice = await _controller.ReadItemValue(itemByGroup.Value, _configuration, null);
 
                         // Read back after writing, so the grid shows what the device accepted
                         // rather than what was typed.
-                        if (dataGridLiveEdit.ItemsSource is ObservableCollection<KeyValuePair<Group, Item>> groupByValues)
+                        if (dataGridLiveEdit.ItemsSource is ObservableCollection<KeyValuePair<Group, Item>> gridItemsByGroup)
                         {
                             // Single throws if the row is no longer in the grid or matches twice;
                             // rows are matched by group index and item ID.
-                            KeyValuePair<Group, Item> itemByGroupToUpdate = groupByValues.Single((KeyValuePair<Group, Item> itemByGroupToUpdate) => itemByGroupToUpdate.Key.Index == itemByGroup.Key.Index && itemByGroupToUpdate.Value.ID == itemByGroup.Value.ID);
-                            itemByGroupToUpdate.Value.ActualValue = hexFromConfig;
+                            KeyValuePair<Group, Item> itemByGroupToUpdate = gridItemsByGroup.Single((KeyValuePair<Group, Item> visibleItemByGroup) => visibleItemByGroup.Key.Index == itemByGroup.Key.Index && visibleItemByGroup.Value.ID == itemByGroup.Value.ID);
+                            itemByGroupToUpdate.Value.ActualValue = hexFromDevice;
 
                             // Refreshing the items while a cell is being edited would cancel that
                             // edit, so the refresh waits until editing ends.
@@ -148,9 +148,9 @@ namespace DravaZa
                 {
                     _itemsToRead = [.. _configuration.GroupsTree.Roots.SelectMany((Group root) => _configuration.GroupsTree.BuildItemMapRoot([root.Name]))];
 
-                    if (dataGridLiveEdit.ItemsSource is ObservableCollection<KeyValuePair<Group, Item>> groupByValues)
+                    if (dataGridLiveEdit.ItemsSource is ObservableCollection<KeyValuePair<Group, Item>> gridItemsByGroup)
                     {
-                        _itemsToRead = [.. _itemsToRead.Where((KeyValuePair<Group, Item> itemByGroup) => groupByValues.Any((KeyValuePair<Group, Item> visibleItemByGroup) => visibleItemByGroup.Key.Index == itemByGroup.Key.Index && visibleItemByGroup.Value.ID == itemByGroup.Value.ID))];
+                        _itemsToRead = [.. _itemsToRead.Where((KeyValuePair<Group, Item> itemByGroup) => gridItemsByGroup.Any((KeyValuePair<Group, Item> visibleItemByGroup) => visibleItemByGroup.Key.Index == itemByGroup.Key.Index && visibleItemByGroup.Value.ID == itemByGroup.Value.ID))];
                     }
                 }
 
@@ -158,20 +158,20 @@ namespace DravaZa
                 {
                     KeyValuePair<Group, Item> itemByGroup = _itemsToRead.First();
 
-                    List<string> hexFromConfig = await _controller.ReadItemValue(itemByGroup.Value, _configuration, null);
+                    List<string> hexFromDevice = await _controller.ReadItemValue(itemByGroup.Value, _configuration, null);
 
-                    if (dataGridLiveEdit.ItemsSource is ObservableCollection<KeyValuePair<Group, Item>> groupByValues && dataGridLiveEdit.DataContext is Configuration configuration)
+                    if (dataGridLiveEdit.ItemsSource is ObservableCollection<KeyValuePair<Group, Item>> gridItemsByGroup && dataGridLiveEdit.DataContext is Configuration configuration)
                     {
-                        KeyValuePair<Group, Item> itemByGroupToUpdate = groupByValues.SingleOrDefault((KeyValuePair<Group, Item> itemByGroupToUpdate) => itemByGroupToUpdate.Key.Index == itemByGroup.Key.Index && itemByGroupToUpdate.Value.ID == itemByGroup.Value.ID);
+                        KeyValuePair<Group, Item> itemByGroupToUpdate = gridItemsByGroup.SingleOrDefault((KeyValuePair<Group, Item> visibleItemByGroup) => visibleItemByGroup.Key.Index == itemByGroup.Key.Index && visibleItemByGroup.Value.ID == itemByGroup.Value.ID);
 
                         // True only when a row matched and the device value differs; a missing row
                         // gives null and is skipped.
-                        if (itemByGroupToUpdate.Value?.ActualValue.SequenceEqual(hexFromConfig) == false)
+                        if (itemByGroupToUpdate.Value?.ActualValue.SequenceEqual(hexFromDevice) == false)
                         {
                             // The copy held by the grid's bound configuration is updated as well
                             // as the row's item, so both stay in step.
-                            configuration.ItemsByID.GetValue(itemByGroupToUpdate.Value.ID).ActualValue = hexFromConfig;
-                            itemByGroupToUpdate.Value.ActualValue = hexFromConfig;
+                            configuration.ItemsByID.GetValue(itemByGroupToUpdate.Value.ID).ActualValue = hexFromDevice;
+                            itemByGroupToUpdate.Value.ActualValue = hexFromDevice;
 
                             while (_isInEditMode)
                             {

@@ -79,21 +79,21 @@ namespace DravaZa
 
 		private void MainWindow_Closing(object sender, CancelEventArgs e)
 		{
-			MessageBoxResult hasCancelForm = MessageBoxResult.None;
+			MessageBoxResult closeAnswer = MessageBoxResult.None;
 			int tabCount = _tabManager.TabsByUITab.Count;
 
 			if (tabCount > 0)
 			{
-				hasCancelForm = MessageBox.Show("Any unsaved changes will be lost. Are you sure you want to exit?", "Close Confirmation", MessageBoxButton.YesNo);
+				closeAnswer = MessageBox.Show("Any unsaved changes will be lost. Are you sure you want to exit?", "Close Confirmation", MessageBoxButton.YesNo);
 			}
 
-			// With no tabs open no prompt is shown and hasCancelForm stays None. The tabCount == 0
+			// With no tabs open no prompt is shown and closeAnswer stays None. The tabCount == 0
 			// test is what lets the window close and unregister the serial events in that case.
-			if (hasCancelForm == MessageBoxResult.Yes || tabCount == 0)
+			if (closeAnswer == MessageBoxResult.Yes || tabCount == 0)
 			{
 				_usbActionGUIDs.ForEach(guid => Serial.UnregisterSerialEvent(guid));
 			}
-			else if (hasCancelForm == MessageBoxResult.No)
+			else if (closeAnswer == MessageBoxResult.No)
 			{
 				// Cancelling keeps the serial event registrations alive, because the window stays
 				// open.
@@ -357,8 +357,8 @@ namespace DravaZa
 							props.SupportsCompare = true;
 							props.OnConfigurationTabClose = () =>
 							{
-								var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-								if (canCloseTab == MessageBoxResult.Yes)
+								var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+								if (saveAnswer == MessageBoxResult.Yes)
 								{
 									ConfigurationFileSave();
 								}
@@ -366,7 +366,7 @@ namespace DravaZa
 								// The return value means "cancel the close". Yes saves and then
 								// closes, No closes without saving, and only Cancel keeps the tab
 								// open.
-								return canCloseTab == MessageBoxResult.Cancel;
+								return saveAnswer == MessageBoxResult.Cancel;
 							};
 						});
 
@@ -396,15 +396,15 @@ namespace DravaZa
 							props.SupportsCompare = true;
 							props.OnConfigurationTabClose = () =>
 							{
-								var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-								if (canCloseTab == MessageBoxResult.Yes)
+								var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+								if (saveAnswer == MessageBoxResult.Yes)
 								{
 									// Converted files go through Save As, matching SupportsSave
 									// being false for this tab.
 									ConfigurationFileSaveAs();
 								}
 
-								return canCloseTab == MessageBoxResult.Cancel;
+								return saveAnswer == MessageBoxResult.Cancel;
 							};
 						});
 
@@ -632,13 +632,13 @@ namespace DravaZa
 					props.SupportsCompare = true;
 					props.OnConfigurationTabClose = () =>
 					{
-						var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-						if (canCloseTab == MessageBoxResult.Yes)
+						var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+						if (saveAnswer == MessageBoxResult.Yes)
 						{
 							ConfigurationFileSaveAs();
 						}
 
-						return canCloseTab == MessageBoxResult.Cancel;
+						return saveAnswer == MessageBoxResult.Cancel;
 					};
 				});
 
@@ -775,15 +775,15 @@ namespace DravaZa
 							chosenConfiguration = configuration.ConvertVersion(newConfiguration);
 						}
 
-						var itemByGroupListTemp = chosenConfiguration.GroupsTree.Roots.SelectMany(root => chosenConfiguration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
+						var itemByGroupList = chosenConfiguration.GroupsTree.Roots.SelectMany(root => chosenConfiguration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
 						// This collects the items that GetItemsToDisable reports for a group,
 						// keeping only those whose item belongs to exactly one group. An item
 						// shared by several groups is never treated as fully disabled, because
 						// another group may still use it.
-						var fullyDisabledItemIDs = itemByGroupListTemp.SelectMany(itemByGroup => _controller.GetItemsToDisable(itemByGroup, chosenConfiguration).Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1)).Select(item => item.Value).ToList();
+						var fullyDisabledItemIDs = itemByGroupList.SelectMany(itemByGroup => _controller.GetItemsToDisable(itemByGroup, chosenConfiguration).Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1)).Select(item => item.Value).ToList();
 						// An item that appears under several groups is kept once, using its first
 						// occurrence, so it is written only once.
-						var condensedItems = itemByGroupListTemp.GroupBy(itemByGroup => itemByGroup.Value.ID).Select(itemByGroupGrouped => itemByGroupGrouped.First()).ToList();
+						var condensedItems = itemByGroupList.GroupBy(itemByGroup => itemByGroup.Value.ID).Select(itemByGroupGrouped => itemByGroupGrouped.First()).ToList();
 						// Items flagged ReadOnlyPC are never written from the PC, whatever their
 						// value.
 						var writeableItems = condensedItems.Where(item => !fullyDisabledItemIDs.Contains(item.Value.ID)).Where(item => !item.Value.SecurityFlags.ReadOnlyPC).ToList();
@@ -894,13 +894,13 @@ namespace DravaZa
 						props.SupportsCompare = true;
 						props.OnConfigurationTabClose = () =>
 						{
-							var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-							if (canCloseTab == MessageBoxResult.Yes)
+							var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+							if (saveAnswer == MessageBoxResult.Yes)
 							{
 								ConfigurationFileSaveAs();
 							}
 
-							return canCloseTab == MessageBoxResult.Cancel;
+							return saveAnswer == MessageBoxResult.Cancel;
 						};
 					});
 
@@ -1300,13 +1300,13 @@ namespace DravaZa
 						props.SupportsCompare = true;
 						props.OnConfigurationTabClose = () =>
 						{
-							var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-							if (canCloseTab == MessageBoxResult.Yes)
+							var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+							if (saveAnswer == MessageBoxResult.Yes)
 							{
 								ConfigurationFileSaveAs();
 							}
 
-							return canCloseTab == MessageBoxResult.Cancel;
+							return saveAnswer == MessageBoxResult.Cancel;
 						};
 					});
 
@@ -1467,7 +1467,7 @@ namespace DravaZa
 			}
 		}
 
-		private Grid BuildTabContentDiff(List<Difference> differences, string oldTHeader, string newHeader)
+		private Grid BuildTabContentDiff(List<Difference> differences, string oldHeader, string newHeader)
 		{
 			DataGrid differencesGrid = new DataGrid
 			{
@@ -1493,7 +1493,7 @@ namespace DravaZa
 			// values as a nested grid.
 			DataGridTemplateColumn templateColumnOld = new DataGridTemplateColumn
 			{
-				Header = oldTHeader,
+				Header = oldHeader,
 				CellTemplateSelector = new DiffDataCellTemplateSelector("Old")
 			};
 			differencesGrid.Columns.Add(templateColumnOld);
@@ -1534,7 +1534,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentAlarmHistory(List<AlarmHistory> alarmHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1544,49 +1544,49 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(AlarmHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Unit Name",
 				Binding = new Binding(nameof(AlarmHistory.UnitName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Type",
 				Binding = new Binding(nameof(AlarmHistory.AlarmType)) { Converter = new AlarmTypeConverter() },
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "State",
 				Binding = new Binding(nameof(AlarmHistory.StateMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Message",
 				Binding = new Binding(nameof(AlarmHistory.Message)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(AlarmHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(AlarmHistory.Units)),
@@ -1604,7 +1604,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1612,7 +1612,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentCalibrationHistory(List<CalibrationHistory> calibrationHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1622,84 +1622,84 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Name",
 				Binding = new Binding(nameof(CalibrationHistory.UnitName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(CalibrationHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Auto Range Message",
 				Binding = new Binding(nameof(CalibrationHistory.AutoRangeMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Calibration Message",
 				Binding = new Binding(nameof(CalibrationHistory.CalibrationMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Opacity Before",
 				Binding = new Binding(nameof(CalibrationHistory.OpacityBefore)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Opacity After",
 				Binding = new Binding(nameof(CalibrationHistory.OpacityAfter)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "New Source Detected",
 				Binding = new Binding(nameof(CalibrationHistory.NewSourceDetected)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "New Source Step",
 				Binding = new Binding(nameof(CalibrationHistory.NewSourceStep)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "New Source Gain",
 				Binding = new Binding(nameof(CalibrationHistory.NewSourceGain)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Clear Stack Milliamps",
 				Binding = new Binding(nameof(CalibrationHistory.ClearStackMilliamps)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Opaque Stack Milliamps",
 				Binding = new Binding(nameof(CalibrationHistory.OpaqueStackMilliamps)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Fan Starts Since Last Calibration",
 				Binding = new Binding(nameof(CalibrationHistory.FanStartsSinceLastCalibration)),
@@ -1717,7 +1717,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1725,7 +1725,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentDeliveryHistory(List<DeliveryHistory> deliveryHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1735,35 +1735,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank ID",
 				Binding = new Binding(nameof(DeliveryHistory.TankID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank Name",
 				Binding = new Binding(nameof(DeliveryHistory.TankName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(DeliveryHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(DeliveryHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(DeliveryHistory.Units)),
@@ -1781,7 +1781,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1789,7 +1789,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentDailyConsumptionHistory(List<DailyConsumptionHistory> consumptionHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1799,35 +1799,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank ID",
 				Binding = new Binding(nameof(DailyConsumptionHistory.TankID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank Name",
 				Binding = new Binding(nameof(DailyConsumptionHistory.TankName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(DailyConsumptionHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(DailyConsumptionHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(DailyConsumptionHistory.Units)),
@@ -1845,7 +1845,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1853,7 +1853,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentWeeklyConsumptionHistory(List<WeeklyConsumptionHistory> consumptionHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1863,35 +1863,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank ID",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.TankID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank Name",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.TankName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.Units)),
@@ -1909,7 +1909,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1917,7 +1917,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentHDA2TestHistory(List<HDA2TestHistory> HDA2TestHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1928,9 +1928,9 @@ namespace DravaZa
 			};
 			// This grid also sits in a ScrollViewer, because the nested channel grids make rows
 			// tall.
-			differencesGrid.PreviewMouseWheel += DataGrid_PreviewMouseWheel;
+			historiesGrid.PreviewMouseWheel += DataGrid_PreviewMouseWheel;
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(HDA2TestHistory.Date)),
@@ -2001,7 +2001,7 @@ namespace DravaZa
 				Header = "Channel Data",
 				CellTemplate = new DataTemplate { VisualTree = nestedDataGridFactory }
 			};
-			differencesGrid.Columns.Add(templateColumn);
+			historiesGrid.Columns.Add(templateColumn);
 
 
 			ScrollViewer rightScrollViewer = new ScrollViewer
@@ -2010,7 +2010,7 @@ namespace DravaZa
 				VerticalAlignment = VerticalAlignment.Stretch,
 				VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
 				HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
-				Content = differencesGrid
+				Content = historiesGrid
 			};
 			Grid.SetColumn(rightScrollViewer, 1);
 
@@ -2032,7 +2032,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentCycleHistory(List<CycleHistory> cycleHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -2042,35 +2042,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(CycleHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Zone",
 				Binding = new Binding(nameof(CycleHistory.Zone)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Cycle Result",
 				Binding = new Binding(nameof(CycleHistory.CycleResultMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Cycle Number",
 				Binding = new Binding(nameof(CycleHistory.CycleNumber)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Cycle Time in Seconds",
 				Binding = new Binding(nameof(CycleHistory.CycleSeconds)),
@@ -2088,39 +2088,39 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
 		}
 
-		private Grid BuildTabContentBlowdownHistory(List<BlowdownHistory> cycleHistories)
+		private Grid BuildTabContentBlowdownHistory(List<BlowdownHistory> blowdownHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
 				Margin = new Thickness(10, 0, 0, 0),
-				DataContext = cycleHistories,
-				ItemsSource = cycleHistories.OrderByDescending(history => history.Date).ToList(),
+				DataContext = blowdownHistories,
+				ItemsSource = blowdownHistories.OrderByDescending(history => history.Date).ToList(),
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(BlowdownHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "ID",
 				Binding = new Binding(nameof(BlowdownHistory.ID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Blowdown Name",
 				Binding = new Binding(nameof(BlowdownHistory.BlowdownName)),
@@ -2138,7 +2138,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star),
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -2156,9 +2156,9 @@ namespace DravaZa
 			// click.
 			border.MouseLeftButtonDown += btnTab_Click;
 
-			Grid stackPanel = new Grid();
-			stackPanel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
-			stackPanel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+			Grid tabContentGrid = new Grid();
+			tabContentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+			tabContentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
 
 			MenuItem menuItem = new MenuItem();
 			menuItem.Header = "Rename Tab";
@@ -2176,10 +2176,10 @@ namespace DravaZa
 			btnTabClose.Click += btnCloseTab_Click;
 			Grid.SetColumn(btnTabClose, 1);
 
-			stackPanel.Children.Add(tabContent);
-			stackPanel.Children.Add(btnTabClose);
+			tabContentGrid.Children.Add(tabContent);
+			tabContentGrid.Children.Add(btnTabClose);
 
-			border.Child = stackPanel;
+			border.Child = tabContentGrid;
 			return border;
 		}
 

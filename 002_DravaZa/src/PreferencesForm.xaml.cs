@@ -14,8 +14,8 @@ namespace DravaZa
             InitializeComponent();
 
             // Load the preferences
-            Preferences Preferences = FileHandler.Preferences;
-            ckbSuggestFirmwareUpdate.IsChecked = Preferences.IsSuggestFirmwareUpdateEnabled;
+            Preferences preferences = FileHandler.Preferences;
+            ckbSuggestFirmwareUpdate.IsChecked = preferences.IsSuggestFirmwareUpdateEnabled;
 
             // Subscribers
             Closing += PreferencesForm_Closing;
@@ -28,10 +28,10 @@ namespace DravaZa
         /// </summary>
         private void PreferencesForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            Preferences Preferences = FileHandler.Preferences;
+            Preferences preferences = FileHandler.Preferences;
             // An indeterminate checkbox (null) is saved as false.
-            Preferences.IsSuggestFirmwareUpdateEnabled = ckbSuggestFirmwareUpdate.IsChecked.GetValueOrDefault();
-            Preferences.SavePreferences();
+            preferences.IsSuggestFirmwareUpdateEnabled = ckbSuggestFirmwareUpdate.IsChecked.GetValueOrDefault();
+            preferences.SavePreferences();
         }
 
         #endregion
