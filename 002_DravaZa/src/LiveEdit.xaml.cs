@@ -39,7 +39,7 @@ namespace DravaZa
 
             _configuration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID).ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 
-            Closing += new CancelEventHandler(LiveEdit_Closing);
+            Closing += LiveEdit_Closing;
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace DravaZa
         /// Only signals the loop; closing goes ahead, and the loop finishes its current pass before
         /// setting _okToClose.
         /// </summary>
-        private async void LiveEdit_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void LiveEdit_Closing(object sender, CancelEventArgs e)
         {
             _closeSignaled = true;
         }

@@ -183,11 +183,11 @@ namespace DravaZa
 					((MenuItem)FindName("muiRead")).IsEnabled = true;
 					((MenuItem)FindName("muiReadConfiguration")).IsEnabled = true;
 
-					MenuItem muiHistories = ((MenuItem)FindName("muiHistories"));
+					MenuItem muiHistories = (MenuItem)FindName("muiHistories");
 					muiHistories.IsEnabled = true;
 					muiHistories.Visibility = Visibility.Visible;
 
-					MenuItem muiReadAlarmHistory = ((MenuItem)FindName("muiReadAlarmHistory"));
+					MenuItem muiReadAlarmHistory = (MenuItem)FindName("muiReadAlarmHistory");
 					muiReadAlarmHistory.IsEnabled = true;
 					muiReadAlarmHistory.Visibility = Visibility.Visible;
 
@@ -215,11 +215,11 @@ namespace DravaZa
 						muiConsumptionHistory.IsEnabled = true;
 						muiConsumptionHistory.Visibility = Visibility.Visible;
 
-						MenuItem muiReadDailyConsumptionHistory = ((MenuItem)FindName("muiReadDailyConsumptionHistory"));
+						MenuItem muiReadDailyConsumptionHistory = (MenuItem)FindName("muiReadDailyConsumptionHistory");
 						muiReadDailyConsumptionHistory.IsEnabled = true;
 						muiReadDailyConsumptionHistory.Visibility = Visibility.Visible;
 
-						MenuItem muiReadWeeklyConsumptionHistory = ((MenuItem)FindName("muiReadWeeklyConsumptionHistory"));
+						MenuItem muiReadWeeklyConsumptionHistory = (MenuItem)FindName("muiReadWeeklyConsumptionHistory");
 						muiReadWeeklyConsumptionHistory.IsEnabled = true;
 						muiReadWeeklyConsumptionHistory.Visibility = Visibility.Visible;
 					}
@@ -330,7 +330,7 @@ namespace DravaZa
 					Filter = $"JC files|*{FileExtensions.JC_CONFIG};*{FileExtensions.OBTEREN_CONFIG}",
 				};
 
-				if (fileDialog?.ShowDialog() == true)
+				if (fileDialog.ShowDialog() == true)
 				{
 					// The extension picks the loader: a JC file loads directly, and a OBTEREN file is
 					// converted into the current configuration model.
@@ -513,35 +513,35 @@ namespace DravaZa
 						// so the export follows the on-screen descending order. Each history list
 						// type selects its own SaveAs overload. Any other ItemsSource type writes
 						// nothing.
-						if (dataGrid.ItemsSource is List<AlarmHistory> alarmHistories && alarmHistories != null)
+						if (dataGrid.ItemsSource is List<AlarmHistory> alarmHistories)
 						{
 							FileHandler.SaveAs(alarmHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<BlowdownHistory> blowdownHistories && blowdownHistories != null)
+						else if (dataGrid.ItemsSource is List<BlowdownHistory> blowdownHistories)
 						{
 							FileHandler.SaveAs(blowdownHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<CalibrationHistory> calibrationHistories && calibrationHistories != null)
+						else if (dataGrid.ItemsSource is List<CalibrationHistory> calibrationHistories)
 						{
 							FileHandler.SaveAs(calibrationHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<DailyConsumptionHistory> consumptionHistories && consumptionHistories != null)
+						else if (dataGrid.ItemsSource is List<DailyConsumptionHistory> consumptionHistories)
 						{
 							FileHandler.SaveAs(consumptionHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<WeeklyConsumptionHistory> weeklyConsumptionHistories && weeklyConsumptionHistories != null)
+						else if (dataGrid.ItemsSource is List<WeeklyConsumptionHistory> weeklyConsumptionHistories)
 						{
 							FileHandler.SaveAs(weeklyConsumptionHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<CycleHistory> cycleHistories && cycleHistories != null)
+						else if (dataGrid.ItemsSource is List<CycleHistory> cycleHistories)
 						{
 							FileHandler.SaveAs(cycleHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<DeliveryHistory> deliveryHistories && deliveryHistories != null)
+						else if (dataGrid.ItemsSource is List<DeliveryHistory> deliveryHistories)
 						{
 							FileHandler.SaveAs(deliveryHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<HDA2TestHistory> HDA2Histories && HDA2Histories != null)
+						else if (dataGrid.ItemsSource is List<HDA2TestHistory> HDA2Histories)
 						{
 							FileHandler.SaveAs(HDA2Histories, dialog.FileName);
 						}
@@ -568,7 +568,7 @@ namespace DravaZa
 					Filter = $"JC files|*{FileExtensions.JC_CONFIG}",
 				};
 
-				if (fileDialog?.ShowDialog() == true)
+				if (fileDialog.ShowDialog() == true)
 				{
 					// The comparison file is loaded before the current tab's grid is checked, so a
 					// bad file fails before any tab state is read.
@@ -615,8 +615,8 @@ namespace DravaZa
 				// The configuration template is looked up by firmware model and then by item map
 				// version, and then cloned so the shared template in FileHandler is never filled
 				// with device values.
-				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID)
-																				.ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID)
+																				.ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 				var configuration = await _controller.ReadConfiguration(chosenConfiguration, progressReporter);
 				var itemByGroupList = configuration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
 				var itemByGroupListCopy = configuration.GroupsTree.Roots.SelectMany(root => configuration.Clone().GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
@@ -672,7 +672,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -732,14 +732,13 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 
 				// Errors are shown in finally, after the progress bar is cleared. They are listed
 				// one per line.
 				if (errorMessages.Count > 0)
 				{
-					string errorMessage = string.Join("\n", errorMessages);
-					MessageBox.Show(errorMessage, "Writing Errors", MessageBoxButton.OK);
+					MessageBox.Show(string.Join("\n", errorMessages), "Writing Errors", MessageBoxButton.OK);
 				}
 			}
 		}
@@ -771,7 +770,7 @@ namespace DravaZa
 						// The items written then match what the device expects.
 						if (_controller.Connection.ItemMapVersion != configuration.ItemMapVersion)
 						{
-							var newConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID).ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+							var newConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID).ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 							chosenConfiguration = configuration.ConvertVersion(newConfiguration);
 						}
 
@@ -830,12 +829,11 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 
 				if (errorMessages.Count > 0)
 				{
-					string errorMessage = string.Join("\n", errorMessages);
-					MessageBox.Show(errorMessage, "Writing Errors", MessageBoxButton.OK);
+					MessageBox.Show(string.Join("\n", errorMessages), "Writing Errors", MessageBoxButton.OK);
 				}
 			}
 		}
@@ -926,7 +924,7 @@ namespace DravaZa
 			{
 				var alarmHistories = await _controller.ReadAlarmHistory(progressReporter);
 
-				Border UITab = BuildTab($"Alarm History");
+				Border UITab = BuildTab("Alarm History");
 				Grid grdConfiguration = BuildTabContentAlarmHistory(alarmHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -948,7 +946,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -962,11 +960,11 @@ namespace DravaZa
 
 			try
 			{
-				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID)
-																				.ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID)
+																				.ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 				var calibrationHistories = await _controller.ReadCalibrationHistory(chosenConfiguration, progressReporter);
 
-				Border UITab = BuildTab($"Calibration History");
+				Border UITab = BuildTab("Calibration History");
 				Grid grdConfiguration = BuildTabContentCalibrationHistory(calibrationHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -988,7 +986,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1004,7 +1002,7 @@ namespace DravaZa
 			{
 				var deliveryHistories = await _controller.ReadDeliveryHistory(progressReporter);
 
-				Border UITab = BuildTab($"Delivery History");
+				Border UITab = BuildTab("Delivery History");
 				Grid grdConfiguration = BuildTabContentDeliveryHistory(deliveryHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1026,7 +1024,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1042,7 +1040,7 @@ namespace DravaZa
 			{
 				var consumptionHistories = await _controller.ReadDailyConsumptionHistory(progressReporter);
 
-				Border UITab = BuildTab($"Daily Consumption History");
+				Border UITab = BuildTab("Daily Consumption History");
 				Grid grdConfiguration = BuildTabContentDailyConsumptionHistory(consumptionHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1064,7 +1062,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1080,7 +1078,7 @@ namespace DravaZa
 			{
 				var consumptionHistories = await _controller.ReadWeeklyConsumptionHistory(progressReporter);
 
-				Border UITab = BuildTab($"Weekly Consumption History");
+				Border UITab = BuildTab("Weekly Consumption History");
 				Grid grdConfiguration = BuildTabContentWeeklyConsumptionHistory(consumptionHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1102,7 +1100,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1118,7 +1116,7 @@ namespace DravaZa
 			{
 				var HDA2Histories = await _controller.ReadHDA2TestHistory(progressReporter);
 
-				Border UITab = BuildTab($"HD-A2 Test History");
+				Border UITab = BuildTab("HD-A2 Test History");
 				Grid grdConfiguration = BuildTabContentHDA2TestHistory(HDA2Histories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1140,7 +1138,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1156,7 +1154,7 @@ namespace DravaZa
 			{
 				var blowdownHistories = await _controller.ReadBlowdownHistory(progressReporter);
 
-				Border UITab = BuildTab($"Blowdown History");
+				Border UITab = BuildTab("Blowdown History");
 				Grid grdConfiguration = BuildTabContentBlowdownHistory(blowdownHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1178,7 +1176,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1192,11 +1190,11 @@ namespace DravaZa
 
 			try
 			{
-				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID)
-																				.ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID)
+																				.ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 				var cycleHistories = await _controller.ReadCycleHistory(chosenConfiguration, progressReporter);
 
-				Border UITab = BuildTab($"Cycle History");
+				Border UITab = BuildTab("Cycle History");
 				Grid grdConfiguration = BuildTabContentCycleHistory(cycleHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1218,7 +1216,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1324,7 +1322,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1349,14 +1347,14 @@ namespace DravaZa
 			{
 				if (liveEditForm?.IsVisible == true)
 				{
-					liveEditForm?.Close();
+					liveEditForm.Close();
 				}
 
 				MessageBox.Show("An error occurred with live edit or device has become disconnected", "Live Edit Informational", MessageBoxButton.OK);
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 
 			// The read prompt appears after live edit ends whether it succeeded or failed. The
@@ -1377,7 +1375,7 @@ namespace DravaZa
 				}
 				finally
 				{
-					progressReporter?.Complete();
+					progressReporter.Complete();
 				}
 			}
 		}
