@@ -79,21 +79,21 @@ namespace DravaZa
 
 		private void MainWindow_Closing(object sender, CancelEventArgs e)
 		{
-			MessageBoxResult hasCancelForm = MessageBoxResult.None;
+			MessageBoxResult closeAnswer = MessageBoxResult.None;
 			int tabCount = _tabManager.TabsByUITab.Count;
 
 			if (tabCount > 0)
 			{
-				hasCancelForm = MessageBox.Show("Any unsaved changes will be lost. Are you sure you want to exit?", "Close Confirmation", MessageBoxButton.YesNo);
+				closeAnswer = MessageBox.Show("Any unsaved changes will be lost. Are you sure you want to exit?", "Close Confirmation", MessageBoxButton.YesNo);
 			}
 
-			// With no tabs open no prompt is shown and hasCancelForm stays None. The tabCount == 0
+			// With no tabs open no prompt is shown and closeAnswer stays None. The tabCount == 0
 			// test is what lets the window close and unregister the serial events in that case.
-			if (hasCancelForm == MessageBoxResult.Yes || tabCount == 0)
+			if (closeAnswer == MessageBoxResult.Yes || tabCount == 0)
 			{
 				_usbActionGUIDs.ForEach(guid => Serial.UnregisterSerialEvent(guid));
 			}
-			else if (hasCancelForm == MessageBoxResult.No)
+			else if (closeAnswer == MessageBoxResult.No)
 			{
 				// Cancelling keeps the serial event registrations alive, because the window stays
 				// open.
@@ -183,11 +183,11 @@ namespace DravaZa
 					((MenuItem)FindName("muiRead")).IsEnabled = true;
 					((MenuItem)FindName("muiReadConfiguration")).IsEnabled = true;
 
-					MenuItem muiHistories = ((MenuItem)FindName("muiHistories"));
+					MenuItem muiHistories = (MenuItem)FindName("muiHistories");
 					muiHistories.IsEnabled = true;
 					muiHistories.Visibility = Visibility.Visible;
 
-					MenuItem muiReadAlarmHistory = ((MenuItem)FindName("muiReadAlarmHistory"));
+					MenuItem muiReadAlarmHistory = (MenuItem)FindName("muiReadAlarmHistory");
 					muiReadAlarmHistory.IsEnabled = true;
 					muiReadAlarmHistory.Visibility = Visibility.Visible;
 
@@ -215,11 +215,11 @@ namespace DravaZa
 						muiConsumptionHistory.IsEnabled = true;
 						muiConsumptionHistory.Visibility = Visibility.Visible;
 
-						MenuItem muiReadDailyConsumptionHistory = ((MenuItem)FindName("muiReadDailyConsumptionHistory"));
+						MenuItem muiReadDailyConsumptionHistory = (MenuItem)FindName("muiReadDailyConsumptionHistory");
 						muiReadDailyConsumptionHistory.IsEnabled = true;
 						muiReadDailyConsumptionHistory.Visibility = Visibility.Visible;
 
-						MenuItem muiReadWeeklyConsumptionHistory = ((MenuItem)FindName("muiReadWeeklyConsumptionHistory"));
+						MenuItem muiReadWeeklyConsumptionHistory = (MenuItem)FindName("muiReadWeeklyConsumptionHistory");
 						muiReadWeeklyConsumptionHistory.IsEnabled = true;
 						muiReadWeeklyConsumptionHistory.Visibility = Visibility.Visible;
 					}
@@ -330,7 +330,7 @@ namespace DravaZa
 					Filter = $"JC files|*{FileExtensions.JC_CONFIG};*{FileExtensions.OBTEREN_CONFIG}",
 				};
 
-				if (fileDialog?.ShowDialog() == true)
+				if (fileDialog.ShowDialog() == true)
 				{
 					// The extension picks the loader: a JC file loads directly, and a OBTEREN file is
 					// converted into the current configuration model.
@@ -357,8 +357,8 @@ namespace DravaZa
 							props.SupportsCompare = true;
 							props.OnConfigurationTabClose = () =>
 							{
-								var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-								if (canCloseTab == MessageBoxResult.Yes)
+								var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+								if (saveAnswer == MessageBoxResult.Yes)
 								{
 									ConfigurationFileSave();
 								}
@@ -366,7 +366,7 @@ namespace DravaZa
 								// The return value means "cancel the close". Yes saves and then
 								// closes, No closes without saving, and only Cancel keeps the tab
 								// open.
-								return canCloseTab == MessageBoxResult.Cancel;
+								return saveAnswer == MessageBoxResult.Cancel;
 							};
 						});
 
@@ -396,15 +396,15 @@ namespace DravaZa
 							props.SupportsCompare = true;
 							props.OnConfigurationTabClose = () =>
 							{
-								var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-								if (canCloseTab == MessageBoxResult.Yes)
+								var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+								if (saveAnswer == MessageBoxResult.Yes)
 								{
 									// Converted files go through Save As, matching SupportsSave
 									// being false for this tab.
 									ConfigurationFileSaveAs();
 								}
 
-								return canCloseTab == MessageBoxResult.Cancel;
+								return saveAnswer == MessageBoxResult.Cancel;
 							};
 						});
 
@@ -513,35 +513,35 @@ namespace DravaZa
 						// so the export follows the on-screen descending order. Each history list
 						// type selects its own SaveAs overload. Any other ItemsSource type writes
 						// nothing.
-						if (dataGrid.ItemsSource is List<AlarmHistory> alarmHistories && alarmHistories != null)
+						if (dataGrid.ItemsSource is List<AlarmHistory> alarmHistories)
 						{
 							FileHandler.SaveAs(alarmHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<BlowdownHistory> blowdownHistories && blowdownHistories != null)
+						else if (dataGrid.ItemsSource is List<BlowdownHistory> blowdownHistories)
 						{
 							FileHandler.SaveAs(blowdownHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<CalibrationHistory> calibrationHistories && calibrationHistories != null)
+						else if (dataGrid.ItemsSource is List<CalibrationHistory> calibrationHistories)
 						{
 							FileHandler.SaveAs(calibrationHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<DailyConsumptionHistory> consumptionHistories && consumptionHistories != null)
+						else if (dataGrid.ItemsSource is List<DailyConsumptionHistory> consumptionHistories)
 						{
 							FileHandler.SaveAs(consumptionHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<WeeklyConsumptionHistory> weeklyConsumptionHistories && weeklyConsumptionHistories != null)
+						else if (dataGrid.ItemsSource is List<WeeklyConsumptionHistory> weeklyConsumptionHistories)
 						{
 							FileHandler.SaveAs(weeklyConsumptionHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<CycleHistory> cycleHistories && cycleHistories != null)
+						else if (dataGrid.ItemsSource is List<CycleHistory> cycleHistories)
 						{
 							FileHandler.SaveAs(cycleHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<DeliveryHistory> deliveryHistories && deliveryHistories != null)
+						else if (dataGrid.ItemsSource is List<DeliveryHistory> deliveryHistories)
 						{
 							FileHandler.SaveAs(deliveryHistories, dialog.FileName);
 						}
-						else if (dataGrid.ItemsSource is List<HDA2TestHistory> HDA2Histories && HDA2Histories != null)
+						else if (dataGrid.ItemsSource is List<HDA2TestHistory> HDA2Histories)
 						{
 							FileHandler.SaveAs(HDA2Histories, dialog.FileName);
 						}
@@ -568,7 +568,7 @@ namespace DravaZa
 					Filter = $"JC files|*{FileExtensions.JC_CONFIG}",
 				};
 
-				if (fileDialog?.ShowDialog() == true)
+				if (fileDialog.ShowDialog() == true)
 				{
 					// The comparison file is loaded before the current tab's grid is checked, so a
 					// bad file fails before any tab state is read.
@@ -615,8 +615,8 @@ namespace DravaZa
 				// The configuration template is looked up by firmware model and then by item map
 				// version, and then cloned so the shared template in FileHandler is never filled
 				// with device values.
-				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID)
-																				.ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID)
+																				.ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 				var configuration = await _controller.ReadConfiguration(chosenConfiguration, progressReporter);
 				var itemByGroupList = configuration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
 				var itemByGroupListCopy = configuration.GroupsTree.Roots.SelectMany(root => configuration.Clone().GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
@@ -632,13 +632,13 @@ namespace DravaZa
 					props.SupportsCompare = true;
 					props.OnConfigurationTabClose = () =>
 					{
-						var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-						if (canCloseTab == MessageBoxResult.Yes)
+						var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+						if (saveAnswer == MessageBoxResult.Yes)
 						{
 							ConfigurationFileSaveAs();
 						}
 
-						return canCloseTab == MessageBoxResult.Cancel;
+						return saveAnswer == MessageBoxResult.Cancel;
 					};
 				});
 
@@ -672,7 +672,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -732,14 +732,13 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 
 				// Errors are shown in finally, after the progress bar is cleared. They are listed
 				// one per line.
 				if (errorMessages.Count > 0)
 				{
-					string errorMessage = string.Join("\n", errorMessages);
-					MessageBox.Show(errorMessage, "Writing Errors", MessageBoxButton.OK);
+					MessageBox.Show(string.Join("\n", errorMessages), "Writing Errors", MessageBoxButton.OK);
 				}
 			}
 		}
@@ -771,19 +770,19 @@ namespace DravaZa
 						// The items written then match what the device expects.
 						if (_controller.Connection.ItemMapVersion != configuration.ItemMapVersion)
 						{
-							var newConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID).ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+							var newConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID).ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 							chosenConfiguration = configuration.ConvertVersion(newConfiguration);
 						}
 
-						var itemByGroupListTemp = chosenConfiguration.GroupsTree.Roots.SelectMany(root => chosenConfiguration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
+						var itemByGroupList = chosenConfiguration.GroupsTree.Roots.SelectMany(root => chosenConfiguration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name })).ToList();
 						// This collects the items that GetItemsToDisable reports for a group,
 						// keeping only those whose item belongs to exactly one group. An item
 						// shared by several groups is never treated as fully disabled, because
 						// another group may still use it.
-						var fullyDisabledItemIDs = itemByGroupListTemp.SelectMany(itemByGroup => _controller.GetItemsToDisable(itemByGroup, chosenConfiguration).Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1)).Select(item => item.Value).ToList();
+						var fullyDisabledItemIDs = itemByGroupList.SelectMany(itemByGroup => _controller.GetItemsToDisable(itemByGroup, chosenConfiguration).Where(_ => chosenConfiguration.GroupsTree.GetGroups(itemByGroup.Value).Count == 1)).Select(item => item.Value).ToList();
 						// An item that appears under several groups is kept once, using its first
 						// occurrence, so it is written only once.
-						var condensedItems = itemByGroupListTemp.GroupBy(itemByGroup => itemByGroup.Value.ID).Select(itemByGroupGrouped => itemByGroupGrouped.First()).ToList();
+						var condensedItems = itemByGroupList.GroupBy(itemByGroup => itemByGroup.Value.ID).Select(itemByGroupGrouped => itemByGroupGrouped.First()).ToList();
 						// Items flagged ReadOnlyPC are never written from the PC, whatever their
 						// value.
 						var writeableItems = condensedItems.Where(item => !fullyDisabledItemIDs.Contains(item.Value.ID)).Where(item => !item.Value.SecurityFlags.ReadOnlyPC).ToList();
@@ -830,12 +829,11 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 
 				if (errorMessages.Count > 0)
 				{
-					string errorMessage = string.Join("\n", errorMessages);
-					MessageBox.Show(errorMessage, "Writing Errors", MessageBoxButton.OK);
+					MessageBox.Show(string.Join("\n", errorMessages), "Writing Errors", MessageBoxButton.OK);
 				}
 			}
 		}
@@ -894,13 +892,13 @@ namespace DravaZa
 						props.SupportsCompare = true;
 						props.OnConfigurationTabClose = () =>
 						{
-							var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-							if (canCloseTab == MessageBoxResult.Yes)
+							var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+							if (saveAnswer == MessageBoxResult.Yes)
 							{
 								ConfigurationFileSaveAs();
 							}
 
-							return canCloseTab == MessageBoxResult.Cancel;
+							return saveAnswer == MessageBoxResult.Cancel;
 						};
 					});
 
@@ -926,7 +924,7 @@ namespace DravaZa
 			{
 				var alarmHistories = await _controller.ReadAlarmHistory(progressReporter);
 
-				Border UITab = BuildTab($"Alarm History");
+				Border UITab = BuildTab("Alarm History");
 				Grid grdConfiguration = BuildTabContentAlarmHistory(alarmHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -948,7 +946,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -962,11 +960,11 @@ namespace DravaZa
 
 			try
 			{
-				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID)
-																				.ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID)
+																				.ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 				var calibrationHistories = await _controller.ReadCalibrationHistory(chosenConfiguration, progressReporter);
 
-				Border UITab = BuildTab($"Calibration History");
+				Border UITab = BuildTab("Calibration History");
 				Grid grdConfiguration = BuildTabContentCalibrationHistory(calibrationHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -988,7 +986,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1004,7 +1002,7 @@ namespace DravaZa
 			{
 				var deliveryHistories = await _controller.ReadDeliveryHistory(progressReporter);
 
-				Border UITab = BuildTab($"Delivery History");
+				Border UITab = BuildTab("Delivery History");
 				Grid grdConfiguration = BuildTabContentDeliveryHistory(deliveryHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1026,7 +1024,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1042,7 +1040,7 @@ namespace DravaZa
 			{
 				var consumptionHistories = await _controller.ReadDailyConsumptionHistory(progressReporter);
 
-				Border UITab = BuildTab($"Daily Consumption History");
+				Border UITab = BuildTab("Daily Consumption History");
 				Grid grdConfiguration = BuildTabContentDailyConsumptionHistory(consumptionHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1064,7 +1062,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1080,7 +1078,7 @@ namespace DravaZa
 			{
 				var consumptionHistories = await _controller.ReadWeeklyConsumptionHistory(progressReporter);
 
-				Border UITab = BuildTab($"Weekly Consumption History");
+				Border UITab = BuildTab("Weekly Consumption History");
 				Grid grdConfiguration = BuildTabContentWeeklyConsumptionHistory(consumptionHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1102,7 +1100,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1118,7 +1116,7 @@ namespace DravaZa
 			{
 				var HDA2Histories = await _controller.ReadHDA2TestHistory(progressReporter);
 
-				Border UITab = BuildTab($"HD-A2 Test History");
+				Border UITab = BuildTab("HD-A2 Test History");
 				Grid grdConfiguration = BuildTabContentHDA2TestHistory(HDA2Histories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1140,7 +1138,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1156,7 +1154,7 @@ namespace DravaZa
 			{
 				var blowdownHistories = await _controller.ReadBlowdownHistory(progressReporter);
 
-				Border UITab = BuildTab($"Blowdown History");
+				Border UITab = BuildTab("Blowdown History");
 				Grid grdConfiguration = BuildTabContentBlowdownHistory(blowdownHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1178,7 +1176,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1192,11 +1190,11 @@ namespace DravaZa
 
 			try
 			{
-				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue<ModelID, ModelConfigurations>(_controller.Connection.FirmwareModelID)
-																				.ConfigurationsByItemMapVersion.GetValue<int, Configuration>(_controller.Connection.ItemMapVersion).Clone();
+				var chosenConfiguration = FileHandler.ConfigurationsByModelID.GetValue(_controller.Connection.FirmwareModelID)
+																				.ConfigurationsByItemMapVersion.GetValue(_controller.Connection.ItemMapVersion).Clone();
 				var cycleHistories = await _controller.ReadCycleHistory(chosenConfiguration, progressReporter);
 
-				Border UITab = BuildTab($"Cycle History");
+				Border UITab = BuildTab("Cycle History");
 				Grid grdConfiguration = BuildTabContentCycleHistory(cycleHistories);
 				Tab tab = Tab.BuildTab(props =>
 				{
@@ -1218,7 +1216,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1300,13 +1298,13 @@ namespace DravaZa
 						props.SupportsCompare = true;
 						props.OnConfigurationTabClose = () =>
 						{
-							var canCloseTab = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
-							if (canCloseTab == MessageBoxResult.Yes)
+							var saveAnswer = MessageBox.Show("Any unsaved changes will be lost. Would you like to save your changes?", "Close Confirmation", MessageBoxButton.YesNoCancel);
+							if (saveAnswer == MessageBoxResult.Yes)
 							{
 								ConfigurationFileSaveAs();
 							}
 
-							return canCloseTab == MessageBoxResult.Cancel;
+							return saveAnswer == MessageBoxResult.Cancel;
 						};
 					});
 
@@ -1324,7 +1322,7 @@ namespace DravaZa
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 		}
 
@@ -1349,14 +1347,14 @@ namespace DravaZa
 			{
 				if (liveEditForm?.IsVisible == true)
 				{
-					liveEditForm?.Close();
+					liveEditForm.Close();
 				}
 
 				MessageBox.Show("An error occurred with live edit or device has become disconnected", "Live Edit Informational", MessageBoxButton.OK);
 			}
 			finally
 			{
-				progressReporter?.Complete();
+				progressReporter.Complete();
 			}
 
 			// The read prompt appears after live edit ends whether it succeeded or failed. The
@@ -1377,7 +1375,7 @@ namespace DravaZa
 				}
 				finally
 				{
-					progressReporter?.Complete();
+					progressReporter.Complete();
 				}
 			}
 		}
@@ -1467,7 +1465,7 @@ namespace DravaZa
 			}
 		}
 
-		private Grid BuildTabContentDiff(List<Difference> differences, string oldTHeader, string newHeader)
+		private Grid BuildTabContentDiff(List<Difference> differences, string oldHeader, string newHeader)
 		{
 			DataGrid differencesGrid = new DataGrid
 			{
@@ -1493,7 +1491,7 @@ namespace DravaZa
 			// values as a nested grid.
 			DataGridTemplateColumn templateColumnOld = new DataGridTemplateColumn
 			{
-				Header = oldTHeader,
+				Header = oldHeader,
 				CellTemplateSelector = new DiffDataCellTemplateSelector("Old")
 			};
 			differencesGrid.Columns.Add(templateColumnOld);
@@ -1534,7 +1532,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentAlarmHistory(List<AlarmHistory> alarmHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1544,49 +1542,49 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(AlarmHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Unit Name",
 				Binding = new Binding(nameof(AlarmHistory.UnitName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Type",
 				Binding = new Binding(nameof(AlarmHistory.AlarmType)) { Converter = new AlarmTypeConverter() },
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "State",
 				Binding = new Binding(nameof(AlarmHistory.StateMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Message",
 				Binding = new Binding(nameof(AlarmHistory.Message)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(AlarmHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(AlarmHistory.Units)),
@@ -1604,7 +1602,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1612,7 +1610,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentCalibrationHistory(List<CalibrationHistory> calibrationHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1622,84 +1620,84 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Name",
 				Binding = new Binding(nameof(CalibrationHistory.UnitName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(CalibrationHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Auto Range Message",
 				Binding = new Binding(nameof(CalibrationHistory.AutoRangeMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Calibration Message",
 				Binding = new Binding(nameof(CalibrationHistory.CalibrationMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Opacity Before",
 				Binding = new Binding(nameof(CalibrationHistory.OpacityBefore)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Opacity After",
 				Binding = new Binding(nameof(CalibrationHistory.OpacityAfter)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "New Source Detected",
 				Binding = new Binding(nameof(CalibrationHistory.NewSourceDetected)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "New Source Step",
 				Binding = new Binding(nameof(CalibrationHistory.NewSourceStep)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "New Source Gain",
 				Binding = new Binding(nameof(CalibrationHistory.NewSourceGain)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Clear Stack Milliamps",
 				Binding = new Binding(nameof(CalibrationHistory.ClearStackMilliamps)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Opaque Stack Milliamps",
 				Binding = new Binding(nameof(CalibrationHistory.OpaqueStackMilliamps)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Fan Starts Since Last Calibration",
 				Binding = new Binding(nameof(CalibrationHistory.FanStartsSinceLastCalibration)),
@@ -1717,7 +1715,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1725,7 +1723,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentDeliveryHistory(List<DeliveryHistory> deliveryHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1735,35 +1733,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank ID",
 				Binding = new Binding(nameof(DeliveryHistory.TankID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank Name",
 				Binding = new Binding(nameof(DeliveryHistory.TankName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(DeliveryHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(DeliveryHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(DeliveryHistory.Units)),
@@ -1781,7 +1779,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1789,7 +1787,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentDailyConsumptionHistory(List<DailyConsumptionHistory> consumptionHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1799,35 +1797,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank ID",
 				Binding = new Binding(nameof(DailyConsumptionHistory.TankID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank Name",
 				Binding = new Binding(nameof(DailyConsumptionHistory.TankName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(DailyConsumptionHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(DailyConsumptionHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(DailyConsumptionHistory.Units)),
@@ -1845,7 +1843,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1853,7 +1851,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentWeeklyConsumptionHistory(List<WeeklyConsumptionHistory> consumptionHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1863,35 +1861,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank ID",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.TankID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Tank Name",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.TankName)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Value",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.Value)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Units",
 				Binding = new Binding(nameof(WeeklyConsumptionHistory.Units)),
@@ -1909,7 +1907,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -1917,7 +1915,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentHDA2TestHistory(List<HDA2TestHistory> HDA2TestHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -1928,9 +1926,9 @@ namespace DravaZa
 			};
 			// This grid also sits in a ScrollViewer, because the nested channel grids make rows
 			// tall.
-			differencesGrid.PreviewMouseWheel += DataGrid_PreviewMouseWheel;
+			historiesGrid.PreviewMouseWheel += DataGrid_PreviewMouseWheel;
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(HDA2TestHistory.Date)),
@@ -2001,7 +1999,7 @@ namespace DravaZa
 				Header = "Channel Data",
 				CellTemplate = new DataTemplate { VisualTree = nestedDataGridFactory }
 			};
-			differencesGrid.Columns.Add(templateColumn);
+			historiesGrid.Columns.Add(templateColumn);
 
 
 			ScrollViewer rightScrollViewer = new ScrollViewer
@@ -2010,7 +2008,7 @@ namespace DravaZa
 				VerticalAlignment = VerticalAlignment.Stretch,
 				VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
 				HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
-				Content = differencesGrid
+				Content = historiesGrid
 			};
 			Grid.SetColumn(rightScrollViewer, 1);
 
@@ -2032,7 +2030,7 @@ namespace DravaZa
 
 		private Grid BuildTabContentCycleHistory(List<CycleHistory> cycleHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
@@ -2042,35 +2040,35 @@ namespace DravaZa
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(CycleHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Zone",
 				Binding = new Binding(nameof(CycleHistory.Zone)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Cycle Result",
 				Binding = new Binding(nameof(CycleHistory.CycleResultMessage)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Cycle Number",
 				Binding = new Binding(nameof(CycleHistory.CycleNumber)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Cycle Time in Seconds",
 				Binding = new Binding(nameof(CycleHistory.CycleSeconds)),
@@ -2088,39 +2086,39 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star)
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
 		}
 
-		private Grid BuildTabContentBlowdownHistory(List<BlowdownHistory> cycleHistories)
+		private Grid BuildTabContentBlowdownHistory(List<BlowdownHistory> blowdownHistories)
 		{
-			DataGrid differencesGrid = new DataGrid
+			DataGrid historiesGrid = new DataGrid
 			{
 				ColumnWidth = new DataGridLength(1, DataGridLengthUnitType.Star),
 				AutoGenerateColumns = false,
 				Margin = new Thickness(10, 0, 0, 0),
-				DataContext = cycleHistories,
-				ItemsSource = cycleHistories.OrderByDescending(history => history.Date).ToList(),
+				DataContext = blowdownHistories,
+				ItemsSource = blowdownHistories.OrderByDescending(history => history.Date).ToList(),
 				SelectionMode = DataGridSelectionMode.Single
 			};
 
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Timestamp",
 				Binding = new Binding(nameof(BlowdownHistory.Date)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "ID",
 				Binding = new Binding(nameof(BlowdownHistory.ID)),
 				Width = new DataGridLength(1, DataGridLengthUnitType.Auto),
 				IsReadOnly = true
 			});
-			differencesGrid.Columns.Add(new DataGridTextColumn
+			historiesGrid.Columns.Add(new DataGridTextColumn
 			{
 				Header = "Blowdown Name",
 				Binding = new Binding(nameof(BlowdownHistory.BlowdownName)),
@@ -2138,7 +2136,7 @@ namespace DravaZa
 				Width = new GridLength(1, GridUnitType.Star),
 			});
 
-			grdConfiguration.Children.Add(differencesGrid);
+			grdConfiguration.Children.Add(historiesGrid);
 			Grid.SetColumn(grdConfiguration, 0);
 
 			return grdConfiguration;
@@ -2156,9 +2154,9 @@ namespace DravaZa
 			// click.
 			border.MouseLeftButtonDown += btnTab_Click;
 
-			Grid stackPanel = new Grid();
-			stackPanel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
-			stackPanel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+			Grid tabContentGrid = new Grid();
+			tabContentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+			tabContentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
 
 			MenuItem menuItem = new MenuItem();
 			menuItem.Header = "Rename Tab";
@@ -2176,10 +2174,10 @@ namespace DravaZa
 			btnTabClose.Click += btnCloseTab_Click;
 			Grid.SetColumn(btnTabClose, 1);
 
-			stackPanel.Children.Add(tabContent);
-			stackPanel.Children.Add(btnTabClose);
+			tabContentGrid.Children.Add(tabContent);
+			tabContentGrid.Children.Add(btnTabClose);
 
-			border.Child = stackPanel;
+			border.Child = tabContentGrid;
 			return border;
 		}
 
