@@ -449,14 +449,14 @@ namespace DravaZa.Common
                             case OBTERENItemUINT16 efr:
                                 offsetFromRight = 0;
                                 break;
-                            case OBTERENItemSINT16 efr:
-                                offsetFromRight = efr.DecPtLiteral;
+                            case OBTERENItemSINT16 decimalSource:
+                                offsetFromRight = decimalSource.DecPtLiteral;
                                 break;
-                            case OBTERENItemUINT32 efr:
-                                offsetFromRight = efr.DecPtLiteral;
+                            case OBTERENItemUINT32 decimalSource:
+                                offsetFromRight = decimalSource.DecPtLiteral;
                                 break;
-                            case OBTERENItemSINT32 efr:
-                                offsetFromRight = efr.DecPtLiteral;
+                            case OBTERENItemSINT32 decimalSource:
+                                offsetFromRight = decimalSource.DecPtLiteral;
                                 break;
                             default:
                                 // Any other OBTEREN item type aborts the whole conversion.
@@ -936,27 +936,27 @@ namespace DravaZa.Common
         {
             XLWorkbook workbook = new();
 
-            IXLWorksheet cyleHistoryWorksheet = workbook.Worksheets.Add("CycleHistory");
+            IXLWorksheet cycleHistoryWorksheet = workbook.Worksheets.Add("CycleHistory");
 
             // Add worksheet headers.
-            cyleHistoryWorksheet.Cell(1, 1).Value = "Timestamp";
-            cyleHistoryWorksheet.Cell(1, 2).Value = "Zone";
-            cyleHistoryWorksheet.Cell(1, 3).Value = "Cycle Result";
-            cyleHistoryWorksheet.Cell(1, 4).Value = "Cycle Number";
-            cyleHistoryWorksheet.Cell(1, 5).Value = "Cycle Time in Seconds";
+            cycleHistoryWorksheet.Cell(1, 1).Value = "Timestamp";
+            cycleHistoryWorksheet.Cell(1, 2).Value = "Zone";
+            cycleHistoryWorksheet.Cell(1, 3).Value = "Cycle Result";
+            cycleHistoryWorksheet.Cell(1, 4).Value = "Cycle Number";
+            cycleHistoryWorksheet.Cell(1, 5).Value = "Cycle Time in Seconds";
 
             // Add data.
             foreach (var itemIndexKeyValue in cycleHistories.Select((value, index) => (cycleHistory: value, index)))
             {
-                cyleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 1).Value = itemIndexKeyValue.cycleHistory.Date.ToString();
-                cyleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 2).Value = itemIndexKeyValue.cycleHistory.Zone;
-                cyleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 3).Value = itemIndexKeyValue.cycleHistory.CycleResultMessage;
-                cyleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 4).Value = itemIndexKeyValue.cycleHistory.CycleNumber;
-                cyleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 5).Value = itemIndexKeyValue.cycleHistory.CycleSeconds;
+                cycleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 1).Value = itemIndexKeyValue.cycleHistory.Date.ToString();
+                cycleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 2).Value = itemIndexKeyValue.cycleHistory.Zone;
+                cycleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 3).Value = itemIndexKeyValue.cycleHistory.CycleResultMessage;
+                cycleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 4).Value = itemIndexKeyValue.cycleHistory.CycleNumber;
+                cycleHistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 5).Value = itemIndexKeyValue.cycleHistory.CycleSeconds;
             }
 
             // Make pretty.
-            cyleHistoryWorksheet.Columns().AdjustToContents();
+            cycleHistoryWorksheet.Columns().AdjustToContents();
 
             // Save workbook.
             workbook.SaveAs(fileName);
@@ -1000,18 +1000,18 @@ namespace DravaZa.Common
 
             // Channel headers come from the most recent history by date. First throws if the list
             // is empty, and the header row assumes at least eight channels.
-            List<HDA2TestHistoryChannel> firstDayOccurringTestHistory = HDA2TestHistories.OrderByDescending(history => history.Date).First().ChannelData;
+            List<HDA2TestHistoryChannel> latestChannelData = HDA2TestHistories.OrderByDescending(history => history.Date).First().ChannelData;
             // Add main worksheet headers.
             HDA2HistoryWorksheet.Cell(1, 1).Value = "TimeStamp";
             HDA2HistoryWorksheet.Cell(1, 2).Value = "Channel Data";
-            HDA2HistoryWorksheet.Cell(1, 3).Value = firstDayOccurringTestHistory.Skip(0).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 4).Value = firstDayOccurringTestHistory.Skip(1).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 5).Value = firstDayOccurringTestHistory.Skip(2).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 6).Value = firstDayOccurringTestHistory.Skip(3).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 7).Value = firstDayOccurringTestHistory.Skip(4).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 8).Value = firstDayOccurringTestHistory.Skip(5).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 9).Value = firstDayOccurringTestHistory.Skip(6).First().ChannelName + " Result";
-            HDA2HistoryWorksheet.Cell(1, 10).Value = firstDayOccurringTestHistory.Skip(7).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 3).Value = latestChannelData.Skip(0).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 4).Value = latestChannelData.Skip(1).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 5).Value = latestChannelData.Skip(2).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 6).Value = latestChannelData.Skip(3).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 7).Value = latestChannelData.Skip(4).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 8).Value = latestChannelData.Skip(5).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 9).Value = latestChannelData.Skip(6).First().ChannelName + " Result";
+            HDA2HistoryWorksheet.Cell(1, 10).Value = latestChannelData.Skip(7).First().ChannelName + " Result";
 
             // Add tank worksheet headers and and worksheet creation and apply results to the main worksheet.
             foreach (var itemIndexKeyValue in HDA2TestHistories.Select((value, index) => (HDA2TestHistory: value, index)))
@@ -1040,11 +1040,11 @@ namespace DravaZa.Common
                 // The back link goes one row below the last channel row. With 8 channels, the data
                 // ends on row 9 and the link is on row 10.
                 index += 1;
-                var backToMainToableCell = tankWorksheet.Cell(1 + index + 1, 1);
-                backToMainToableCell.Value = "Back To Main Table";
+                var backToMainTableCell = tankWorksheet.Cell(1 + index + 1, 1);
+                backToMainTableCell.Value = "Back To Main Table";
                 // The hyperlink target uses the internal "Sheet!A1" form, so it points inside this
                 // workbook.
-                backToMainToableCell.SetHyperlink(new XLHyperlink($"{HDA2HistoryWorksheet.Name}!A1"));
+                backToMainTableCell.SetHyperlink(new XLHyperlink($"{HDA2HistoryWorksheet.Name}!A1"));
                 tankWorksheet.Columns().AdjustToContents();
                 var viewCell = HDA2HistoryWorksheet.Cell(1 + itemIndexKeyValue.index + 1, 2);
                 viewCell.Value = "View Data";
@@ -1290,14 +1290,14 @@ namespace DravaZa.Common
 
                     if (item.IsPersistent)
                     {
-                        string modbbusAddress = item.ModbusAddress.ToString();
+                        string modbusAddress = item.ModbusAddress.ToString();
                         int holdingRegOffset = 0;
                         // Addresses whose first digit is 4 yield the remaining digits as the
                         // register offset, so 40012 gives 12. Any other address gives offset 0.
-                        if (modbbusAddress.First() == '4')
+                        if (modbusAddress.First() == '4')
                         {
-                            modbbusAddress = modbbusAddress.Substring(1, modbbusAddress.Length - 1);
-                            holdingRegOffset = Convert.ToInt32(modbbusAddress);
+                            modbusAddress = modbusAddress.Substring(1, modbusAddress.Length - 1);
+                            holdingRegOffset = Convert.ToInt32(modbusAddress);
                         }
 
                         if (item.ValueType == "UINT8")
@@ -1411,12 +1411,12 @@ namespace DravaZa.Common
 
                     if (item.IsPersistent)
                     {
-                        string modbbusAddress = item.ModbusAddress.ToString();
+                        string modbusAddress = item.ModbusAddress.ToString();
                         int holdingRegOffset = 0;
-                        if (modbbusAddress.First() == '4')
+                        if (modbusAddress.First() == '4')
                         {
-                            modbbusAddress = modbbusAddress.Substring(1, modbbusAddress.Length - 1);
-                            holdingRegOffset = Convert.ToInt32(modbbusAddress);
+                            modbusAddress = modbusAddress.Substring(1, modbusAddress.Length - 1);
+                            holdingRegOffset = Convert.ToInt32(modbusAddress);
                         }
 
                         if (item.ValueType == "STRING")
@@ -1452,12 +1452,12 @@ namespace DravaZa.Common
 
                     if (item.IsPersistent == false)
                     {
-                        string modbbusAddress = item.ModbusAddress.ToString();
+                        string modbusAddress = item.ModbusAddress.ToString();
                         int holdingRegOffset = 0;
-                        if (modbbusAddress.First() == '4')
+                        if (modbusAddress.First() == '4')
                         {
-                            modbbusAddress = modbbusAddress.Substring(1, modbbusAddress.Length - 1);
-                            holdingRegOffset = Convert.ToInt32(modbbusAddress);
+                            modbusAddress = modbusAddress.Substring(1, modbusAddress.Length - 1);
+                            holdingRegOffset = Convert.ToInt32(modbusAddress);
                         }
 
                         if (item.ValueType == "UINT8")
@@ -1571,12 +1571,12 @@ namespace DravaZa.Common
 
                     if (item.IsPersistent == false)
                     {
-                        string modbbusAddress = item.ModbusAddress.ToString();
+                        string modbusAddress = item.ModbusAddress.ToString();
                         int holdingRegOffset = 0;
-                        if (modbbusAddress.First() == '4')
+                        if (modbusAddress.First() == '4')
                         {
-                            modbbusAddress = modbbusAddress.Substring(1, modbbusAddress.Length - 1);
-                            holdingRegOffset = Convert.ToInt32(modbbusAddress);
+                            modbusAddress = modbusAddress.Substring(1, modbusAddress.Length - 1);
+                            holdingRegOffset = Convert.ToInt32(modbusAddress);
                         }
 
                         if (item.ValueType == "STRING")
@@ -1610,12 +1610,12 @@ namespace DravaZa.Common
             {
                 if (item.ModbusAddress != 0 && item.ValueType != "Bit")
                 {
-                    string modbbusAddress = item.ModbusAddress.ToString();
+                    string modbusAddress = item.ModbusAddress.ToString();
                     int holdingRegOffset = 0;
-                    if ((modbbusAddress.First()) == '4')
+                    if ((modbusAddress.First()) == '4')
                     {
-                        modbbusAddress = modbbusAddress.Substring(1, modbbusAddress.Length - 1);
-                        holdingRegOffset = Convert.ToInt32(modbbusAddress);
+                        modbusAddress = modbusAddress.Substring(1, modbusAddress.Length - 1);
+                        holdingRegOffset = Convert.ToInt32(modbusAddress);
                     }
 
                     string modIdentifier = "";

@@ -523,16 +523,16 @@ namespace DravaZa.Common.DynamicElements
                                 {
                                     if (dataCell.Text.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
                                     {
-                                        var newValue = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                                        var valueParts = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                                         // Only unsigned digit text is accepted here; a leading
                                         // minus sign or a second dot fails this test and nothing
                                         // is stored.
-                                        if (newValue[0].All(character => char.IsDigit(character)) && newValue[1].All(character => char.IsDigit(character)))
+                                        if (valueParts[0].All(character => char.IsDigit(character)) && valueParts[1].All(character => char.IsDigit(character)))
                                         {
                                             // Example: with two decimal places, "3.14" is stored
                                             // and "3.141" is rejected with the previous value put
                                             // back.
-                                            if (item.DecimalPoint.Value >= newValue[1].Length)
+                                            if (item.DecimalPoint.Value >= valueParts[1].Length)
                                             {
                                                 // The parsed double is stored with ToString, so
                                                 // "5.10" becomes "5.1" and the current culture
@@ -926,21 +926,21 @@ namespace DravaZa.Common.DynamicElements
                 _textBlockTemplate = new DataTemplate();
                 FrameworkElementFactory factoryTextBlock = new(typeof(TextBlock));
 
-                MultiBinding eutBinding = new()
+                MultiBinding textBlockBinding = new()
                 {
                     Converter = new EditibleToTextBlockConverter(configuration)
                 };
 
                 Binding valueBinding = new(".");
-                eutBinding.Bindings.Add(valueBinding);
+                textBlockBinding.Bindings.Add(valueBinding);
 
                 Binding dataGridBinding = new()
                 {
                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGrid), 1)
                 };
-                eutBinding.Bindings.Add(dataGridBinding);
+                textBlockBinding.Bindings.Add(dataGridBinding);
 
-                factoryTextBlock.SetBinding(TextBlock.TextProperty, eutBinding);
+                factoryTextBlock.SetBinding(TextBlock.TextProperty, textBlockBinding);
                 _textBlockTemplate.VisualTree = factoryTextBlock;
 
                 _dataGridTemplate = new DataTemplate();
@@ -967,7 +967,7 @@ namespace DravaZa.Common.DynamicElements
                             if (nestedSource != null)
                             {
                                 DataTemplate template = new DataTemplate();
-                                FrameworkElementFactory factory1 = new(typeof(TextBlock));
+                                FrameworkElementFactory factoryNestedTextBlock = new(typeof(TextBlock));
                                 DataGridTemplateColumn templateColumn;
 
                                 MultiBinding multiBinding = new()
@@ -977,21 +977,21 @@ namespace DravaZa.Common.DynamicElements
                                     Mode = BindingMode.OneTime
                                 };
 
-                                Binding binding1 = new(".")
+                                Binding elementBinding = new(".")
                                 {
                                     Mode = BindingMode.OneTime
                                 };
-                                multiBinding.Bindings.Add(binding1);
+                                multiBinding.Bindings.Add(elementBinding);
 
-                                Binding binding2 = new()
+                                Binding parentDataGridBinding = new()
                                 {
                                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGrid), 1),
                                     Mode = BindingMode.OneTime
                                 };
-                                multiBinding.Bindings.Add(binding2);
+                                multiBinding.Bindings.Add(parentDataGridBinding);
 
-                                factory1.SetBinding(TextBlock.TextProperty, multiBinding);
-                                template.VisualTree = factory1;
+                                factoryNestedTextBlock.SetBinding(TextBlock.TextProperty, multiBinding);
+                                template.VisualTree = factoryNestedTextBlock;
 
                                 // Create a template column for the nested DataGrid
                                 templateColumn = new DataGridTemplateColumn()
@@ -1075,10 +1075,10 @@ namespace DravaZa.Common.DynamicElements
                                                             {
                                                                 if (dataCell.Text.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
                                                                 {
-                                                                    var newValue = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-                                                                    if (newValue[0].All(character => char.IsDigit(character)) && newValue[1].All(character => char.IsDigit(character)))
+                                                                    var valueParts = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                                                                    if (valueParts[0].All(character => char.IsDigit(character)) && valueParts[1].All(character => char.IsDigit(character)))
                                                                     {
-                                                                        if (item.DecimalPoint.Value >= newValue[1].Length)
+                                                                        if (item.DecimalPoint.Value >= valueParts[1].Length)
                                                                         {
                                                                             item.ActualValue[rowIndex] = val.ToString();
                                                                             source[rowIndex] = val.ToString();
