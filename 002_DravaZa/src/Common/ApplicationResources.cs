@@ -55,7 +55,7 @@ namespace DravaZa.Common
         {
             // The path is built fresh on each read and depends on ProductName; with no product
             // attribute it ends in the company folder itself.
-            get { return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Example Labs", ProductName); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Example Labs", ProductName); }
         }
 
         public static string PreferencesFile

@@ -119,9 +119,7 @@ namespace DravaZa.Common
 
         public static Configuration LoadAndConvertOBTERENFile(string filePath)
         {
-            OBTERENItemEnvironment file = OBTERENCsv.ReadCsv(filePath, out _, out _);
-
-            return BuildD4BFromOBTEREN(file);
+            return BuildD4BFromOBTEREN(OBTERENCsv.ReadCsv(filePath, out _, out _));
         }
 
         public static Configuration LoadAndConvertOBTERENFile(OBTERENItemEnvironment OBTERENItemsSource)
@@ -141,8 +139,6 @@ namespace DravaZa.Common
         /// </summary>
         private static void LoadConfigurations()
         {
-            Configuration configuration = null;
-            
             ConfigurationsByModelID.Clear();
             string configurationsDirectory = Path.Combine(ApplicationResources.WorkingDirectory, ApplicationResources.ConfigurationsFolder);
             string executableConfigurationsDirectory = Path.Combine(ApplicationResources.ExecutablePath, ApplicationResources.ConfigurationsFolder);
@@ -163,7 +159,7 @@ namespace DravaZa.Common
             List<string> aFiles = configurationFiles.Where(file => Path.GetFileName(file).StartsWith(ApplicationResources.JCConfigurationFilePrefix) && Path.GetExtension(file).EndsWith("A")).ToList();
             aFiles.ForEach(aFile =>
             {
-                configuration = new Configuration(aFile);
+                Configuration configuration = new Configuration(aFile);
                 // Configurations whose model ID is not a defined ModelID value are skipped.
                 if(Enum.IsDefined(typeof(ModelID), configuration.ModelID))
                 {
@@ -437,16 +433,16 @@ namespace DravaZa.Common
                         int offsetFromRight;
                         switch (dpConvertSource)
                         {
-                            case OBTERENItemBit efr:
+                            case OBTERENItemBit:
                                 offsetFromRight = 0;
                                 break;
-                            case OBTERENItemUINT8 efr:
+                            case OBTERENItemUINT8:
                                 offsetFromRight = 0;
                                 break;
-                            case OBTERENItemSINT8 efr:
+                            case OBTERENItemSINT8:
                                 offsetFromRight = 0;
                                 break;
-                            case OBTERENItemUINT16 efr:
+                            case OBTERENItemUINT16:
                                 offsetFromRight = 0;
                                 break;
                             case OBTERENItemSINT16 decimalSource:
@@ -1013,7 +1009,7 @@ namespace DravaZa.Common
             HDA2HistoryWorksheet.Cell(1, 9).Value = latestChannelData.Skip(6).First().ChannelName + " Result";
             HDA2HistoryWorksheet.Cell(1, 10).Value = latestChannelData.Skip(7).First().ChannelName + " Result";
 
-            // Add tank worksheet headers and and worksheet creation and apply results to the main worksheet.
+            // Add tank worksheet headers and worksheet creation and apply results to the main worksheet.
             foreach (var itemIndexKeyValue in HDA2TestHistories.Select((value, index) => (HDA2TestHistory: value, index)))
             {
                 string targetCellData = string.Empty;
@@ -1130,7 +1126,7 @@ namespace DravaZa.Common
                     }
                 }
 
-                lines.Add(string.Join(", ", itemData) ?? "");
+                lines.Add(string.Join(", ", itemData));
             }
 
             return lines;
@@ -1255,10 +1251,7 @@ namespace DravaZa.Common
 
         private static List<string> BuildCFile(Configuration configuration, string directory, List<string> errorList)
         {
-            string newDirectory = directory;
-
             List<string> cFileLines = new List<string>();
-            string filePath = Path.Combine(directory, "jc" + configuration.ProductName + "Items.c");
             cFileLines.Add("#include \"build.h\"");
             cFileLines.Add("");
             cFileLines.Add($"#if JC{configuration.ProductName}");
@@ -1612,7 +1605,7 @@ namespace DravaZa.Common
                 {
                     string modbusAddress = item.ModbusAddress.ToString();
                     int holdingRegOffset = 0;
-                    if ((modbusAddress.First()) == '4')
+                    if (modbusAddress.First() == '4')
                     {
                         modbusAddress = modbusAddress.Substring(1, modbusAddress.Length - 1);
                         holdingRegOffset = Convert.ToInt32(modbusAddress);

@@ -446,7 +446,6 @@ namespace DravaZa.Common.DynamicElements
         {
             try
             {
-                DataGrid? dataGrid = sender as DataGrid;
                 if (e.Row.Item is KeyValuePair<Group, Item> itemByGroup)
                 {
                     Group key = itemByGroup.Key;
@@ -476,7 +475,6 @@ namespace DravaZa.Common.DynamicElements
         {
             try
             {
-                DataGrid? dataGrid = sender as DataGrid;
                 if (e.Row.Item is KeyValuePair<Group, Item> itemByGroup)
                 {
                     Group key = itemByGroup.Key;
@@ -685,7 +683,7 @@ namespace DravaZa.Common.DynamicElements
                                 {
                                     if (int.TryParse(value, out int result))
                                     {
-                                        // Standard enumaration
+                                        // Standard enumeration
                                         return _configuration?.GetEnumeration(item).ToList().ElementAt(result).Value;
                                     }
                                 }
@@ -707,7 +705,7 @@ namespace DravaZa.Common.DynamicElements
                             {
                                 if (int.TryParse(item.ActualValue.ElementAt(key.Index), out int result))
                                 {
-                                    // Standard enumaration
+                                    // Standard enumeration
                                     return _configuration?.GetEnumeration(item).ToList().ElementAt(result).Value;
                                 }
                             }
@@ -1045,7 +1043,6 @@ namespace DravaZa.Common.DynamicElements
                                     try
                                     {
                                         var rowIndex = e.Row.GetIndex();
-                                        var nestedDataGrid = s as DataGrid;
                                         if (dataGrid.ItemsSource is ObservableCollection<string> source)
                                         {
                                             ComboBox? editingControl = UIHelper.FindVisualChild<ComboBox>(e.EditingElement);
@@ -1065,7 +1062,6 @@ namespace DravaZa.Common.DynamicElements
                                                 TextBox? dataCell = UIHelper.FindVisualChild<TextBox>(e.EditingElement);
                                                 if (dataCell != null)
                                                 {
-                                                    var text = dataCell.Text;
                                                     if (dataGrid.DataContext is KeyValuePair<Group, Item> itemByGroupLambda)
                                                     {
                                                         Item item = itemByGroupLambda.Value;
@@ -1127,7 +1123,6 @@ namespace DravaZa.Common.DynamicElements
                                             ComboBox? editingControl = UIHelper.FindVisualChild<ComboBox>(e.EditingElement);
                                             if (editingControl != null)
                                             {
-                                                var config = dataGrid?.DataContext as Configuration;
                                                 if (!string.IsNullOrEmpty(item.ActualValue[rowIndex]))
                                                 {
                                                     if (int.TryParse(item.ActualValue[rowIndex], out int selectedIndex))
