@@ -225,8 +225,6 @@ namespace DravaZa.Common
 
             List<KeyValuePair<Group, Item>> itemByGroupKeyValuePairs = configuration.GroupsTree.Roots.SelectMany(root => configuration.GroupsTree.BuildItemMapRoot(new List<string>() { root.Name }).ToList()).ToList();
 
-            List<KeyValuePair<Group, Item>> configurationFileItemKeyValuePairs = configuration.GroupsTree.Roots.SelectMany(root => configuration.Clone().GroupsTree.BuildItemMapRoot(new List<string>() { root.Name }).ToList()).ToList();
-
             // First, every item is reset to its default. String items fill their single slot.
             // Items found under one group at most fill all Count slots. Items shared by several
             // groups fill only the slot at that group's Index.
