@@ -446,7 +446,6 @@ namespace DravaZa.Common.DynamicElements
         {
             try
             {
-                DataGrid? dataGrid = sender as DataGrid;
                 if (e.Row.Item is KeyValuePair<Group, Item> itemByGroup)
                 {
                     Group key = itemByGroup.Key;
@@ -476,7 +475,6 @@ namespace DravaZa.Common.DynamicElements
         {
             try
             {
-                DataGrid? dataGrid = sender as DataGrid;
                 if (e.Row.Item is KeyValuePair<Group, Item> itemByGroup)
                 {
                     Group key = itemByGroup.Key;
@@ -523,16 +521,16 @@ namespace DravaZa.Common.DynamicElements
                                 {
                                     if (dataCell.Text.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
                                     {
-                                        var newValue = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                                        var valueParts = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                                         // Only unsigned digit text is accepted here; a leading
                                         // minus sign or a second dot fails this test and nothing
                                         // is stored.
-                                        if (newValue[0].All(character => char.IsDigit(character)) && newValue[1].All(character => char.IsDigit(character)))
+                                        if (valueParts[0].All(character => char.IsDigit(character)) && valueParts[1].All(character => char.IsDigit(character)))
                                         {
                                             // Example: with two decimal places, "3.14" is stored
                                             // and "3.141" is rejected with the previous value put
                                             // back.
-                                            if (item.DecimalPoint.Value >= newValue[1].Length)
+                                            if (item.DecimalPoint.Value >= valueParts[1].Length)
                                             {
                                                 // The parsed double is stored with ToString, so
                                                 // "5.10" becomes "5.1" and the current culture
@@ -685,7 +683,7 @@ namespace DravaZa.Common.DynamicElements
                                 {
                                     if (int.TryParse(value, out int result))
                                     {
-                                        // Standard enumaration
+                                        // Standard enumeration
                                         return _configuration?.GetEnumeration(item).ToList().ElementAt(result).Value;
                                     }
                                 }
@@ -707,7 +705,7 @@ namespace DravaZa.Common.DynamicElements
                             {
                                 if (int.TryParse(item.ActualValue.ElementAt(key.Index), out int result))
                                 {
-                                    // Standard enumaration
+                                    // Standard enumeration
                                     return _configuration?.GetEnumeration(item).ToList().ElementAt(result).Value;
                                 }
                             }
@@ -926,21 +924,21 @@ namespace DravaZa.Common.DynamicElements
                 _textBlockTemplate = new DataTemplate();
                 FrameworkElementFactory factoryTextBlock = new(typeof(TextBlock));
 
-                MultiBinding eutBinding = new()
+                MultiBinding textBlockBinding = new()
                 {
                     Converter = new EditibleToTextBlockConverter(configuration)
                 };
 
                 Binding valueBinding = new(".");
-                eutBinding.Bindings.Add(valueBinding);
+                textBlockBinding.Bindings.Add(valueBinding);
 
                 Binding dataGridBinding = new()
                 {
                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGrid), 1)
                 };
-                eutBinding.Bindings.Add(dataGridBinding);
+                textBlockBinding.Bindings.Add(dataGridBinding);
 
-                factoryTextBlock.SetBinding(TextBlock.TextProperty, eutBinding);
+                factoryTextBlock.SetBinding(TextBlock.TextProperty, textBlockBinding);
                 _textBlockTemplate.VisualTree = factoryTextBlock;
 
                 _dataGridTemplate = new DataTemplate();
@@ -967,7 +965,7 @@ namespace DravaZa.Common.DynamicElements
                             if (nestedSource != null)
                             {
                                 DataTemplate template = new DataTemplate();
-                                FrameworkElementFactory factory1 = new(typeof(TextBlock));
+                                FrameworkElementFactory factoryNestedTextBlock = new(typeof(TextBlock));
                                 DataGridTemplateColumn templateColumn;
 
                                 MultiBinding multiBinding = new()
@@ -977,21 +975,21 @@ namespace DravaZa.Common.DynamicElements
                                     Mode = BindingMode.OneTime
                                 };
 
-                                Binding binding1 = new(".")
+                                Binding elementBinding = new(".")
                                 {
                                     Mode = BindingMode.OneTime
                                 };
-                                multiBinding.Bindings.Add(binding1);
+                                multiBinding.Bindings.Add(elementBinding);
 
-                                Binding binding2 = new()
+                                Binding parentDataGridBinding = new()
                                 {
                                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGrid), 1),
                                     Mode = BindingMode.OneTime
                                 };
-                                multiBinding.Bindings.Add(binding2);
+                                multiBinding.Bindings.Add(parentDataGridBinding);
 
-                                factory1.SetBinding(TextBlock.TextProperty, multiBinding);
-                                template.VisualTree = factory1;
+                                factoryNestedTextBlock.SetBinding(TextBlock.TextProperty, multiBinding);
+                                template.VisualTree = factoryNestedTextBlock;
 
                                 // Create a template column for the nested DataGrid
                                 templateColumn = new DataGridTemplateColumn()
@@ -1045,7 +1043,6 @@ namespace DravaZa.Common.DynamicElements
                                     try
                                     {
                                         var rowIndex = e.Row.GetIndex();
-                                        var nestedDataGrid = s as DataGrid;
                                         if (dataGrid.ItemsSource is ObservableCollection<string> source)
                                         {
                                             ComboBox? editingControl = UIHelper.FindVisualChild<ComboBox>(e.EditingElement);
@@ -1065,7 +1062,6 @@ namespace DravaZa.Common.DynamicElements
                                                 TextBox? dataCell = UIHelper.FindVisualChild<TextBox>(e.EditingElement);
                                                 if (dataCell != null)
                                                 {
-                                                    var text = dataCell.Text;
                                                     if (dataGrid.DataContext is KeyValuePair<Group, Item> itemByGroupLambda)
                                                     {
                                                         Item item = itemByGroupLambda.Value;
@@ -1075,10 +1071,10 @@ namespace DravaZa.Common.DynamicElements
                                                             {
                                                                 if (dataCell.Text.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
                                                                 {
-                                                                    var newValue = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-                                                                    if (newValue[0].All(character => char.IsDigit(character)) && newValue[1].All(character => char.IsDigit(character)))
+                                                                    var valueParts = dataCell.Text.Split(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                                                                    if (valueParts[0].All(character => char.IsDigit(character)) && valueParts[1].All(character => char.IsDigit(character)))
                                                                     {
-                                                                        if (item.DecimalPoint.Value >= newValue[1].Length)
+                                                                        if (item.DecimalPoint.Value >= valueParts[1].Length)
                                                                         {
                                                                             item.ActualValue[rowIndex] = val.ToString();
                                                                             source[rowIndex] = val.ToString();
@@ -1127,7 +1123,6 @@ namespace DravaZa.Common.DynamicElements
                                             ComboBox? editingControl = UIHelper.FindVisualChild<ComboBox>(e.EditingElement);
                                             if (editingControl != null)
                                             {
-                                                var config = dataGrid?.DataContext as Configuration;
                                                 if (!string.IsNullOrEmpty(item.ActualValue[rowIndex]))
                                                 {
                                                     if (int.TryParse(item.ActualValue[rowIndex], out int selectedIndex))
